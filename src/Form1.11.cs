@@ -1,0 +1,151 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Web;
+using System.Web.Services;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+using AxWMPLib;
+using Rags;
+
+namespace RagsDesigner
+{
+    public partial class Form1 : Form
+    {
+        private static bool bool_0 = false;
+
+        private static bool bool_1 = false;
+
+        public static bool bUseAutoSave = false;
+
+        public static int iAutoSaveMinutes = 5;
+
+        public static Game TheGame = new Game();
+
+        public static ArrayList ObjectLibrary = new ArrayList();
+
+        private void insertRowToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            DataGridViewRow DGRow = dgvMultiDimensional.SelectedRows[0];
+            if (DGRow != null)
+            {
+                int iRow = DGRow.Index;
+                ArrayList ThisArrayList = null;
+                GameVariable TheVar = tvVariables.SelectedNode.Tag as GameVariable;
+                TheVar.VarArray.Insert(iRow, new ArrayList());
+                ThisArrayList = (ArrayList)TheVar.VarArray[iRow];
+                for (int i = 0; i < dgvMultiDimensional.Columns.Count; i++)
+                {
+                    ThisArrayList.Add("");
+                }
+                dgvMultiDimensional.Rows[iRow].HeaderCell.Value = dgvMultiDimensional.Rows[iRow].Index.ToString("###");
+                method_61();
+            }
+        }
+
+        private void dgvMultiDimensional_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+            {
+                foreach (DataGridViewRow DGRow in dgvMultiDimensional.Rows)
+                {
+                    DGRow.Selected = false;
+                }
+                DataGridView.HitTestInfo DGHT = dgvMultiDimensional.HitTest(e.X, e.Y);
+                if (DGHT != null && DGHT.RowIndex != -1)
+                {
+                    dgvMultiDimensional.Rows[DGHT.RowIndex].Selected = true;
+                }
+            }
+        }
+
+        private void compressGameFileToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Cursor.Current = Cursors.WaitCursor;
+                Game.GetDBConnection().Close();
+                if (File.Exists(string_2 + ".bak"))
+                {
+                    File.Delete(string_2 + ".bak");
+                }
+                File.Move(string_2, string_2 + ".bak");
+                using (var eng = new System.Data.SqlServerCe.SqlCeEngine("DataSource=" + string_2 + ".bak;Password=" + EncDec.RagsZone("F1$asDDFHappy")))
+                {
+                    eng.Compact("DataSource=" + string_2 + ";Password=" + EncDec.RagsZone("F1$asDDFHappy") + ";encrypt database=TRUE");
+                }
+            }
+            catch (Exception Ex)
+            {
+                MessageBox.Show(Ex.Message);
+            }
+            finally
+            {
+                Cursor.Current = Cursors.Default;
+            }
+        }
+
+        private void cmDgvMultiDim_Opening(object sender, CancelEventArgs e)
+        {
+        }
+
+        private void autoSaveSettingsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            AutoSaveSettingsFrm AutoSaveSettings = new AutoSaveSettingsFrm();
+            if (AutoSaveSettings.ShowDialog() == DialogResult.OK)
+            {
+                method_85();
+            }
+        }
+
+        private void method_85()
+        {
+            timer_1.Enabled = bUseAutoSave;
+            timer_1.Interval = iAutoSaveMinutes * 60000;
+        }
+
+        private void timer_1_Tick(object sender, EventArgs e)
+        {
+            if (TheGame != null)
+            {
+                saveToolStripMenuItem_Click(null, null);
+            }
+        }
+
+        private void cbCharPortName_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (cbCharPortName.SelectedItem.ToString() == "None")
+            {
+                pbCharPortrait.Tag = null;
+                pbCharPortrait.BackgroundImage = null;
+                pbCharPortrait.Invalidate();
+                Character TheChar3 = (Character)dgvCharacters.SelectedRows[0].Tag;
+                if (TheChar3 == null)
+                {
+                    return;
+                }
+                TheChar3.CharPortrait = "";
+            }
+            else
+            {
+                Character TheChar2 = (Character)dgvCharacters.SelectedRows[0].Tag;
+                if (TheChar2 == null)
+                {
+                    return;
+                }
+                TheChar2.CharPortrait = cbCharPortName.SelectedItem.ToString();
+                if (!(TheGame.GetPictureByName(cbCharPortName.SelectedItem.ToString()) is Image TheImage))
+                {
+                    return;
+                }
+                pbCharPortrait.Visible = true;
+                pbCharPortrait.Tag = TheGame.GetGamePictureByName(cbCharPortName.SelectedItem.ToString());
+                pbCharPortrait.BackgroundImage = TheImage;
+            }
+        }
+    }
+}

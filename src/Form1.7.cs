@@ -1,0 +1,902 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Rags;
+using RagsDesigner.Properties;
+
+namespace RagsDesigner
+{
+	public partial class Form1 : Form
+	{
+		/// <summary>
+		/// Editing controls are enabled only when exactly one character row is selected; with none
+		/// or several selected, they are all disabled so no edit can land on the wrong character.
+		/// </summary>
+		private void dgvCharacters_SelectionChanged(object sender, EventArgs e)
+		{
+			bool flag = dgvCharacters.SelectedRows.Count != 1;
+			if (flag)
+			{
+				lbCharacterInventory.Enabled = false;
+				cbCharPortName.Enabled = false;
+				gbCharGender.Enabled = false;
+				btnCharAssignObjects.Enabled = false;
+				CharacterActions.Enabled = false;
+				cbCharInitialRoom.Enabled = false;
+				txtCharDesc.Enabled = false;
+				cbCharInventoryInteraction.Enabled = false;
+			}
+			else
+			{
+				Character character = (Character)dgvCharacters.SelectedRows[0].Tag;
+				lblCharName.Text = character.Charname;
+				lblCharName2.Text = character.Charname;
+				CharacterActions.SetObjectName(character.Charname);
+				cbCharInventoryInteraction.Checked = character.bAllowInventoryInteraction;
+				bool flag2 = character != null;
+				if (flag2)
+				{
+					foreach (RoomComboItem roomComboItem in cbCharInitialRoom.Items)
+					{
+						// CurrentRoom is stored as a string, so each room's UniqueID is turned
+						// into a string before comparing. If no room matches, the combo keeps its
+						// previous selection.
+						bool flag3 = roomComboItem.UniqueID.ToString() != character.CurrentRoom;
+						if (!flag3)
+						{
+							cbCharInitialRoom.SelectedItem = roomComboItem;
+							break;
+						}
+					}
+				}
+				cbCharPortName.Enabled = true;
+				// An empty portrait name is shown as the "None" entry in the portrait combo.
+				bool flag4 = character.CharPortrait == string.Empty;
+				if (flag4)
+				{
+					cbCharPortName.SelectedItem = "None";
+				}
+				else
+				{
+					cbCharPortName.SelectedItem = character.CharPortrait;
+				}
+				txtCharDesc.Text = character.Description;
+				tbCharacterNameOverride.Text = character.CharnameOverride;
+				bool flag5 = character != null;
+				if (flag5)
+				{
+					Player.Gender charGender = character.CharGender;
+					if (charGender != Player.Gender.Male)
+					{
+						if (charGender != Player.Gender.Female)
+						{
+							if (charGender == Player.Gender.Other)
+							{
+								rbCharOther.Checked = true;
+							}
+						}
+						else
+						{
+							rbCharFemale.Checked = true;
+						}
+					}
+					else
+					{
+						rbCharMale.Checked = true;
+					}
+				}
+				// Runs after the radio button is set so that it reads the gender just loaded.
+				UpdateCharacterGender();
+				CharacterActions.Enabled = true;
+				lbCharacterInventory.Enabled = true;
+				gbCharGender.Enabled = true;
+				btnCharAssignObjects.Enabled = true;
+				CharacterActions.tvActionsConditions.Enabled = true;
+				txtCharDesc.Enabled = true;
+				cbCharInitialRoom.Enabled = true;
+				cbCharInventoryInteraction.Enabled = true;
+				CharacterActions.RefreshActions();
+				RefreshCharacterDetails();
+			}
+		}
+
+		/// <summary>
+		/// Ascending sorts by name text. When the header shows descending, rows are instead ordered
+		/// by each character's position in TheGame.CharacterList, compared in reverse index order.
+		/// </summary>
+		private void dgvCharacters_SortCompare(object sender, DataGridViewSortCompareEventArgs e)
+		{
+			bool flag = dgvCharacters.Columns[0].HeaderCell.SortGlyphDirection == SortOrder.Descending;
+			if (flag)
+			{
+				string strA = e.CellValue1.ToString();
+				string strB = e.CellValue2.ToString();
+				int num = -1;
+				int num2 = -1;
+				// Both indexes stay -1 for a name not found in the list, so such rows compare as
+				// equal to each other. The loop stops as soon as both names have been found.
+				for (int i = 0; i < TheGame.CharacterList.Count; i++)
+				{
+					Character character = (Character)TheGame.CharacterList[i];
+					bool flag2 = character.Charname == strA;
+					if (flag2)
+					{
+						num = i;
+					}
+					bool flag3 = character.Charname == strB;
+					if (flag3)
+					{
+						num2 = i;
+					}
+					bool flag4 = num != -1 && num2 != -1;
+					if (flag4)
+					{
+						break;
+					}
+				}
+				e.SortResult = num2.CompareTo(num);
+				e.Handled = true;
+			}
+			else
+			{
+				e.SortResult = string.Compare(e.CellValue1.ToString(), e.CellValue2.ToString());
+				e.Handled = true;
+			}
+		}
+
+		/// <summary>
+		/// Loads the selected tree node's variable into the editor. Nodes without a Tag, such as
+		/// group nodes, clear and disable the value and type panels.
+		/// </summary>
+		private void ShowSelectedVariable(object sender, EventArgs e)
+		{
+			lbArrayItems.Items.Clear();
+			bool flag = tvVariables.SelectedNode.Tag == null;
+			if (flag)
+			{
+				lblCurVarName.Text = "";
+				rtVarInitialVal.Text = "";
+				gbVarInitialValue.Enabled = false;
+				gbVarType.Enabled = false;
+			}
+			else
+			{
+				// The handler is detached while Checked is set from code, so loading a variable
+				// does not run the multidimensional toggle logic. The same pattern is used in
+				// RefreshArrayItems.
+				cbVarMultiDimensional.CheckedChanged -= cbVarMultiDimensional_CheckedChanged;
+				cbVarMultiDimensional.Checked = false;
+				cbVarMultiDimensional.CheckedChanged += cbVarMultiDimensional_CheckedChanged;
+				gbVarInitialValue.Enabled = true;
+				gbVarType.Enabled = true;
+				GameVariable gameVariable = (GameVariable)tvVariables.SelectedNode.Tag;
+				tbVarComments.Text = gameVariable.VarComment;
+				lblCurVarName.Text = gameVariable.varname;
+				switch (gameVariable.vartype)
+				{
+				case GameVariable.VarType.ArrayDate:
+					rbDateTimeArray.Checked = true;
+					dtVarInitialVal.Value = gameVariable.dtDateTime;
+					rtVarInitialVal.Visible = false;
+					dtVarInitialVal.Visible = true;
+					lblInitialValue.Visible = false;
+					tbInitialValue.Visible = false;
+					gbMinMaxValues.Visible = false;
+					RefreshArrayItems();
+					break;
+				case GameVariable.VarType.StringType:
+					rbVarTextType.Checked = true;
+					rtVarInitialVal.Text = gameVariable.sString;
+					rtVarInitialVal.Visible = true;
+					dtVarInitialVal.Visible = false;
+					lblInitialValue.Visible = false;
+					tbInitialValue.Visible = false;
+					gbMinMaxValues.Visible = false;
+					dgvMultiDimensional.Visible = false;
+					lbArrayItems.Visible = true;
+					break;
+				case GameVariable.VarType.ArrayString:
+					rbTextArray.Checked = true;
+					rtVarInitialVal.Text = gameVariable.sString;
+					rtVarInitialVal.Visible = true;
+					dtVarInitialVal.Visible = false;
+					lblInitialValue.Visible = false;
+					tbInitialValue.Visible = false;
+					gbMinMaxValues.Visible = false;
+					RefreshArrayItems();
+					break;
+				case GameVariable.VarType.NumberType:
+					rbVarNumberType.Checked = true;
+					tbInitialValue.Text = gameVariable.dNumType.ToString();
+					cbVarEnforceLimits.Checked = gameVariable.bEnforceRestrictions;
+					// Called directly so the min/max controls match the loaded
+					// bEnforceRestrictions value, whether or not Checked actually changed.
+					cbVarEnforceLimits_CheckedChanged(null, null);
+					tbMinValue.Text = gameVariable.dMin.ToString();
+					tbMaxValue.Text = gameVariable.dMax.ToString();
+					rtVarInitialVal.Visible = false;
+					dtVarInitialVal.Visible = false;
+					lblInitialValue.Visible = true;
+					tbInitialValue.Visible = true;
+					gbMinMaxValues.Visible = true;
+					dgvMultiDimensional.Visible = false;
+					lbArrayItems.Visible = true;
+					break;
+				case GameVariable.VarType.ArrayDouble:
+					rbNumberArray.Checked = true;
+					tbInitialValue.Text = gameVariable.dNumType.ToString();
+					cbVarEnforceLimits.Checked = gameVariable.bEnforceRestrictions;
+					cbVarEnforceLimits_CheckedChanged(null, null);
+					tbMinValue.Text = gameVariable.dMin.ToString();
+					tbMaxValue.Text = gameVariable.dMax.ToString();
+					rtVarInitialVal.Visible = false;
+					dtVarInitialVal.Visible = false;
+					lblInitialValue.Visible = true;
+					tbInitialValue.Visible = true;
+					gbMinMaxValues.Visible = true;
+					RefreshArrayItems();
+					break;
+				case GameVariable.VarType.DateType:
+					rbVarDateTime.Checked = true;
+					dtVarInitialVal.Value = gameVariable.dtDateTime;
+					rtVarInitialVal.Visible = false;
+					dtVarInitialVal.Visible = true;
+					lblInitialValue.Visible = false;
+					tbInitialValue.Visible = false;
+					gbMinMaxValues.Visible = false;
+					dgvMultiDimensional.Visible = false;
+					lbArrayItems.Visible = true;
+					break;
+				}
+				RefreshVariableDetails();
+			}
+		}
+
+		private void IgnoreSortCompare(object sender, DataGridViewSortCompareEventArgs e)
+		{
+		}
+
+		private void btnFont_Click(object sender, EventArgs e)
+		{
+			bool flag = fontDialog.ShowDialog() == DialogResult.OK;
+			if (flag)
+			{
+				TheGame.GameFont = fontDialog.Font;
+				// Shows name and size, for example "Arial 12".
+				tbFont.Text = TheGame.GameFont.Name.ToString() + " " + TheGame.GameFont.Size.ToString();
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the array view for the selected variable. The first element decides the layout:
+		/// if it is an ArrayList, the variable is shown as a grid with one column per element of
+		/// that first row. Otherwise, including an empty array, it is shown as a flat list.
+		/// </summary>
+		private void RefreshArrayItems()
+		{
+			// The selection is saved before Clear and restored afterwards. It is clamped to the
+			// new last item, so removing the final element selects the one before it.
+			int selectedIndex = lbArrayItems.SelectedIndex;
+			lbArrayItems.Items.Clear();
+			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+			bool flag = gameVariable == null;
+			if (!flag)
+			{
+				ArrayList arrayList = null;
+				bool flag2 = gameVariable.VarArray.Count > 0;
+				if (flag2)
+				{
+					arrayList = (gameVariable.VarArray[0] as ArrayList);
+				}
+				bool flag3 = gameVariable.VarArray.Count == 0 || arrayList == null;
+				if (flag3)
+				{
+					cbVarMultiDimensional.CheckedChanged -= cbVarMultiDimensional_CheckedChanged;
+					cbVarMultiDimensional.Checked = false;
+					cbVarMultiDimensional.CheckedChanged += cbVarMultiDimensional_CheckedChanged;
+					dgvMultiDimensional.Visible = false;
+					lbArrayItems.Visible = true;
+					GameVariable.VarType vartype = gameVariable.vartype;
+					if (vartype != GameVariable.VarType.ArrayDate)
+					{
+						foreach (object obj in gameVariable.VarArray)
+						{
+							ListBox.ObjectCollection items = lbArrayItems.Items;
+							int count = lbArrayItems.Items.Count;
+							// Each entry is labelled with a zero-padded index, for example "007 :
+							// lamp". lbArrayItems_SelectedIndexChanged parses the value back out
+							// after the first ':'.
+							items.Add(count.ToString("000") + " : " + obj.ToString());
+						}
+					}
+					else
+					{
+						foreach (DateTime dateTime in gameVariable.VarArray)
+						{
+							ListBox.ObjectCollection items2 = lbArrayItems.Items;
+							int count = lbArrayItems.Items.Count;
+							// Dates are formatted with Game.myDTFI, so the text does not depend on
+							// the machine's culture.
+							items2.Add(count.ToString("000") + " : " + dateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI));
+						}
+					}
+					bool flag4 = selectedIndex != -1;
+					if (flag4)
+					{
+						bool flag5 = selectedIndex > lbArrayItems.Items.Count - 1;
+						if (flag5)
+						{
+							selectedIndex = lbArrayItems.Items.Count - 1;
+						}
+						lbArrayItems.SelectedIndex = selectedIndex;
+					}
+				}
+				else
+				{
+					bool flag6 = arrayList != null;
+					if (flag6)
+					{
+						dgvMultiDimensional.Visible = true;
+						lbArrayItems.Visible = false;
+						cbVarMultiDimensional.CheckedChanged -= cbVarMultiDimensional_CheckedChanged;
+						cbVarMultiDimensional.Checked = true;
+						cbVarMultiDimensional.CheckedChanged += cbVarMultiDimensional_CheckedChanged;
+						// RowsRemoved is detached while the grid is cleared and rebuilt, so
+						// clearing the rows is not handled as the user deleting rows. It is
+						// reattached at the end.
+						dgvMultiDimensional.RowsRemoved -= dgvMultiDimensional_RowsRemoved;
+						dgvMultiDimensional.Columns.Clear();
+						dgvMultiDimensional.Rows.Clear();
+						dgvMultiDimensional.ColumnCount = arrayList.Count;
+						for (int i = 0; i < arrayList.Count; i++)
+						{
+							dgvMultiDimensional.Columns[i].HeaderText = i.ToString();
+							dgvMultiDimensional.Columns[i].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+							// Integer division: with 3 columns each weight is 33, not 33.3.
+							dgvMultiDimensional.Columns[i].FillWeight = (float)(100 / dgvMultiDimensional.ColumnCount);
+							dgvMultiDimensional.Columns[i].SortMode = DataGridViewColumnSortMode.NotSortable;
+						}
+						// One extra row is added beyond the data rows.
+						dgvMultiDimensional.RowCount = gameVariable.VarArray.Count + 1;
+						for (int j = 0; j < gameVariable.VarArray.Count; j++)
+						{
+							arrayList = null;
+							dgvMultiDimensional.Rows[j].HeaderCell.Value = j.ToString("000");
+							arrayList = (gameVariable.VarArray[j] as ArrayList);
+							// A row that is not an ArrayList is replaced in the variable itself by
+							// a row of empty strings, one per column. After this step every row is
+							// an ArrayList.
+							bool flag7 = arrayList == null;
+							if (flag7)
+							{
+								gameVariable.VarArray[j] = new ArrayList();
+								arrayList = (gameVariable.VarArray[j] as ArrayList);
+								for (int l = 0; l < dgvMultiDimensional.Columns.Count; l++)
+								{
+									arrayList.Add("");
+								}
+							}
+							for (int k = 0; k < arrayList.Count; k++)
+							{
+								object obj2 = arrayList[k];
+								dgvMultiDimensional[k, j].Value = obj2.ToString();
+							}
+						}
+						dgvMultiDimensional.RowsRemoved += dgvMultiDimensional_RowsRemoved;
+					}
+				}
+			}
+		}
+
+		private void btnAddArrayItem_Click(object sender, EventArgs e)
+		{
+			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+			bool flag = gameVariable != null;
+			if (flag)
+			{
+				switch (gameVariable.vartype)
+				{
+				case GameVariable.VarType.ArrayDate:
+					gameVariable.VarArray.Add(dtVarInitialVal.Value);
+					break;
+				case GameVariable.VarType.ArrayString:
+					gameVariable.VarArray.Add(rtVarInitialVal.Text);
+					break;
+				case GameVariable.VarType.ArrayDouble:
+					gameVariable.VarArray.Add(Convert.ToDouble(tbInitialValue.Text));
+					break;
+				}
+				RefreshArrayItems();
+				// Selects the item just appended, which is always last.
+				lbArrayItems.SelectedIndex = lbArrayItems.Items.Count - 1;
+			}
+		}
+
+		private void btnRemoveArrayItem_Click(object sender, EventArgs e)
+		{
+			bool flag = lbArrayItems.SelectedIndex == -1;
+			if (!flag)
+			{
+				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+				bool flag2 = gameVariable != null;
+				if (flag2)
+				{
+					// List positions match VarArray indexes one to one, because RefreshArrayItems
+					// adds one entry per element in order.
+					gameVariable.VarArray.RemoveAt(lbArrayItems.SelectedIndex);
+					RefreshArrayItems();
+				}
+			}
+		}
+
+		private void tbObjectPreposition_Leave(object sender, EventArgs e)
+		{
+			bool flag = tvItems.SelectedNode != null;
+			if (flag)
+			{
+				bool flag2 = tvItems.SelectedNode.Tag != null;
+				if (flag2)
+				{
+					GameObject gameObject = tvItems.SelectedNode.Tag as GameObject;
+					bool flag3 = gameObject != null;
+					if (flag3)
+					{
+						gameObject.preposition = tbObjectPreposition.Text;
+						TheGame.ValidateText(tbObjectPreposition.Text);
+					}
+				}
+			}
+		}
+
+		private void txtCharDesc_KeyDown(object sender, KeyEventArgs e)
+		{
+			// Alt+V opens the variable picker and inserts the chosen token at the caret. Any other
+			// key is ignored. The same handler serves both TextBox and ComboBox senders.
+			bool flag = e.KeyData != (Keys.V | Keys.Alt);
+			if (!flag)
+			{
+				TextBox textBox = sender as TextBox;
+				ComboBox comboBox = sender as ComboBox;
+				int num = 0;
+				bool flag2 = comboBox != null;
+				if (flag2)
+				{
+					num = comboBox.SelectionStart;
+				}
+				bool flag3 = textBox != null;
+				if (flag3)
+				{
+					num = textBox.SelectionStart;
+				}
+				string text = insertVariableToolStripMenuItem();
+				// An empty result means the dialog was cancelled or nothing was selected, so the
+				// text is left unchanged.
+				bool flag4 = text != string.Empty;
+				if (flag4)
+				{
+					bool flag5 = textBox != null;
+					if (flag5)
+					{
+						textBox.Text = textBox.Text.Insert(num, text);
+					}
+					else
+					{
+						bool flag6 = comboBox != null;
+						if (flag6)
+						{
+							comboBox.Text = comboBox.Text.Insert(num, text);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Shows the insert-variable dialog and returns the chosen token, or an empty string.
+		/// </summary>
+		public string insertVariableToolStripMenuItem()
+		{
+			string result = string.Empty;
+			InsertVariableFrm insertVariableFrm = new InsertVariableFrm(ref TheGame);
+			TextHandlers.PopulateVariableMenu(ref insertVariableFrm, ref TheGame);
+			// Each item is inserted at index 0, so the list ends up in reverse order of these
+			// calls, with "[exit.destid]" at the top.
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[playername]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[inputdata]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[maxcarry]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[currentcarry]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[turns]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[man/woman]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[male/female]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[boy/girl]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[len(<variablename>)]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[a/an]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[char.name]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[item.name]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[item.id]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[room.name]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[room.id]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.active]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.direction]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.destname]");
+			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.destid]");
+			bool flag = insertVariableFrm.ShowDialog() == DialogResult.OK;
+			if (flag)
+			{
+				// Tab 0 holds system tokens, tab 1 game variables and tab 2 custom properties. Any
+				// other tab returns the free text typed in tbText.
+				switch (insertVariableFrm.tabControl1.SelectedIndex)
+				{
+				case 0:
+					bool flag2 = insertVariableFrm.lbSysVariables.SelectedItem == null;
+					if (!flag2)
+					{
+						result = insertVariableFrm.lbSysVariables.SelectedItem.ToString();
+					}
+					break;
+				case 1:
+					bool flag3 = insertVariableFrm.lbVariables.SelectedItem == null;
+					if (!flag3)
+					{
+						result = insertVariableFrm.lbVariables.SelectedItem.ToString();
+					}
+					break;
+				case 2:
+					bool flag4 = insertVariableFrm.lbCustProp.SelectedItem != null;
+					if (flag4)
+					{
+						result = insertVariableFrm.lbCustProp.SelectedItem.ToString();
+					}
+					break;
+				default:
+					result = insertVariableFrm.tbText.Text;
+					break;
+				}
+			}
+			return result;
+		}
+
+		private void rtVarInitialVal_KeyDown(object sender, KeyEventArgs e)
+		{
+			bool flag = e.KeyData != (Keys.V | Keys.Alt);
+			if (!flag)
+			{
+				RichTextBox richTextBox = sender as RichTextBox;
+				bool flag2 = richTextBox != null;
+				if (flag2)
+				{
+					int selectionStart = richTextBox.SelectionStart;
+					string text = insertVariableToolStripMenuItem();
+					bool flag3 = text != string.Empty;
+					if (flag3)
+					{
+						richTextBox.Text = richTextBox.Text.Insert(selectionStart, text);
+					}
+				}
+			}
+		}
+
+		private void cbCharInventoryInteraction_Leave(object sender, EventArgs e)
+		{
+			bool flag = dgvCharacters.SelectedRows.Count > 0;
+			if (flag)
+			{
+				Character character = (Character)dgvCharacters.SelectedRows[0].Tag;
+				bool flag2 = character != null;
+				if (flag2)
+				{
+					character.bAllowInventoryInteraction = cbCharInventoryInteraction.Checked;
+				}
+			}
+		}
+
+		private void lbArrayItems_MouseDown(object sender, MouseEventArgs e)
+		{
+			bool flag = e.Button == MouseButtons.Left;
+			if (flag)
+			{
+				bool flag2 = lbArrayItems.SelectedIndex != -1;
+				if (flag2)
+				{
+					// Reloading the editor on every left press means that clicking an item that is
+					// already selected still resets the edit fields to its stored value.
+					lbArrayItems_SelectedIndexChanged(null, null);
+				}
+				// Together with MouseUp, this flag keeps a drag from starting on a mouse move that
+				// did not begin with a press on this list.
+				bArrayItemMouseDown = true;
+			}
+		}
+
+		private void lbArrayItems_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			btnUpdateArrayItem.Enabled = false;
+			bool flag = lbArrayItems.SelectedItem == null;
+			if (!flag)
+			{
+				btnUpdateArrayItem.Enabled = true;
+				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+				GameVariable.VarType vartype = gameVariable.vartype;
+				switch (vartype)
+				{
+				case GameVariable.VarType.DateType:
+				case GameVariable.VarType.ArrayDate:
+					dtVarInitialVal.Value = (DateTime)gameVariable.VarArray[lbArrayItems.SelectedIndex];
+					break;
+				case GameVariable.VarType.StringType:
+				case GameVariable.VarType.ArrayString:
+				{
+					string text = lbArrayItems.SelectedItem.ToString();
+					rtVarInitialVal.Text = text.Substring(text.IndexOf(":") + 1).Trim();
+					break;
+				}
+				case GameVariable.VarType.NumberType:
+				case GameVariable.VarType.ArrayDouble:
+				{
+					string text2 = lbArrayItems.SelectedItem.ToString();
+					tbInitialValue.Text = text2.Substring(text2.IndexOf(":") + 1).Trim();
+					break;
+				}
+				}
+			}
+		}
+
+		private void lbArrayItems_MouseMove(object sender, MouseEventArgs e)
+		{
+			bool flag = e.Button == MouseButtons.Left && bArrayItemMouseDown && lbArrayItems.SelectedItems.Count > 0;
+			if (flag)
+			{
+				// The drag payload is only a marker string. The item being moved is read from
+				// SelectedIndex when it is dropped.
+				DoDragDrop("lbVarArray", DragDropEffects.All);
+			}
+		}
+
+		private void lbArrayItems_MouseUp(object sender, MouseEventArgs e)
+		{
+			bArrayItemMouseDown = false;
+		}
+
+		private void lbArrayItems_DragOver(object sender, DragEventArgs e)
+		{
+			// Only drags carrying this marker are accepted, so text dragged in from elsewhere
+			// cannot be dropped here.
+			bool flag = e.Data.GetDataPresent(DataFormats.StringFormat) && (string)e.Data.GetData(DataFormats.StringFormat) == "lbVarArray";
+			if (flag)
+			{
+				e.Effect = DragDropEffects.All;
+			}
+		}
+
+		private void lbArrayItems_DragDrop(object sender, DragEventArgs e)
+		{
+			bool flag = e.Data.GetDataPresent(DataFormats.StringFormat);
+			if (flag)
+			{
+				Point point = lbArrayItems.PointToClient(new Point(e.X, e.Y));
+				// IndexFromPoint gives -1 when the drop lands below the last item, and such drops
+				// are ignored.
+				int num = lbArrayItems.IndexFromPoint(point);
+				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+				int selectedIndex = lbArrayItems.SelectedIndex;
+				object obj = gameVariable.VarArray[selectedIndex];
+				bool flag2 = num > -1;
+				if (flag2)
+				{
+					switch (gameVariable.vartype)
+					{
+					case GameVariable.VarType.ArrayDate:
+					{
+						DateTime value3 = (DateTime)obj;
+						// The item is removed before it is inserted at the target index, so the
+						// target index refers to the list after removal. Moving item 1 onto item 3
+						// leaves it at index 3.
+						gameVariable.VarArray.RemoveAt(selectedIndex);
+						gameVariable.VarArray.Insert(num, value3);
+						break;
+					}
+					case GameVariable.VarType.ArrayDouble:
+					{
+						double value = (double)obj;
+						gameVariable.VarArray.RemoveAt(selectedIndex);
+						gameVariable.VarArray.Insert(num, value);
+						break;
+					}
+					case GameVariable.VarType.ArrayString:
+					{
+						string value2 = obj.ToString();
+						gameVariable.VarArray.RemoveAt(selectedIndex);
+						gameVariable.VarArray.Insert(num, value2);
+						break;
+					}
+					}
+					// Rebuilds the whole editor so the index labels are renumbered.
+					ShowSelectedVariable(null, null);
+				}
+			}
+		}
+
+		private void btnUpdateArrayItem_Click(object sender, EventArgs e)
+		{
+			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
+			int index = lbArrayItems.SelectedIndex;
+			bool flag = index > -1 && gameVariable != null;
+			if (flag)
+			{
+				// Removing and then inserting at the same index replaces the element while keeping
+				// its position.
+				gameVariable.VarArray.RemoveAt(index);
+				switch (gameVariable.vartype)
+				{
+				case GameVariable.VarType.ArrayDate:
+					gameVariable.VarArray.Insert(index, dtVarInitialVal.Value);
+					break;
+				case GameVariable.VarType.ArrayString:
+					gameVariable.VarArray.Insert(index, rtVarInitialVal.Text);
+					break;
+				case GameVariable.VarType.ArrayDouble:
+					gameVariable.VarArray.Insert(index, Convert.ToDouble(tbInitialValue.Text));
+					break;
+				}
+				RefreshArrayItems();
+			}
+		}
+
+		private void cbOutExit_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			SetRoomExit(Exit.Directions.Out, ((RoomComboItem)cbOutExit.SelectedItem).UniqueID);
+		}
+
+		private void cbOutPortal_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			SetRoomPortal(Exit.Directions.Out, ((RoomComboItem)cbOutPortal.SelectedItem).UniqueID.ToString(), ref cbOutPortal);
+		}
+
+		private void ActiveExitIn_Leave(object sender, EventArgs e)
+		{
+			// Uses the first selected room row. The value is written when the checkbox loses
+			// focus, not when it is clicked.
+			TheGame.GetRoomByID((Guid)dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.In).bActive = ActiveExitIn.Checked;
+		}
+
+		private void ActiveExitOut_Leave(object sender, EventArgs e)
+		{
+			TheGame.GetRoomByID((Guid)dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.Out).bActive = ActiveExitOut.Checked;
+		}
+
+		private void cbInExit_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			SetRoomExit(Exit.Directions.In, ((RoomComboItem)cbInExit.SelectedItem).UniqueID);
+		}
+
+		private void cbInPortal_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			SetRoomPortal(Exit.Directions.In, ((RoomComboItem)cbInPortal.SelectedItem).UniqueID.ToString(), ref cbInPortal);
+		}
+
+		private void mapDesignerToolStripMenuItem_Click(object sender, EventArgs e)
+		{
+			using (MapFrm mapFrm = new MapFrm(ref TheGame))
+			{
+				mapFrm.ShowDialog();
+			}
+		}
+
+		/// <summary>
+		/// Zeroed values are written to settings and a flag is set. The layout only changes after a
+		/// restart.
+		/// </summary>
+		private void resetWindowPositionsToolStripMenuItem_Click(object sender, EventArgs e)
+		{
+			Settings.Default.Splitcontainer2 = 0;
+			Settings.Default.Splitter2Height = 0;
+			Settings.Default.Splitter3Height = 0;
+			Settings.Default.Splitcontainer4 = 0;
+			Settings.Default.Splitcontainer5 = 0;
+			Settings.Default.Splitcontainer6 = 0;
+			Settings.Default.Splitcontainer7 = 0;
+			bResetWindowPositions = true;
+			MessageBox.Show("Window positions have been reset.  You will need to restart Rags for the changes to take effect.");
+		}
+
+		private void SaveDisplaySettings()
+		{
+			// Settings live in the user's roaming application-data folder under "Rags". The
+			// folder, and a file with an empty root, are created on first save so that Load
+			// succeeds.
+			string text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Rags");
+			bool flag = !Directory.Exists(text);
+			if (flag)
+			{
+				Directory.CreateDirectory(text);
+			}
+			string text2 = Path.Combine(text, "RagsConfig.xml");
+			bool flag2 = !File.Exists(text2);
+			if (flag2)
+			{
+				string contents = "<Configuration> </Configuration>";
+				File.WriteAllText(text2, contents);
+			}
+			XmlDocument xmlDocument = new XmlDocument();
+			xmlDocument.Load(text2);
+			XmlNodeList xmlNodeList = null;
+			XmlElement xmlElement = null;
+			xmlNodeList = xmlDocument.SelectNodes("Configuration/DesignerDisplaySettings");
+			xmlElement = xmlDocument.CreateElement("DesignerDisplaySettings");
+			// Location, size, splitter positions and the startup option are written only in the
+			// Normal state. This keeps the bounds of a maximized or minimized window from being
+			// saved. The window state itself is always written.
+			bool flag3 = WindowState == FormWindowState.Normal;
+			if (flag3)
+			{
+				XmlElement xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerLocation");
+				xmlElement3.SetAttribute("Value", Location.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSize");
+				xmlElement3.SetAttribute("Value", Size.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitcontainer2");
+				xmlElement3.SetAttribute("Value", splitContainer2.SplitterDistance.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitter2Height");
+				xmlElement3.SetAttribute("Value", splitter2.SplitPosition.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitter3Height");
+				xmlElement3.SetAttribute("Value", splitter3.SplitPosition.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitcontainer4");
+				xmlElement3.SetAttribute("Value", splitContainer4.SplitterDistance.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitcontainer5");
+				xmlElement3.SetAttribute("Value", splitContainer5.SplitterDistance.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitcontainer6");
+				xmlElement3.SetAttribute("Value", splitContainer6.SplitterDistance.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "DesignerSplitcontainer7");
+				xmlElement3.SetAttribute("Value", splitContainer7.SplitterDistance.ToString());
+				xmlElement.AppendChild(xmlElement3);
+				xmlElement3 = xmlDocument.CreateElement("Setting");
+				xmlElement3.SetAttribute("Name", "NewGameMenuStartup");
+				xmlElement3.SetAttribute("Value", displayNewGameDialogAtStartupToolStripMenuItem.Checked.ToString());
+				xmlElement.AppendChild(xmlElement3);
+			}
+			XmlElement xmlElement2 = xmlDocument.CreateElement("Setting");
+			xmlElement2.SetAttribute("Name", "DesignerWindowState");
+			xmlElement2.SetAttribute("Value", WindowState.ToString());
+			xmlElement.AppendChild(xmlElement2);
+			// The whole DesignerDisplaySettings element is replaced rather than merged, so any
+			// setting not written on this save is dropped from the file.
+			bool flag4 = xmlNodeList[0] != null;
+			if (flag4)
+			{
+				XmlNode xmlNode = xmlNodeList[0];
+				xmlNode.ParentNode.ReplaceChild(xmlElement, xmlNode);
+			}
+			else
+			{
+				xmlNodeList = xmlDocument.SelectNodes("Configuration");
+				// If the file has no Configuration root, the new settings are not attached, but
+				// the file is still saved.
+				bool flag5 = xmlNodeList[0] != null;
+				if (flag5)
+				{
+					xmlNodeList[0].AppendChild(xmlElement);
+				}
+			}
+			xmlDocument.Save(text2);
+		}
+	}
+}
