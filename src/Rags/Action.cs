@@ -13,6 +13,9 @@ namespace Rags
 
         public Action() { }
         public Action(string name) { Name = name; }
-        public void GetXMLData(ref StringBuilder sb) { throw new NotImplementedException(); }
+        public void GetXMLData(ref StringBuilder sb)
+        {
+            sb.Append(GameData.ToXml(this));
+        }
     }
 }

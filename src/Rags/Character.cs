@@ -18,6 +18,9 @@ namespace Rags
         public ArrayList Actions = new ArrayList();
 
         public Character(string name) { Charname = name; }
-        public string GetJSData() { throw new NotImplementedException(); }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

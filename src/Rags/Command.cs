@@ -21,8 +21,42 @@ namespace Rags
         public string Part2 = string.Empty;
         public string Part3 = string.Empty;
 
-        public static PartKind[] PartsOf(CommandType type) { throw new NotImplementedException(); }
-        public static void PopulateComboWithCommands(ComboBox combo, bool bApplyFilter) { throw new NotImplementedException(); }
-        public bool ContainsValue(string value) { throw new NotImplementedException(); }
+        /// <summary>What each used Part names, per CommandType in enum order.</summary>
+        private static readonly PartKind[][] Parts =
+        {
+            new[] { PartKind.Text },
+            new[] { PartKind.Room },
+            new[] { PartKind.Object, PartKind.Room },
+            new[] { PartKind.Object },
+            new[] { PartKind.Object, PartKind.Character },
+            new[] { PartKind.Object, PartKind.Bool },
+            new[] { PartKind.Object, PartKind.Bool },
+            new[] { PartKind.Object, PartKind.Bool },
+            new[] { PartKind.Character, PartKind.Room },
+            new[] { PartKind.Variable, PartKind.Value },
+            new[] { PartKind.Room, PartKind.Direction, PartKind.Bool }
+        };
+
+        public static PartKind[] PartsOf(CommandType type)
+        {
+            return Parts[(int)type];
+        }
+
+        public static void PopulateComboWithCommands(ComboBox combo, bool bApplyFilter)
+        {
+            combo.Items.Clear();
+            foreach (CommandType type in Enum.GetValues(typeof(CommandType)))
+            {
+                if (!bApplyFilter || !Hidden.Contains(type))
+                {
+                    combo.Items.Add(type);
+                }
+            }
+        }
+
+        public bool ContainsValue(string value)
+        {
+            return Condition.PartsContain(PartsOf(CmdType).Length, value, Part1, Part2, Part3);
+        }
     }
 }

@@ -24,7 +24,17 @@ namespace Rags
         public ArrayList Actions = new ArrayList();
         public ArrayList LayeredZoneLevels = new ArrayList();
 
-        public void UpdateGroupName() { throw new NotImplementedException(); }
-        public string GetJSData() { throw new NotImplementedException(); }
+        /// <summary>Re-reads GroupName from the Items table, which Form1 edits with SQL; keeps it when there is no row.</summary>
+        public void UpdateGroupName()
+        {
+            if (GameData.Scalar("select GroupName from Items where UniqueID=@id", "@id", UniqueIdentifier.ToString()) is string group)
+            {
+                GroupName = group;
+            }
+        }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

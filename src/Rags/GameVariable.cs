@@ -23,7 +23,17 @@ namespace Rags
         public List<CustomProperty> CustomProperties = new List<CustomProperty>();
 
         public GameVariable(string name) { varname = name; }
-        public void UpdateGroupName() { throw new NotImplementedException(); }
-        public string GetJSData() { throw new NotImplementedException(); }
+        /// <summary>Re-reads GroupName from the Variables table, which Form1 edits with SQL; keeps it when there is no row.</summary>
+        public void UpdateGroupName()
+        {
+            if (GameData.Scalar("select GroupName from Variables where VarName=@name", "@name", varname) is string group)
+            {
+                GroupName = group;
+            }
+        }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

@@ -21,6 +21,9 @@ namespace Rags
         public List<CustomProperty> CustomProperties = new List<CustomProperty>();
         public ArrayList Actions = new ArrayList();
 
-        public string GetJSData() { throw new NotImplementedException(); }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

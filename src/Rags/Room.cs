@@ -19,9 +19,47 @@ namespace Rags
         public ArrayList Exits = new ArrayList();
         public ArrayList Actions = new ArrayList();
 
-        public Room() { throw new NotImplementedException(); }
-        public void FixExits() { throw new NotImplementedException(); }
-        public Exit GetExit(Exit.Directions direction) { throw new NotImplementedException(); }
-        public string GetJSData() { throw new NotImplementedException(); }
+        public Room()
+        {
+            FixExits();
+        }
+
+        /// <summary>Leaves one exit per direction, in direction order, keeping the first existing exit of each.</summary>
+        public void FixExits()
+        {
+            ArrayList exits = new ArrayList();
+            foreach (Exit.Directions direction in Enum.GetValues(typeof(Exit.Directions)))
+            {
+                Exit exit = null;
+                foreach (Exit e in Exits)
+                {
+                    if (e.Direction == direction)
+                    {
+                        exit = e;
+                        break;
+                    }
+                }
+                exits.Add(exit ?? new Exit { Direction = direction });
+            }
+            Exits.Clear();
+            Exits.AddRange(exits);
+        }
+
+        public Exit GetExit(Exit.Directions direction)
+        {
+            foreach (Exit e in Exits)
+            {
+                if (e.Direction == direction)
+                {
+                    return e;
+                }
+            }
+            FixExits();
+            return GetExit(direction);
+        }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

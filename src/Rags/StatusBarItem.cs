@@ -10,6 +10,9 @@ namespace Rags
         public int Width = 100;
         public bool bVisisble = true;
 
-        public string GetJSData() { throw new NotImplementedException(); }
+        public string GetJSData()
+        {
+            return GameData.Js(this);
+        }
     }
 }

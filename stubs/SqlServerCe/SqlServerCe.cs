@@ -23,7 +23,27 @@ namespace System.Data.SqlServerCe
 
         public ConnectionState State => Inner.State;
 
-        public void Open() => Inner.Open();
+        /// <summary>Like SQL Server Compact, refuses a missing file or one that is not a database.</summary>
+        public void Open()
+        {
+            if (!IO.File.Exists(DataSource))
+            {
+                throw new IO.FileNotFoundException("The database file cannot be found.", DataSource);
+            }
+            Inner.Open();
+            try
+            {
+                using (SqliteCommand cmd = new SqliteCommand("select count(*) from sqlite_master", Inner))
+                {
+                    cmd.ExecuteScalar();
+                }
+            }
+            catch (Exception)
+            {
+                Inner.Close();
+                throw;
+            }
+        }
 
         public void Close() => Inner.Close();
 
