@@ -37,7 +37,7 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@Parent","");
                         cmdReparent.Parameters.AddWithValue("@name", tvItems.SelectedNode.Text);
                         cmdReparent.ExecuteNonQuery();
-                        tvItems_Populate();
+                        RefreshItemsList();
                     }
                     else
                     {
@@ -83,7 +83,7 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@parent", NodeDraggedOnTo.Text);
                         cmdReparent.Parameters.AddWithValue("@name", tvItems.SelectedNode.Text);
                         cmdReparent.ExecuteNonQuery();
-                        tvItems_Populate();
+                        RefreshItemsList();
                     }
                 }
                 else
@@ -108,7 +108,7 @@ namespace RagsDesigner
                         // The in-memory object is kept the same as the database row, so the
                         // rebuilt tree and later edits see the new group.
                         draggedObject.GroupName = string.Empty;
-                        tvItems_Populate();
+                        RefreshItemsList();
                     }
                     else
                     {
@@ -119,13 +119,13 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@name", draggedObject.UniqueIdentifier.ToString());
                         cmdReparent.ExecuteNonQuery();
                         draggedObject.GroupName = NodeDraggedOnTo.Text;
-                        tvItems_Populate();
+                        RefreshItemsList();
                     }
                 }
 
                 if (NodeDraggedOnTo != null)
                 {
-                    // tvItems_Populate has rebuilt the tree, so the old node objects are gone.
+                    // RefreshItemsList has rebuilt the tree, so the old node objects are gone.
                     // Nodes are added with their name as the key, so the target group is found
                     // again by name, then selected and expanded.
                     TreeNode[] FoundNodes = tvItems.Nodes.Find(NodeDraggedOnTo.Text, true);
@@ -278,7 +278,7 @@ namespace RagsDesigner
             
             cmd.ExecuteNonQuery();
             // The tree is rebuilt from the database, which replaces the node added above.
-            tvItems_Populate();
+            RefreshItemsList();
         }
         private void menuItem_9_Click(System.Object sender, System.EventArgs e)
         {
@@ -318,7 +318,7 @@ namespace RagsDesigner
                     o.UpdateGroupName();
                 }
 
-                tvItems_Populate();
+                RefreshItemsList();
             }
         }
 
@@ -450,7 +450,7 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@Parent", "");
                         cmdReparent.Parameters.AddWithValue("@name", tvVariables.SelectedNode.Text);
                         cmdReparent.ExecuteNonQuery();
-                        tvVariables_Populate();
+                        RefreshVariableTree();
                     }
                     else
                     {
@@ -498,7 +498,7 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@parent", NodeDraggedOnTo.Text);
                         cmdReparent.Parameters.AddWithValue("@name", tvVariables.SelectedNode.Text);
                         cmdReparent.ExecuteNonQuery();
-                        tvVariables_Populate();
+                        RefreshVariableTree();
                     }
                 }
                 else
@@ -523,7 +523,7 @@ namespace RagsDesigner
                         // The in-memory variable is kept the same as the database row, so the
                         // rebuilt tree and later edits see the new group.
                         draggedObject.GroupName = string.Empty;
-                        tvVariables_Populate();
+                        RefreshVariableTree();
                     }
                     else
                     {
@@ -534,13 +534,13 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@name", draggedObject.varname.ToString());
                         cmdReparent.ExecuteNonQuery();
                         draggedObject.GroupName = NodeDraggedOnTo.Text;
-                        tvVariables_Populate();
+                        RefreshVariableTree();
                     }
                 }
 
                 if (NodeDraggedOnTo != null)
                 {
-                    // tvVariables_Populate has rebuilt the tree, so the old node objects are gone.
+                    // RefreshVariableTree has rebuilt the tree, so the old node objects are gone.
                     // Nodes are added with their name as the key, so the target group is found
                     // again by name, then selected and expanded.
                     TreeNode[] FoundNodes = tvVariables.Nodes.Find(NodeDraggedOnTo.Text, true);
@@ -690,7 +690,7 @@ namespace RagsDesigner
 
             cmd.ExecuteNonQuery();
             // The tree is rebuilt from the database, which replaces the node added above.
-            tvVariables_Populate();
+            RefreshVariableTree();
         }
         private void toolStripMenuItem14_Click(System.Object sender, System.EventArgs e)
         {
@@ -731,7 +731,7 @@ namespace RagsDesigner
                     o.UpdateGroupName();
                 }
 
-                tvVariables_Populate();
+                RefreshVariableTree();
             }
         }
 
@@ -783,9 +783,9 @@ namespace RagsDesigner
                         lblInitialValue.Visible = false;
                         tbInitialValue.Visible = false;
                         gbMinMaxValues.Visible = false;
-                        // Array types hand the grid and list display to prepareVariableArray.
+                        // Array types hand the grid and list display to RefreshArrayItems.
                         // Scalar types hide the grid themselves.
-                        prepareVariableArray();
+                        RefreshArrayItems();
                     }
                     break;
                 case Rags.GameVariable.VarType.Text:
@@ -811,7 +811,7 @@ namespace RagsDesigner
                         lblInitialValue.Visible = false;
                         tbInitialValue.Visible = false;
                         gbMinMaxValues.Visible = false;
-                        prepareVariableArray();
+                        RefreshArrayItems();
                     }
                     break;
                 case Rags.GameVariable.VarType.Number:
@@ -850,7 +850,7 @@ namespace RagsDesigner
                         lblInitialValue.Visible = true;
                         tbInitialValue.Visible = true;
                         gbMinMaxValues.Visible = true;
-                        prepareVariableArray();
+                        RefreshArrayItems();
                     }
                     break;
                 case Rags.GameVariable.VarType.DateTime:
@@ -867,9 +867,9 @@ namespace RagsDesigner
                     }
                     break;
             }
-            // The reference tree is refreshed at the end, once the selected variable's fields are
-            // filled in.
-            UpdateVariableReferenceTree();
+            // The custom properties are refreshed at the end, once the selected variable's fields
+            // are filled in.
+            PopulateVarCustomProperties();
         }
         
         private void deleteRowToolStripMenuItem_Click(object sender, EventArgs e)
@@ -889,7 +889,7 @@ namespace RagsDesigner
             {
                 dgvMultiDimensional.Rows.Remove(row);
                 // The array display is rebuilt after the row is removed.
-                prepareVariableArray();
+                RefreshArrayItems();
             }
 
         }

@@ -42,22 +42,22 @@ namespace RagsDesigner
 		private void saveToWebFormatToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			tabControl1.Focus();
-			// method_1 decides whether saving is allowed; when it returns false the trial message
-			// below is shown.
-			if(method_1())
+			// CanEditGame decides whether saving is allowed; when it returns false the trial
+			// message below is shown.
+			if(CanEditGame())
 			{
-				if(this.folderBrowserDialog_0.ShowDialog() != DialogResult.Cancel)
+				if(this.folderBrowserDialog.ShowDialog() != DialogResult.Cancel)
 				{
 					// The finally block restores the cursor even if a copy or a query throws
 					// partway through, which can leave a half-written export.
 					Cursor.Current = Cursors.WaitCursor;
 					try
 					{
-						if(!Directory.Exists(Path.Combine(this.folderBrowserDialog_0.SelectedPath, "images")))
+						if(!Directory.Exists(Path.Combine(this.folderBrowserDialog.SelectedPath, "images")))
 						{
-							Directory.CreateDirectory(Path.Combine(this.folderBrowserDialog_0.SelectedPath, "images"));
+							Directory.CreateDirectory(Path.Combine(this.folderBrowserDialog.SelectedPath, "images"));
 						}
-						string imagesFolder = Path.Combine(this.folderBrowserDialog_0.SelectedPath, "images");
+						string imagesFolder = Path.Combine(this.folderBrowserDialog.SelectedPath, "images");
 						CopyResourceToFolder("300px-Compass_Rose_UD.png", imagesFolder);
 						CopyResourceToFolder("300px-Compass_Rose_English_North.png", imagesFolder);
 						CopyResourceToFolder("North.png", imagesFolder);
@@ -68,7 +68,7 @@ namespace RagsDesigner
 						CopyResourceToFolder("NorthEast.png", imagesFolder);
 						CopyResourceToFolder("SouthWest.png", imagesFolder);
 						CopyResourceToFolder("SouthEast.png", imagesFolder);
-						string cssFolder = Path.Combine(this.folderBrowserDialog_0.SelectedPath, "css");
+						string cssFolder = Path.Combine(this.folderBrowserDialog.SelectedPath, "css");
 						if(!Directory.Exists(cssFolder))
 						{
 							Directory.CreateDirectory(cssFolder);
@@ -89,7 +89,7 @@ namespace RagsDesigner
 						fileStream.Write(array, 0, array.Length - 1);
 						fileStream.Flush();
 						fileStream.Close();
-						string jsFolder = Path.Combine(this.folderBrowserDialog_0.SelectedPath, "js");
+						string jsFolder = Path.Combine(this.folderBrowserDialog.SelectedPath, "js");
 						if(!Directory.Exists(jsFolder))
 						{
 							Directory.CreateDirectory(jsFolder);
@@ -158,8 +158,8 @@ namespace RagsDesigner
 						{
 							safeTitle = safeTitle.Replace(c.ToString(), "");
 						}
-						// Class0.string_0 is a format template and receives the title as {0}.
-						File.WriteAllText(Path.Combine(this.folderBrowserDialog_0.SelectedPath, safeTitle + ".html"), string.Format(Class0.string_0, TheGame.Title));
+						// HtmlExportTemplates.HtmlPage is a format template and receives the title as {0}.
+						File.WriteAllText(Path.Combine(this.folderBrowserDialog.SelectedPath, safeTitle + ".html"), string.Format(HtmlExportTemplates.HtmlPage, TheGame.Title));
 						int count = 0;
 						string roomsJson = "[";
 						foreach(Room entry2 in TheGame.RoomList)
@@ -250,15 +250,15 @@ namespace RagsDesigner
 							clothingZonesJson = clothingZonesJson + "\"" + arg + "\"";
 						}
 						clothingZonesJson += "]";
-						// Game.js is string_2, then string_1 with the 19 arguments below in this
-						// exact order, then string_3. Reordering the arguments changes which
-						// template slot each value lands in. Quotes in the opening message and the
+						// Game.js is GameScriptHeader, then GameDataFormat with the 19 arguments below
+						// in this exact order, then GameScriptFooter. Reordering the arguments changes
+						// which template slot each value lands in. Quotes in the opening message and the
 						// game information are backslash-escaped and line breaks become <br>; the
 						// opening message also converts a bare "\n".
-						File.WriteAllText(Path.Combine(jsFolder, "Game.js"), Class0.string_2 + string.Format(Class0.string_1, new object[]
+						File.WriteAllText(Path.Combine(jsFolder, "Game.js"), HtmlExportTemplates.GameScriptHeader + string.Format(HtmlExportTemplates.GameDataFormat, new object[]
 						{
 							TheGame.Title, TheGame.OpeningMessage.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>").Replace("\n", "<br>"), TheGame.bHideMainPicDisplay.ToString().ToLower(), TheGame.bUseInlineImages.ToString().ToLower(), TheGame.bHidePortrait.ToString().ToLower(), TheGame.AuthorName, TheGame.GameVersion, TheGame.GameInformation.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>"), TheGame.bgMusic, TheGame.bRepeatbgMusic.ToString().ToLower(), picturesJson, roomsJson, playerJson, charactersJson, objectsJson, variablesJson, timersJson, statusBarJson, clothingZonesJson
-						}) + Class0.string_3);
+						}) + HtmlExportTemplates.GameScriptFooter);
 					}
 					finally
 					{
@@ -333,9 +333,9 @@ namespace RagsDesigner
 					sqlCeCommand2.Parameters.AddWithValue("@name", groupName);
 					sqlCeCommand2.Parameters.AddWithValue("@parent", parentName);
 					sqlCeCommand2.ExecuteNonQuery();
-					// method_14 rebuilds the tree from the database, so the node added above is
-					// only temporary.
-					method_14();
+					// LoadMediaTreeView rebuilds the tree from the database, so the node added
+					// above is only temporary.
+					LoadMediaTreeView();
 					return;
 				}
 				MessageBox.Show("Sorry, a group with that name already exists.  Please use a different name.");
@@ -372,7 +372,7 @@ namespace RagsDesigner
 				{
 					gamePicture.UpdatePictureGroup();
 				}
-				method_14();
+				LoadMediaTreeView();
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace RagsDesigner
 						sqlCeCommand.Parameters.AddWithValue("@name", this.tvMedia.SelectedNode.Text);
 						sqlCeCommand.ExecuteNonQuery();
 					}
-					method_14();
+					LoadMediaTreeView();
 				}
 				else
 				{
@@ -479,7 +479,7 @@ namespace RagsDesigner
 						sqlCeCommand5.ExecuteNonQuery();
 						picture.GroupName = treeNode.Text;
 					}
-					method_14();
+					LoadMediaTreeView();
 				}
 				// After the tree is rebuilt, the drop target is found again by its key (the group
 				// name), then selected and expanded.
@@ -504,15 +504,15 @@ namespace RagsDesigner
 				{
 					this.tvMedia.SelectedNode = treeViewHitTestInfo.Node;
 				}
-				// bool_6 marks that a left press began on the tree; MouseMove starts a drag only
-				// while it is set.
-				bool_6 = true;
+				// bMediaDragging marks that a left press began on the tree; MouseMove starts a drag
+				// only while it is set.
+				bMediaDragging = true;
 			}
 		}
 
 		private void tvMedia_MouseMove(object sender, MouseEventArgs e)
 		{
-			if(e.Button == MouseButtons.Left && bool_6 && this.tvMedia.SelectedNode != null)
+			if(e.Button == MouseButtons.Left && bMediaDragging && this.tvMedia.SelectedNode != null)
 			{
 				// The drag payload is only the marker string "tvNode". DragOver accepts nothing
 				// else, and DragDrop reads the moving item from SelectedNode.
@@ -582,8 +582,8 @@ namespace RagsDesigner
 					this.cbObjectEnterable.Checked = gameObject.bEnterable;
 					this.cbObjectReadable.Checked = gameObject.bReadable;
 					this.txtWeight.Text = gameObject.dWeight.ToString();
-					method_50();
-					method_72();
+					RefreshCharData();
+					LoadZoneLevels();
 					this.PanelLayeredClothing.Enabled = true;
 					// Each pair of radio buttons is set on the true or false side, so exactly one
 					// button in each pair ends up checked.
@@ -624,7 +624,7 @@ namespace RagsDesigner
 					this.txtObjectName.Enabled = true;
 					this.txtObjectSDesc.Enabled = true;
 					this.ObjectActions.RefreshActions();
-					method_75();
+					PopulateObjectCustomProperties();
 					return;
 				}
 			}

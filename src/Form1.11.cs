@@ -16,9 +16,9 @@ namespace RagsDesigner
 {
     public partial class Form1 : Form
     {
-        private static bool bool_0 = false;
+        private bool bRegistered = false;
 
-        private static bool bool_1 = false;
+        private static bool bUpdateAvailable = false;
 
         public static bool bUseAutoSave = false;
 
@@ -43,7 +43,7 @@ namespace RagsDesigner
                     ThisArrayList.Add("");
                 }
                 dgvMultiDimensional.Rows[iRow].HeaderCell.Value = dgvMultiDimensional.Rows[iRow].Index.ToString("###");
-                method_61();
+                RefreshArrayItems();
             }
         }
 
@@ -69,14 +69,14 @@ namespace RagsDesigner
             {
                 Cursor.Current = Cursors.WaitCursor;
                 Game.GetDBConnection().Close();
-                if (File.Exists(string_2 + ".bak"))
+                if (File.Exists(OpenedFile + ".bak"))
                 {
-                    File.Delete(string_2 + ".bak");
+                    File.Delete(OpenedFile + ".bak");
                 }
-                File.Move(string_2, string_2 + ".bak");
-                using (var eng = new System.Data.SqlServerCe.SqlCeEngine("DataSource=" + string_2 + ".bak;Password=" + EncDec.RagsZone("F1$asDDFHappy")))
+                File.Move(OpenedFile, OpenedFile + ".bak");
+                using (var eng = new System.Data.SqlServerCe.SqlCeEngine("DataSource=" + OpenedFile + ".bak;Password=" + EncDec.RagsZone("F1$asDDFHappy")))
                 {
-                    eng.Compact("DataSource=" + string_2 + ";Password=" + EncDec.RagsZone("F1$asDDFHappy") + ";encrypt database=TRUE");
+                    eng.Compact("DataSource=" + OpenedFile + ";Password=" + EncDec.RagsZone("F1$asDDFHappy") + ";encrypt database=TRUE");
                 }
             }
             catch (Exception Ex)
@@ -98,14 +98,14 @@ namespace RagsDesigner
             AutoSaveSettingsFrm AutoSaveSettings = new AutoSaveSettingsFrm();
             if (AutoSaveSettings.ShowDialog() == DialogResult.OK)
             {
-                method_85();
+                ApplyAutoSaveSettings();
             }
         }
 
-        private void method_85()
+        private void ApplyAutoSaveSettings()
         {
-            timer_1.Enabled = bUseAutoSave;
-            timer_1.Interval = iAutoSaveMinutes * 60000;
+            timer2.Enabled = bUseAutoSave;
+            timer2.Interval = iAutoSaveMinutes * 60000;
         }
 
         private void timer_1_Tick(object sender, EventArgs e)

@@ -22,15 +22,15 @@ public partial class Form1 : Form
 
     private void loadToolStripMenuItem_Click(object sender, EventArgs e)
     {
-        if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
+        if (this.openGameFileDialog.ShowDialog() == DialogResult.OK)
         {
-            this.OpenGame(this.openFileDialog1.FileName);
+            this.OpenGame(this.openGameFileDialog.FileName);
         }
     }
 
     private void OpenGame(string filename)
     {
-        this.openFileDialog1.FileName = filename;
+        this.openGameFileDialog.FileName = filename;
         bool flag = false;
         try
         {
@@ -176,9 +176,10 @@ public partial class Form1 : Form
         else
         {
             this.ClearControls();
-            this.RefreshRoomTreeView();
+            this.FillRoomGroupCombo();
+            this._FillClothingZoneLists();
             this.lbStatusBarItems.Items.Clear();
-            this.OpenedFile = this.openFileDialog1.FileName;
+            this.OpenedFile = this.openGameFileDialog.FileName;
             this.Text = "Rags Designer - " + this.OpenedFile;
             ObjectActions.SetGameObject(ref TheGame);
             CharacterActions.SetGameObject(ref TheGame);
@@ -191,12 +192,10 @@ public partial class Form1 : Form
             this.RefreshMedia();
             this.FillPlayerControls();
             this.RefreshVariablesList();
-            this.RefreshCharactersList();
-            this.RefreshTimers();
-            this.FillObjectFilters();
-            this.RefreshVariables();
-            this.RefreshStatusBarItems();
-            this.RefreshThemes();
+            this.RefreshCharacterGrid();
+            this.RefreshTimerGrid();
+            this.RefreshVariableTree();
+            this.InitStatusBarList();
             this.RefreshLayeredImages();
             PlayerActions.RefreshActions();
             if (this.dgvCharacters.Rows.Count > 0)
@@ -210,6 +209,29 @@ public partial class Form1 : Form
                 this.dgvRoomList.FirstDisplayedScrollingRowIndex = 0;
             }
         }
+    }
+
+    private void ClearControls()
+    {
+        this.lbRoomObjects.Items.Clear();
+        this.lbPlayerInventory.Items.Clear();
+        this.lbCharacterInventory.Items.Clear();
+        this.lbContainedObjects.Items.Clear();
+        this.lbZoneLevel.Items.Clear();
+        this.lbArrayItems.Items.Clear();
+        this.dgvRoomCustProp.Rows.Clear();
+        this.dgvObjectProperties.Rows.Clear();
+        this.dgvCharProperties.Rows.Clear();
+        this.dgvVarProperties.Rows.Clear();
+        this.dgvTimerProperties.Rows.Clear();
+        this.lblCurVarName.Text = "";
+        this.rtVarInitialVal.Text = "";
+        this.tbVarComments.Text = "";
+    }
+
+    private void RefreshLayeredImages()
+    {
+        this.lbLayeredImages.Items.Clear();
     }
 
     private void RefreshItemsList()
@@ -259,15 +281,15 @@ public partial class Form1 : Form
         Player.Gender playerGender = TheGame.ThePlayer.PlayerGender;
         switch (playerGender)
         {
-            case Player.Gender.male:
+            case Player.Gender.Male:
                 this.radioButton1.Checked = true;
                 break;
 
-            case Player.Gender.female:
+            case Player.Gender.Female:
                 this.radioButton2.Checked = true;
                 break;
 
-            case Player.Gender.neither:
+            case Player.Gender.Other:
                 this.radioButton3.Checked = true;
                 break;
         }
@@ -284,7 +306,7 @@ public partial class Form1 : Form
             int index = this.dgvPlayerCustomProperties.Rows.Add(new string[] { property.Name, property.Value });
             this.dgvPlayerCustomProperties.Rows[index].Tag = property;
         }
-        this.FillInventoryActionsList();
+        this.RefreshPlayerInventory();
     }
 
     private void CreateBackupFile()
@@ -368,12 +390,12 @@ public partial class Form1 : Form
         {
             MessageBox.Show("This game is in read only mode due to trial limitations.  Your changes can not be saved.");
         }
-        else if (this.saveFileDialog1.ShowDialog() != DialogResult.Cancel)
+        else if (this.saveGameFileDialog.ShowDialog() != DialogResult.Cancel)
         {
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                this.OpenedFile = this.saveFileDialog1.FileName;
+                this.OpenedFile = this.saveGameFileDialog.FileName;
                 if ((Game.DBName == string.Empty) || !File.Exists(Game.DBName))
                 {
                     TheGame.CreateDatabase(this.OpenedFile);
@@ -402,27 +424,6 @@ public partial class Form1 : Form
     {
         TheGame.Title = this.txtGameTitle.Text;
         TheGame.OpeningMessage = this.txtGameOpening.Text;
-    }
-
-    private void btnAddRoom_Click(object sender, EventArgs e)
-    {
-        RoomDesigner designer = new RoomDesigner(null);
-        if (designer.ShowDialog() == DialogResult.OK)
-        {
-            Room room = designer.CurRoom;
-            if (room == null)
-            {
-                room = new Room();
-            }
-            room.Description = designer.txtDescription.Text;
-            room.SDesc = designer.txtSDesc.Text;
-            room.Name = designer.txtRoomName.Text;
-            if (designer.CurRoom == null)
-            {
-                TheGame.RoomList.Add(room);
-            }
-        }
-        this.UpdateRoomList();
     }
 
     private void UpdateRoomList()
@@ -532,9 +533,9 @@ public partial class Form1 : Form
 
     private void Form1_Load(object sender, EventArgs e)
     {
-        new System.Windows.Controls.TextBox().SpellCheck.IsEnabled = true;
-        this.RefreshSounds();
-        this.LoadThemes();
+        this.LoadWindowSettings();
+        this.LoadUserPreferences();
+        this.LoadMediaList();
         this.cbSortOrderRoomItem.SelectedIndex = 0;
         this.cbSortOrderInventory.SelectedIndex = 0;
         this.cbSortOrderCharacters.SelectedIndex = 0;
@@ -609,10 +610,6 @@ public partial class Form1 : Form
         }
     }
 
-    private void Form1_Resize(object sender, EventArgs e)
-    {
-    }
-
     private void txtGameTitle_Leave(object sender, EventArgs e)
     {
         TheGame.Title = this.txtGameTitle.Text;
@@ -632,11 +629,11 @@ public partial class Form1 : Form
 
     private void addToolStripMenuItem1_Click(object sender, EventArgs e)
     {
-        if (this.openFileDialog2.ShowDialog() == DialogResult.OK)
+        if (this.openMediaFileDialog.ShowDialog() == DialogResult.OK)
         {
             bool flag = LockData.IsLicensed(false, sLicensePieces);
             int index = 0;
-            while (index < this.openFileDialog2.FileNames.Length)
+            while (index < this.openMediaFileDialog.FileNames.Length)
             {
                 if (!flag && (TheGame.PictureList.Count >= 10))
                 {
@@ -656,7 +653,7 @@ public partial class Form1 : Form
                         }
                     }
                 }
-                TheGame.PictureList.Add(new GamePicture(Path.GetFileName(this.openFileDialog2.FileNames[index]), this.openFileDialog2.FileNames[index]));
+                TheGame.PictureList.Add(new GamePicture(Path.GetFileName(this.openMediaFileDialog.FileNames[index]), this.openMediaFileDialog.FileNames[index]));
                 index++;
             }
             this.LoadMediaList();

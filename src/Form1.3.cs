@@ -20,7 +20,7 @@ namespace RagsDesigner
         /// </summary>
         private void addToolStripMenuItem3_Click(object sender, EventArgs e)
         {
-            if (!LockData.IsLicensed(false, this._licenseInfo))
+            if (!LockData.IsLicensed(false, this.sLicensePieces))
             {
                 // The check is Count >= 5, so a trial can hold rooms 1 to 5. The sixth add is
                 // refused.
@@ -55,9 +55,9 @@ namespace RagsDesigner
                     }
                 }
                 TheGame.RoomList.Add(newRoom);
-                // The keyword lists are rebuilt after the add, so they are up to date before the
-                // grid is selected and re-sorted below.
-                _ResetKeywordLists();
+                // The room list is rebuilt after the add, so it is up to date before the grid is
+                // selected and re-sorted below.
+                UpdateRoomList();
                 dgvRoomList.ClearSelection();
                 // The last grid row is selected before sorting. This assumes the grid shows the
                 // new room as its last row.
@@ -128,29 +128,29 @@ namespace RagsDesigner
             ActiveExitIn.Checked = room.GetExit(Exit.Directions.In).bActive;
             ActiveExitOut.Checked = room.GetExit(Exit.Directions.Out).bActive;
 
-            _ConfigurePortalComboBoxes(ref this.cbNorthPortal);
+            FillObjectCombo(ref this.cbNorthPortal);
             this.cbNorthPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbSouthPortal);
+            FillObjectCombo(ref this.cbSouthPortal);
             this.cbSouthPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbEastPortal);
+            FillObjectCombo(ref this.cbEastPortal);
             this.cbEastPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbWestPortal);
+            FillObjectCombo(ref this.cbWestPortal);
             this.cbWestPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbUpPortal);
+            FillObjectCombo(ref this.cbUpPortal);
             this.cbUpPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbDownPortal);
+            FillObjectCombo(ref this.cbDownPortal);
             this.cbDownPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbNorthEastPortal);
+            FillObjectCombo(ref this.cbNorthEastPortal);
             this.cbNorthEastPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbNorthWestPortal);
+            FillObjectCombo(ref this.cbNorthWestPortal);
             this.cbNorthWestPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbSouthWestPortal);
+            FillObjectCombo(ref this.cbSouthWestPortal);
             this.cbSouthWestPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbSouthEastPortal);
+            FillObjectCombo(ref this.cbSouthEastPortal);
             this.cbSouthEastPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbInPortal);
+            FillObjectCombo(ref this.cbInPortal);
             this.cbInPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
-            _ConfigurePortalComboBoxes(ref this.cbOutPortal);
+            FillObjectCombo(ref this.cbOutPortal);
             this.cbOutPortal.Items.Insert(0, new RoomComboItem(Room.VoidRoomGuid, "<None>"));
 
             // Only cbOutPortal's items are scanned, and the index found is applied to all twelve
@@ -414,11 +414,6 @@ namespace RagsDesigner
             this.addToolStripMenuItem3_Click(null, null);
         }
 
-        private void tvMedia_AfterSelect(object sender, EventArgs e)
-        {
-            this.picPreview.Image = this.TheGame.GetPictureByName(this.tvMedia.SelectedNode.Text) as Image;
-        }
-
         /// <summary>
         /// Copy is allowed only when string data is offered and Copy is the only allowed effect.
         /// Every other drag is set to Move.
@@ -484,17 +479,17 @@ namespace RagsDesigner
         {
             // Checkbox state is written back only when focus leaves the box. The room is found
             // through the first selected grid row's Tag, so at least one row has to be selected.
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.North).bActive = this.ActiveExitNorth.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.North).bActive = this.ActiveExitNorth.Checked;
         }
 
         private void ActiveExitSouth_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.South).bActive = this.ActiveExitSouth.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.South).bActive = this.ActiveExitSouth.Checked;
         }
 
         private void ActiveExitWest_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.West).bActive = this.ActiveExitWest.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.West).bActive = this.ActiveExitWest.Checked;
         }
 
         /// <summary>
@@ -506,37 +501,37 @@ namespace RagsDesigner
 
         private void ActiveExitEast_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.East).bActive = this.ActiveExitEast.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.East).bActive = this.ActiveExitEast.Checked;
         }
 
         private void ActiveExitUp_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.Up).bActive = this.ActiveExitUp.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.Up).bActive = this.ActiveExitUp.Checked;
         }
 
         private void ActiveExitDown_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.Down).bActive = this.ActiveExitDown.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.Down).bActive = this.ActiveExitDown.Checked;
         }
 
         private void ActiveExitNorthWest_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.NorthWest).bActive = this.ActiveExitNorthWest.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.NorthWest).bActive = this.ActiveExitNorthWest.Checked;
         }
 
         private void ActiveExitNorthEast_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.NorthEast).bActive = this.ActiveExitNorthEast.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.NorthEast).bActive = this.ActiveExitNorthEast.Checked;
         }
 
         private void ActiveExitSouthWest_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.SouthWest).bActive = this.ActiveExitSouthWest.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.SouthWest).bActive = this.ActiveExitSouthWest.Checked;
         }
 
         private void ActiveExitSouthEast_Leave(object sender, EventArgs e)
         {
-            this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.SouthEast).bActive = this.ActiveExitSouthEast.Checked;
+            TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(Exit.Directions.SouthEast).bActive = this.ActiveExitSouthEast.Checked;
         }
 
         /// <summary>
@@ -547,7 +542,7 @@ namespace RagsDesigner
         {
             this.lbZones.Items.Clear();
             this.cbZone.Items.Clear();
-            foreach (string text in this.TheGame.LayeredClothingZones)
+            foreach (string text in TheGame.LayeredClothingZones)
             {
                 this.lbZones.Items.Add(text);
                 this.cbZone.Items.Add(text);
@@ -569,7 +564,7 @@ namespace RagsDesigner
             {
                 this.picRoom.Tag = null;
                 this.picRoom.BackgroundImage = null;
-                Room noneRoom = this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
+                Room noneRoom = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
                 if (noneRoom != null)
                 {
                     noneRoom.RoomPic = "None";
@@ -577,7 +572,7 @@ namespace RagsDesigner
                 return;
             }
 
-            object pictureByName = this.TheGame.GetPictureByName(this.cbPicList.SelectedItem.ToString());
+            object pictureByName = TheGame.GetPictureByName(this.cbPicList.SelectedItem.ToString());
             // GetPictureByName gives back either an Image or, otherwise, a string that becomes the
             // media player's URL. Only one of the two viewers is shown at a time.
             Image image = pictureByName as Image;
@@ -585,7 +580,7 @@ namespace RagsDesigner
             {
                 this.axRoomPic.Visible = false;
                 this.picRoom.Visible = true;
-                this.picRoom.Tag = this.TheGame.GetGamePictureByName(this.cbPicList.SelectedItem.ToString());
+                this.picRoom.Tag = TheGame.GetGamePictureByName(this.cbPicList.SelectedItem.ToString());
                 this.picRoom.BackgroundImage = image;
             }
             else
@@ -597,7 +592,7 @@ namespace RagsDesigner
 
             // RoomPic is stored by picture name after the display updates. A room not found by
             // GetRoomByID is left unchanged.
-            Room room = this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
+            Room room = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
             if (room != null)
             {
                 room.RoomPic = this.cbPicList.SelectedItem.ToString();
@@ -616,34 +611,34 @@ namespace RagsDesigner
             // fully cleared.
             if (destinationId == Guid.Empty)
             {
-                if (this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != null)
+                if (TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != null)
                 {
-                    if (this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != string.Empty)
+                    if (TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != string.Empty)
                     {
-                        string destinationRoom = this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom;
+                        string destinationRoom = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom;
                         // This assumes the old destination text is a valid GUID of a room that
                         // still exists. new Guid throws on bad text, and this line needs
                         // GetRoomByID to return a room to reach GetExit.
-                        this.TheGame.GetRoomByID(new Guid(destinationRoom)).GetExit(Rags.Exit.GetOppositeDir(direction)).PortalObjectName = "<None>";
+                        TheGame.GetRoomByID(new Guid(destinationRoom)).GetExit(Rags.Exit.GetOppositeDir(direction)).PortalObjectName = "<None>";
                     }
                 }
-                this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).PortalObjectName = "<None>";
-                this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom = string.Empty;
+                TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).PortalObjectName = "<None>";
+                TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom = string.Empty;
                 return;
             }
 
             // This branch runs only when the exit already has a target that differs from the new
             // one. That old target's opposite exit is then cut loose so it no longer leads back
             // here.
-            if (this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != string.Empty)
+            if (TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != string.Empty)
             {
-                if (this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != destinationId.ToString())
+                if (TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != destinationId.ToString())
                 {
-                    Rags.Room roomByID = this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
+                    Rags.Room roomByID = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
                     Rags.Room room = null;
                     if (roomByID.GetExit(direction).DestinationRoom != null)
                     {
-                        room = this.TheGame.GetRoomByID(new Guid(roomByID.GetExit(direction).DestinationRoom));
+                        room = TheGame.GetRoomByID(new Guid(roomByID.GetExit(direction).DestinationRoom));
                     }
                     if (room != null)
                     {
@@ -673,10 +668,10 @@ namespace RagsDesigner
 
             // A null destination also counts as changed. After the step above, only a first-time
             // or changed target gets here. Picking the current target again asks nothing.
-            if (this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom == null
-                || this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != destinationId.ToString())
+            if (TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom == null
+                || TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom != destinationId.ToString())
             {
-                this.TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom = destinationId.ToString();
+                TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag).GetExit(direction).DestinationRoom = destinationId.ToString();
                 // The prompt appears on every changed destination. If the user answers Yes, any
                 // exit the destination already had in the opposite direction is overwritten and
                 // switched on.
@@ -685,15 +680,15 @@ namespace RagsDesigner
                     // This assumes destinationId names an existing room. Here the back link is
                     // written as the selected row's Tag in GUID text form, to match how
                     // destinations are stored.
-                    this.TheGame.GetRoomByID(destinationId).GetExit(Rags.Exit.GetOppositeDir(direction)).DestinationRoom = ((Guid)this.dgvRoomList.SelectedRows[0].Tag).ToString();
-                    this.TheGame.GetRoomByID(destinationId).GetExit(Rags.Exit.GetOppositeDir(direction)).bActive = true;
+                    TheGame.GetRoomByID(destinationId).GetExit(Rags.Exit.GetOppositeDir(direction)).DestinationRoom = ((Guid)this.dgvRoomList.SelectedRows[0].Tag).ToString();
+                    TheGame.GetRoomByID(destinationId).GetExit(Rags.Exit.GetOppositeDir(direction)).bActive = true;
                 }
             }
         }
 
         private void txtPlayerName_Leave(object sender, EventArgs e)
         {
-            this.TheGame.ThePlayer.Name = this.txtPlayerName.Text;
+            TheGame.ThePlayer.Name = this.txtPlayerName.Text;
         }
 
         private void cbPlayerStartRoom_Leave(object sender, EventArgs e)
@@ -704,38 +699,38 @@ namespace RagsDesigner
             {
                 if (this.cbPlayerStartRoom.Text.Trim().Length > 0)
                 {
-                    this.TheGame.ThePlayer.StartingRoom = this.TheGame.GetRoomByID(((RoomComboItem)this.cbPlayerStartRoom.SelectedItem).UniqueID);
+                    TheGame.ThePlayer.StartingRoom = TheGame.GetRoomByID(((RoomComboItem)this.cbPlayerStartRoom.SelectedItem).UniqueID);
                 }
             }
         }
 
         private void cbPlayerPromptForName_Leave(object sender, EventArgs e)
         {
-            this.TheGame.ThePlayer.bPromptForName = this.cbPlayerPromptForName.Checked;
+            TheGame.ThePlayer.bPromptForName = this.cbPlayerPromptForName.Checked;
         }
 
         private void cbPlayerPromptForGender_Leave(object sender, EventArgs e)
         {
-            this.TheGame.ThePlayer.bPromptForGender = this.cbPlayerPromptForGender.Checked;
+            TheGame.ThePlayer.bPromptForGender = this.cbPlayerPromptForGender.Checked;
         }
 
         /// <summary>
-        /// This checks radioButton1, then 2, then 3, setting Female, Male or Neutral in turn. If
+        /// This checks radioButton1, then 2, then 3, setting Male, Female or Other in turn. If
         /// none is checked, the gender is left as it was.
         /// </summary>
         private void radioButton1_Leave(object sender, EventArgs e)
         {
             if (this.radioButton1.Checked)
             {
-                this.TheGame.ThePlayer.PlayerGender = Player.Gender.Female;
+                TheGame.ThePlayer.PlayerGender = Player.Gender.Male;
             }
             else if (this.radioButton2.Checked)
             {
-                this.TheGame.ThePlayer.PlayerGender = Player.Gender.Male;
+                TheGame.ThePlayer.PlayerGender = Player.Gender.Female;
             }
             else if (this.radioButton3.Checked)
             {
-                this.TheGame.ThePlayer.PlayerGender = Player.Gender.Neutral;
+                TheGame.ThePlayer.PlayerGender = Player.Gender.Other;
             }
         }
 
@@ -747,17 +742,17 @@ namespace RagsDesigner
             {
                 // The portrait name is saved before loading is tried, so it is kept even if no
                 // picture loads for it.
-                this.TheGame.ThePlayer.PlayerPortrait = this.cbPlayerPortrait.SelectedItem.ToString();
+                TheGame.ThePlayer.PlayerPortrait = this.cbPlayerPortrait.SelectedItem.ToString();
             }
             else
             {
                 this.PlayerPic.Tag = null;
                 this.PlayerPic.BackgroundImage = null;
                 PlayerPic.Invalidate();
-                this.TheGame.ThePlayer.PlayerPortrait = "";
+                TheGame.ThePlayer.PlayerPortrait = "";
                 return;
             }
-            object pictureByName = this.TheGame.GetPictureByName(this.cbPlayerPortrait.SelectedItem.ToString());
+            object pictureByName = TheGame.GetPictureByName(this.cbPlayerPortrait.SelectedItem.ToString());
             Image image = pictureByName as Image;
             if (image == null)
             {
@@ -768,7 +763,7 @@ namespace RagsDesigner
             }
             this.axPlayerPic.Visible = false;
             this.PlayerPic.Visible = true;
-            this.PlayerPic.Tag = this.TheGame.GetGamePictureByName(this.cbPlayerPortrait.SelectedItem.ToString());
+            this.PlayerPic.Tag = TheGame.GetGamePictureByName(this.cbPlayerPortrait.SelectedItem.ToString());
             this.PlayerPic.BackgroundImage = image;
         }
     }

@@ -32,12 +32,12 @@ namespace RagsDesigner
 
 		private void cbNorthExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			method_22(Exit.Directions.North, ((RoomComboItem)cbNorthExit.SelectedItem).UniqueID);
+			_ResolvedPortal(Exit.Directions.North, ((RoomComboItem)cbNorthExit.SelectedItem).UniqueID);
 		}
 
 		private void addObjectMenuItem_Click(object sender, EventArgs e)
 		{
-			if (!LockData.IsLicensed(false, string_1))
+			if (!LockData.IsLicensed(false, sLicensePieces))
 			{
 				// Unlicensed copies stop at 10 objects; the check runs before the name prompt so
 				// the user is not asked for a name that would be refused.
@@ -70,7 +70,7 @@ namespace RagsDesigner
 				tabControl1.SelectedIndex = 3;
 				tabControl3.SelectedIndex = 0;
 				RefreshObjects();
-				method_75();
+				PopulateObjectCustomProperties();
 				// The search covers all tree levels by node key. If several objects share the
 				// name, the first match is selected.
 				TreeNode[] array = tvItems.Nodes.Find(gameObject.name, true);
@@ -84,7 +84,7 @@ namespace RagsDesigner
 
 		private void RefreshObjects()
 		{
-			method_3();
+			RefreshItemsList();
 		}
 
 		private void IgnoredEvent(object sender, EventArgs e)
@@ -242,7 +242,7 @@ namespace RagsDesigner
 					((GameObject)tvItems.SelectedNode.Tag).locationname = dgvRoomList.SelectedRows[0].Tag.ToString();
 				}
 			}
-			method_50();
+			RefreshCharData();
 		}
 
 		private void RefreshRoomObjects()
@@ -276,7 +276,7 @@ namespace RagsDesigner
 			{
 				TheGame.RemoveRoomObject((Guid)dgvRoomList.SelectedRows[0].Tag, lbRoomObjects.SelectedItems[i].ToString());
 			}
-			method_50();
+			RefreshCharData();
 		}
 
 		/// <summary>
@@ -420,7 +420,7 @@ namespace RagsDesigner
 				((GameObject)tvItems.SelectedNode.Tag).locationtype = GameObject.LocationType.Player;
 				((GameObject)tvItems.SelectedNode.Tag).locationname = "";
 			}
-			method_50();
+			RefreshCharData();
 		}
 
 		private void RefreshPlayerInventory()
@@ -444,7 +444,7 @@ namespace RagsDesigner
 
 		private void btnAddVariable_Click(object sender, EventArgs e)
 		{
-			if (!LockData.IsLicensed(false, string_1))
+			if (!LockData.IsLicensed(false, sLicensePieces))
 			{
 				// Unlicensed copies stop at 5 variables.
 				if (TheGame.VariableList.Count >= 5)
@@ -481,7 +481,7 @@ namespace RagsDesigner
 				TheGame.VariableList.Add(gameVariable2);
 				// New variables start as numeric, so rtVarInitialVal_Leave parses their initial
 				// value as a number.
-				gameVariable2.vartype = GameVariable.VarType.Num;
+				gameVariable2.vartype = GameVariable.VarType.Number;
 				RefreshVariableTree();
 				// Only top-level nodes are searched, so the new variable is found here only when
 				// it ended up at the root.
@@ -501,9 +501,9 @@ namespace RagsDesigner
 		{
 			tvVariables.Nodes.Clear();
 			TreeNode treeNode = new TreeNode();
-			method_13(ref treeNode, "Variables");
-			// Group nodes built by method_13 are moved to the tree root so that variables can be
-			// placed under them by GroupName.
+			RefreshParentGroup(ref treeNode, "Variables");
+			// Group nodes built by RefreshParentGroup are moved to the tree root so that variables
+			// can be placed under them by GroupName.
 			foreach (object obj in treeNode.Nodes)
 			{
 				TreeNode treeNode2 = (TreeNode)obj;
@@ -542,7 +542,7 @@ namespace RagsDesigner
 			if (tvVariables.SelectedNode.Tag != null)
 			{
 				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
-				if (gameVariable.vartype != GameVariable.VarType.Num)
+				if (gameVariable.vartype != GameVariable.VarType.Number)
 				{
 					gameVariable.sString = rtVarInitialVal.Text;
 					TheGame.ValidateText(rtVarInitialVal.Text);
@@ -721,7 +721,7 @@ namespace RagsDesigner
 
 		private void bAddCharacter_Click(object sender, EventArgs e)
 		{
-			if (!LockData.IsLicensed(false, string_1))
+			if (!LockData.IsLicensed(false, sLicensePieces))
 			{
 				// Unlicensed copies stop at 5 characters.
 				if (TheGame.CharacterList.Count >= 5)
@@ -777,7 +777,7 @@ namespace RagsDesigner
 					direction = ListSortDirection.Descending;
 				}
 				dgvCharacters.Sort(dgvCharacters.Columns[0], direction);
-				method_76();
+				PopulateCharCustomProperties();
 			}
 		}
 

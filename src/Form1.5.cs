@@ -19,7 +19,7 @@ namespace RagsDesigner
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
                 string str = (string)e.Data.GetData(DataFormats.StringFormat);
-                if (str == "lbItems")
+                if (str == "tvItems")
                     e.Effect = DragDropEffects.All;
             }
         }
@@ -75,8 +75,8 @@ namespace RagsDesigner
 
         private void Form1_MouseUp(object sender, MouseEventArgs e)
         {
-            bool_2 = false;
-            bool_4 = false;
+            bItemsDragging = false;
+            bMediaDragging = false;
         }
 
         #region Game Methods
@@ -161,9 +161,9 @@ namespace RagsDesigner
         private void RefreshCharData()
         {
             DisplayCharInventory();
-            RefreshRoomCombos();
-            DisplayRoomObjects();
-            DisplayObjectList();
+            RefreshPlayerInventory();
+            RefreshRoomObjects();
+            RefreshContainedObjects();
         }
 
 
@@ -198,7 +198,7 @@ namespace RagsDesigner
                 else if (this.rbCharMale.Checked == true)
                     ch.CharGender = Rags.Player.Gender.Male;
                 else
-                ch.CharGender = Rags.Player.Gender.Neutral;
+                ch.CharGender = Rags.Player.Gender.Other;
         }
 
         private void cbCharInitialRoom_Leave(object sender, System.EventArgs e)
@@ -244,7 +244,7 @@ namespace RagsDesigner
                 if (MessageBox.Show("Are you sure you want to delete " + go.name + "?", "Delete Confirmation", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                 {
                     TheGame.ObjectList.Remove(this.tvItems.SelectedNode.Tag);
-                    this.RefreshRoomObjectList();
+                    this.RefreshItemsList();
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace RagsDesigner
                 {
                     TheGame.VariableList.Remove(gv);
                 }
-                this.DisplayVariables();
+                this.RefreshVariableTree();
             }
         }
 
@@ -268,7 +268,7 @@ namespace RagsDesigner
             {
                 TheGame.RoomList.Remove(TheGame.GetRoomByID((Guid)dr.Tag));
             }
-            this.DisplayRoomList();
+            this.UpdateRoomList();
             //Now re-sort the list
             ListSortDirection sortorder = ListSortDirection.Ascending;
             if (this.dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.None)
@@ -369,18 +369,19 @@ namespace RagsDesigner
             ApplyTimerData();
             // Save the VS settings
             Settings.Default.Save();
+            SaveDisplaySettings();
 
             bool bUnsaved = true;
-            if (string_2 != string.Empty)
+            if (OpenedFile != string.Empty)
             {
                 MemoryStream ms = new MemoryStream();
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 bFormatter.Serialize(ms, TheGame);
                 ms.Seek(0, SeekOrigin.Begin);
 
-                if (memoryStream_0 != null)
+                if (gameStream != null)
                 {
-                    if (ms.Length == memoryStream_0.Length)
+                    if (ms.Length == gameStream.Length)
                         bUnsaved = false;
                 }
 
@@ -419,7 +420,7 @@ namespace RagsDesigner
 
         private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
-            AboutBox aboutBox = new AboutBox(string_1);
+            AboutBox aboutBox = new AboutBox(sLicensePieces);
             aboutBox.ShowDialog();
         }
 
@@ -435,7 +436,7 @@ namespace RagsDesigner
         private void PortalSelectionChanged(Rags.Exit.Directions dir, string sPortal, ref ComboBox cbPortalObject)
         {
             Rags.Room thisRoom = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
-            if (thisRoom.GetExit(dir).DestinationRoom == null && sPortal != Rags.Room.VoidRoomGuid.ToString())
+            if (string.IsNullOrEmpty(thisRoom.GetExit(dir).DestinationRoom) && sPortal != Rags.Room.VoidRoomGuid.ToString())
             {
                 MessageBox.Show("Sorry, you must specify a destination room before setting the door/portal object.");
                 cbPortalObject.SelectedIndex = 0;
@@ -552,9 +553,25 @@ namespace RagsDesigner
             }
         }
 
+        private void cbLiveTimer_CheckedChanged(object sender, EventArgs e)
+        {
+            if (this.dgvTimers.SelectedRows.Count == 1 && this.dgvTimers.SelectedRows[0].Tag is Rags.Timer t)
+                t.LiveTimer = this.cbLiveTimer.Checked;
+        }
+
+        private void ApplyTimerData()
+        {
+            if (this.dgvTimers.SelectedRows.Count != 1 || !(this.dgvTimers.SelectedRows[0].Tag is Rags.Timer t))
+                return;
+            if (Int32.TryParse(this.tbTimerLength.Text, out int length))
+                t.Length = length;
+            t.TimerSeconds = (int)this.udSecondsToFire.Value;
+            t.LiveTimer = this.cbLiveTimer.Checked;
+        }
+
         private void btnAddTimer_Click(object sender, EventArgs e)
         {
-            if (Rags.LockData.IsLicensed(false, string_1) || (TheGame.TimerList.Count < 5))
+            if (Rags.LockData.IsLicensed(false, sLicensePieces) || (TheGame.TimerList.Count < 5))
             {
                 GetNameFrm frm = new GetNameFrm("Please enter a name for the timer:");
                 if (frm.ShowDialog() == DialogResult.OK)
@@ -575,7 +592,7 @@ namespace RagsDesigner
                         }
                     }
                     TheGame.TimerList.Add(gt);
-                    this.DisplayTimers();
+                    this.RefreshTimerGrid();
 
                     this.dgvTimers.ClearSelection();
                     foreach (DataGridViewRow dgvr in this.dgvTimers.Rows)
@@ -609,7 +626,7 @@ namespace RagsDesigner
                 Rags.Timer gts = (Rags.Timer)dr.Tag;
                 TheGame.TimerList.Remove(gts);
             }
-            DisplayTimers();
+            RefreshTimerGrid();
         }
         #endregion
 
@@ -617,9 +634,9 @@ namespace RagsDesigner
 
         private void updateCheckTimer_Tick(object sender, EventArgs e)
         {
-            if (bool_1 == true)
+            if (bUpdateAvailable == true)
             {
-                bool_1 = false;
+                bUpdateAvailable = false;
                 if (MessageBox.Show("There is a newer version of the Rags Suite available.  Would you like to update now?", "Update Available", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     System.Diagnostics.Process.Start("IEXPLORE.EXE", "http://www.adventure-site.example/Downloads.aspx");
@@ -633,9 +650,9 @@ namespace RagsDesigner
 
         private void registerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RegistrationForm rf = new RegistrationForm(string_1);
+            RegistrationForm rf = new RegistrationForm(sLicensePieces);
             rf.ShowDialog();
-            bool_0 = Rags.LockData.IsLicensed(false, string_1);
+            bRegistered = Rags.LockData.IsLicensed(false, sLicensePieces);
         }
         #endregion
 

@@ -21,72 +21,6 @@ namespace RagsDesigner
 
         #region Main
 
-        private OpenFileDialog openFileDialog_0;
-        private TabPage Rooms;
-        public TabControl tabControl2;
-        public TextBox txtRoomName;
-        public TextBox txtRoomSDesc;
-        public TextBox txtRoomDescription;
-        private ListBox lbRoomObjects;
-        private RadioButton radioButton3;
-        private RadioButton radioButton2;
-        private Button btnAssignRoomObjects;
-        private RadioButton rbVarTextType;
-        private RadioButton rbVarNumberType;
-        private RichTextBox rtVarInitialVal;
-        private ListBox lbContainedObjects;
-        private Button btnAddContainedObjects;
-        private Button btnRemoveContainedObjects;
-        private PictureBox picRoom;
-        private ComboBox cbPicList;
-        private Label lblRoomName;
-        private GroupBox gbRoomDirections;
-        private Label lblRoomName1;
-        private Label lblRoomName2;
-        private GroupBox gbTimerType;
-        private RadioButton rbRunLength;
-        private RadioButton rbRunAlways;
-        private Label lbTimerGeneralName;
-        private Label lbTimerActionName;
-        private CheckBox cbTimerInitiallyActive;
-        private GroupBox gbTimerDetail;
-        private CheckBox cbRestartAutomatically;
-        private TextBox tbTimerLength;
-        private DateTimePicker dtVarInitialVal;
-        private RadioButton rbVarDateTime;
-        private ToolStripMenuItem enableUpgradeNotificationsToolStripMenuItem;
-        private ToolStripMenuItem runGameCheckerAtSaveToolStripMenuItem;
-        private ToolStripMenuItem displayNewGameDialogAtStartupToolStripMenuItem;
-        private CheckBox cbObjectContainer;
-        private GroupBox gbMinMaxValues;
-        private TextBox tbMaxValue;
-        private TextBox tbMinValue;
-        private TextBox tbInitialValue;
-        private Label lblInitialValue;
-        private RadioButton rbVisible;
-        public DataGridView dgvRoomList;
-        public DataGridView dgvTimers;
-        private NumericUpDown udTimerOrder;
-        private GroupBox gbExecutionOrder;
-        private CheckBox cbVarEnforceLimits;
-        public DataGridView dgvCharacters;
-        private RadioButton rbDateTimeArray;
-        private RadioButton rbTextArray;
-        private RadioButton rbNumberArray;
-        private GroupBox gbArray;
-        public TextBox tbRoomID;
-        private ComboBox cbRoomGroup;
-        private ToolStripMenuItem assignRoomGroupToolStripMenuItem;
-        private GroupBox groupBox12;
-        private NumericUpDown udSecondsToFire;
-        private CheckBox cbLiveTimer;
-        public ActionControl RoomActions;
-        public TreeView tvVariables;
-        public TreeView tvItems;
-        public ActionControl TimerActions;
-        private string string_2;
-        public static Game TheGame;
-
         /// <summary>
         /// Runs on every checked change of any variable type button, so it both stores the new type
         /// and swaps which value editors are shown. The array group is disabled first and only the
@@ -102,90 +36,91 @@ namespace RagsDesigner
                 GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
                 if (rbVarTextType.Checked)
                 {
-                    gameVariable.vartype = GameVariable.VarType.VT_TEXT;
+                    gameVariable.vartype = GameVariable.VarType.Text;
                 }
                 else if (rbVarNumberType.Checked)
                 {
-                    gameVariable.vartype = GameVariable.VarType.VT_NUMBER;
+                    gameVariable.vartype = GameVariable.VarType.Number;
                 }
                 else if (rbVarDateTime.Checked)
                 {
-                    gameVariable.vartype = GameVariable.VarType.VT_DATETIME;
+                    gameVariable.vartype = GameVariable.VarType.DateTime;
                 }
                 else if (rbNumberArray.Checked)
                 {
                     // The array is cleared only when it already holds entries and the type is
                     // really changing to a different array kind; re-picking the current array type
                     // keeps the contents.
-                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.VT_NUMBER_ARRAY)
+                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.NumberArray)
                     {
                         if (MessageBox.Show("Warning, this will clear out your current array.  Do you wish to continue?", "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
                         {
-                            // Declining the warning calls method_59 and returns before vartype is
-                            // assigned, so the variable keeps its old type and its array entries.
-                            method_59(null, null);
+                            // Declining the warning calls tvVariables_AfterSelect and returns before
+                            // vartype is assigned, so the variable keeps its old type and its array
+                            // entries.
+                            tvVariables_AfterSelect(null, null);
                             return;
                         }
-                        // The array is emptied before method_61 runs, and vartype is only set
+                        // The array is emptied before RefreshArrayItems runs, and vartype is only set
                         // after this block.
                         gameVariable.VarArray.Clear();
-                        method_61();
+                        RefreshArrayItems();
                     }
                     gbArray.Enabled = true;
-                    gameVariable.vartype = GameVariable.VarType.VT_NUMBER_ARRAY;
+                    gameVariable.vartype = GameVariable.VarType.NumberArray;
                 }
                 else if (rbTextArray.Checked)
                 {
-                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.VT_TEXT_ARRAY)
+                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.TextArray)
                     {
                         if (MessageBox.Show("Warning, this will clear out your current array.  Do you wish to continue?", "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
                         {
-                            method_59(null, null);
+                            tvVariables_AfterSelect(null, null);
                             return;
                         }
                         gameVariable.VarArray.Clear();
-                        method_61();
+                        RefreshArrayItems();
                     }
                     gbArray.Enabled = true;
-                    gameVariable.vartype = GameVariable.VarType.VT_TEXT_ARRAY;
+                    gameVariable.vartype = GameVariable.VarType.TextArray;
                 }
                 else if (rbDateTimeArray.Checked)
                 {
-                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.VT_DATETIME_ARRAY)
+                    if (gameVariable.VarArray.Count > 0 && gameVariable.vartype != GameVariable.VarType.DateTimeArray)
                     {
                         if (MessageBox.Show("Warning, this will clear out your current array.  Do you wish to continue?", "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
                         {
-                            method_59(null, null);
+                            tvVariables_AfterSelect(null, null);
                             return;
                         }
                         gameVariable.VarArray.Clear();
-                        method_61();
+                        RefreshArrayItems();
                     }
                     gbArray.Enabled = true;
-                    gameVariable.vartype = GameVariable.VarType.VT_DATETIME_ARRAY;
+                    gameVariable.vartype = GameVariable.VarType.DateTimeArray;
                 }
                 // Editor visibility follows the stored vartype rather than the button states, so a
                 // cancelled array switch still shows the editors for the old type.
                 switch (gameVariable.vartype)
                 {
-                    case GameVariable.VarType.VT_NUMBER:
-                    case GameVariable.VarType.VT_NUMBER_ARRAY:
+                    case GameVariable.VarType.Number:
+                    case GameVariable.VarType.NumberArray:
                         lblInitialValue.Visible = true;
                         tbInitialValue.Visible = true;
                         gbMinMaxValues.Visible = true;
                         rtVarInitialVal.Visible = false;
                         dtVarInitialVal.Visible = false;
                         return;
-                    case GameVariable.VarType.VT_TEXT:
-                    case GameVariable.VarType.VT_TEXT_ARRAY:
+                    case GameVariable.VarType.Text:
+                    case GameVariable.VarType.TextArray:
                         lblInitialValue.Visible = false;
                         tbInitialValue.Visible = false;
                         gbMinMaxValues.Visible = false;
                         rtVarInitialVal.Visible = true;
                         dtVarInitialVal.Visible = false;
                         return;
-                    case GameVariable.VarType.VT_DATETIME:
-                    case GameVariable.VarType.VT_DATETIME_ARRAY:
+                    case GameVariable.VarType.DateTime:
+                    case GameVariable.VarType.DateTimeArray:
                         lblInitialValue.Visible = false;
                         tbInitialValue.Visible = false;
                         gbMinMaxValues.Visible = false;
@@ -229,14 +164,14 @@ namespace RagsDesigner
 
         private void runGameCheckerNoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            method_54(true);
+            StartVerification(true);
         }
 
         /// <summary>
         /// Builds the game check report. bool_7 controls whether a clean result is shown; when
         /// errors are found the report is always shown.
         /// </summary>
-        private void method_54(bool bool_7)
+        private void StartVerification(bool bool_7)
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("Current errors detected in your rags game:\r\n");
@@ -287,9 +222,9 @@ namespace RagsDesigner
             {
                 // The file name and DBName are cleared, so the next save cannot write over the
                 // game that was open before.
-                openFileDialog_0.FileName = string.Empty;
-                string_2 = string.Empty;
-                Text = "Rags Designer - " + string_2;
+                openGameFileDialog.FileName = string.Empty;
+                OpenedFile = string.Empty;
+                Text = "Rags Designer - " + OpenedFile;
                 Form1.TheGame = new Game();
                 Game.DBName = string.Empty;
                 // radioButton2 builds the two room template and radioButton3 the four room one.
@@ -302,9 +237,9 @@ namespace RagsDesigner
                 {
                     method_56();
                 }
-                // method_2 runs after a template fills TheGame, so the UI loads the finished
-                // rooms.
-                method_2();
+                // UpdateUIFromGame runs after a template fills TheGame, so the UI loads the
+                // finished rooms.
+                UpdateUIFromGame();
             }
             displayNewGameDialogAtStartupToolStripMenuItem.Checked = newGameFrm.checkBox1.Checked;
             displayNewGameDialogAtStartupToolStripMenuItem_Click(null, null);
@@ -324,10 +259,10 @@ namespace RagsDesigner
             TheGame.RoomList.Add(room2);
             // Exits store the destination as the string form of the room's UniqueID, not as a Room
             // reference.
-            room.GetExit(Exit.Directions.N).DestinationRoom = room2.UniqueID.ToString();
-            room2.GetExit(Exit.Directions.S).DestinationRoom = room.UniqueID.ToString();
-            room.GetExit(Exit.Directions.N).bActive = true;
-            room2.GetExit(Exit.Directions.S).bActive = true;
+            room.GetExit(Exit.Directions.North).DestinationRoom = room2.UniqueID.ToString();
+            room2.GetExit(Exit.Directions.South).DestinationRoom = room.UniqueID.ToString();
+            room.GetExit(Exit.Directions.North).bActive = true;
+            room2.GetExit(Exit.Directions.South).bActive = true;
             room2.Description = "Destination room.";
             room2.Name = "Destination room";
             TheGame.ThePlayer.StartingRoom = room;
@@ -351,26 +286,26 @@ namespace RagsDesigner
             TheGame.RoomList.Add(room);
             Room room2 = new Room();
             TheGame.RoomList.Add(room2);
-            room.GetExit(Exit.Directions.N).DestinationRoom = room2.UniqueID.ToString();
-            room2.GetExit(Exit.Directions.S).DestinationRoom = room.UniqueID.ToString();
-            room.GetExit(Exit.Directions.N).bActive = true;
-            room2.GetExit(Exit.Directions.S).bActive = true;
+            room.GetExit(Exit.Directions.North).DestinationRoom = room2.UniqueID.ToString();
+            room2.GetExit(Exit.Directions.South).DestinationRoom = room.UniqueID.ToString();
+            room.GetExit(Exit.Directions.North).bActive = true;
+            room2.GetExit(Exit.Directions.South).bActive = true;
             room2.Description = "Destination room.";
             room2.Name = "Destination room";
             Room room3 = new Room();
             TheGame.RoomList.Add(room3);
-            room2.GetExit(Exit.Directions.W).DestinationRoom = room3.UniqueID.ToString();
-            room3.GetExit(Exit.Directions.E).DestinationRoom = room2.UniqueID.ToString();
-            room2.GetExit(Exit.Directions.W).bActive = true;
-            room3.GetExit(Exit.Directions.E).bActive = true;
+            room2.GetExit(Exit.Directions.West).DestinationRoom = room3.UniqueID.ToString();
+            room3.GetExit(Exit.Directions.East).DestinationRoom = room2.UniqueID.ToString();
+            room2.GetExit(Exit.Directions.West).bActive = true;
+            room3.GetExit(Exit.Directions.East).bActive = true;
             room3.Description = "Western room.";
             room3.Name = "Western room";
             Room room4 = new Room();
             TheGame.RoomList.Add(room4);
-            room2.GetExit(Exit.Directions.E).DestinationRoom = room4.UniqueID.ToString();
-            room4.GetExit(Exit.Directions.W).DestinationRoom = room2.UniqueID.ToString();
-            room2.GetExit(Exit.Directions.E).bActive = true;
-            room4.GetExit(Exit.Directions.W).bActive = true;
+            room2.GetExit(Exit.Directions.East).DestinationRoom = room4.UniqueID.ToString();
+            room4.GetExit(Exit.Directions.West).DestinationRoom = room2.UniqueID.ToString();
+            room2.GetExit(Exit.Directions.East).bActive = true;
+            room4.GetExit(Exit.Directions.West).bActive = true;
             room4.Description = "Eastern room.";
             room4.Name = "Eastern room";
             TheGame.ThePlayer.StartingRoom = room;
@@ -378,8 +313,8 @@ namespace RagsDesigner
 
         /// <summary>
         /// Runs once the form is first shown. The template choice here adds to the existing TheGame
-        /// without making a new Game, unlike the New menu. method_2 runs whether or not the dialog
-        /// was shown.
+        /// without making a new Game, unlike the New menu. UpdateUIFromGame runs whether or not the
+        /// dialog was shown.
         /// </summary>
         private void Form1_Shown(object sender, EventArgs e)
         {
@@ -401,7 +336,7 @@ namespace RagsDesigner
                 displayNewGameDialogAtStartupToolStripMenuItem.Checked = newGameFrm.checkBox1.Checked;
                 displayNewGameDialogAtStartupToolStripMenuItem_Click(null, null);
             }
-            method_2();
+            UpdateUIFromGame();
         }
 
         private void method_57(object sender, EventArgs e)
@@ -418,9 +353,9 @@ namespace RagsDesigner
 
         private void lbCharacterInventory_DragOver(object sender, DragEventArgs e)
         {
-            // A drop is accepted only when the dragged string is exactly "lbItems", the marker for
-            // a drag that started in the items list. Other string drops get no effect.
-            if (e.Data.GetDataPresent(DataFormats.StringFormat) && (string)e.Data.GetData(DataFormats.StringFormat) == "lbItems")
+            // A drop is accepted only when the dragged string is exactly "tvItems", the marker for
+            // a drag that started in the items tree. Other string drops get no effect.
+            if (e.Data.GetDataPresent(DataFormats.StringFormat) && (string)e.Data.GetData(DataFormats.StringFormat) == "tvItems")
             {
                 e.Effect = DragDropEffects.All;
             }
@@ -446,7 +381,7 @@ namespace RagsDesigner
                 Game.TheCon.Close();
                 // The game path is put in quotes so a path containing spaces stays one argument,
                 // followed by the DEBUG flag.
-                Process.Start(Path.Combine(Application.StartupPath, "Rags.exe"), "\"" + string_2 + "\" DEBUG");
+                Process.Start(Path.Combine(Application.StartupPath, "Rags.exe"), "\"" + OpenedFile + "\" DEBUG");
             }
             catch
             {
@@ -551,7 +486,7 @@ namespace RagsDesigner
 
         private void cbSortPictures_CheckedChanged(object sender, EventArgs e)
         {
-            method_15();
+            LoadMediaList();
         }
 
         private void groupBox2_Leave(object sender, EventArgs e)
@@ -571,7 +506,7 @@ namespace RagsDesigner
         /// Rebuilds both room group lists in the same order: "None" first, then the game's groups,
         /// then "&lt;Add New Group&gt;" last. The insert at 0 must come after the loop.
         /// </summary>
-        private void method_58()
+        private void FillRoomGroupCombo()
         {
             cbRoomGroup.Items.Clear();
             assignRoomGroupToolStripMenuItem.DropDownItems.Clear();
@@ -636,10 +571,10 @@ namespace RagsDesigner
                         picRoom.Tag = null;
                         picRoom.BackgroundImage = null;
                     }
-                    method_17(roomByID);
+                    _ShowRoomData(roomByID);
                     RoomActions.RefreshActions();
-                    method_74();
-                    method_30();
+                    PopulateRoomCustomProperties();
+                    RefreshRoomObjects();
                     dgvRoomCustProp_SelectionChanged(null, null);
                 }
             }
@@ -654,7 +589,7 @@ namespace RagsDesigner
                 if (getNameFrm.ShowDialog() == DialogResult.OK)
                 {
                     gameObject.name = getNameFrm.txtEntry.Text;
-                    method_23();
+                    RefreshItemsList();
                     TreeNode[] array = tvItems.Nodes.Find(gameObject.name, true);
                     if (array.Length != 0)
                     {
@@ -672,10 +607,10 @@ namespace RagsDesigner
             {
                 Room roomByID = Form1.TheGame.GetRoomByID((Guid)dgvRoomList.SelectedRows[0].Tag);
                 roomByID.Name = getNameFrm.txtEntry.Text;
-                method_9();
+                UpdateRoomList();
                 dgvRoomList.ClearSelection();
-                // Rows are rebuilt by method_9, so the renamed room is found again by its Guid and
-                // scrolled into view.
+                // Rows are rebuilt by UpdateRoomList, so the renamed room is found again by its Guid
+                // and scrolled into view.
                 foreach (DataGridViewRow item in (IEnumerable)dgvRoomList.Rows)
                 {
                     if ((Guid)item.Tag == roomByID.UniqueID)
@@ -685,7 +620,7 @@ namespace RagsDesigner
                         break;
                     }
                 }
-                method_17(roomByID);
+                _ShowRoomData(roomByID);
             }
         }
 
@@ -746,7 +681,7 @@ namespace RagsDesigner
                     return;
                 }
                 int num = Convert.ToInt32(udTimerOrder.Value) - 1;
-                // The timer's name is saved before method_49 rebuilds the grid, because the
+                // The timer's name is saved before RefreshTimerGrid rebuilds the grid, because the
                 // rebuild drops the selection and the name is used to select the row again.
                 string text = dgvTimers.SelectedRows[0].Cells[1].Value.ToString();
                 if (Form1.TheGame.TimerList[num] != dgvTimers.SelectedRows[0].Tag)
@@ -754,7 +689,7 @@ namespace RagsDesigner
                     Rags.Timer item = (Rags.Timer)dgvTimers.SelectedRows[0].Tag;
                     Form1.TheGame.TimerList.Remove(item);
                     Form1.TheGame.TimerList.Insert(Convert.ToInt32(udTimerOrder.Value) - 1, item);
-                    method_49();
+                    RefreshTimerGrid();
                     dgvTimers.ClearSelection();
                     foreach (DataGridViewRow item2 in (IEnumerable)dgvTimers.Rows)
                     {
@@ -818,7 +753,7 @@ namespace RagsDesigner
                         gbTimerDetail.Enabled = !rbRunAlways.Checked;
                         groupBox12.Enabled = true;
                         TimerActions.RefreshActions();
-                        method_78();
+                        PopulateTimerCustomProperties();
                     }
                     finally
                     {
@@ -850,13 +785,14 @@ namespace RagsDesigner
         {
             if (e.Button == MouseButtons.Right && dgvCharacters.Enabled)
             {
-                // A new menu is built on every right click, with both items wired to method_47.
+                // A new menu is built on every right click, with both items wired to
+                // CharacterMenu_Click.
                 ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem("Add Character");
-                toolStripMenuItem.Click += method_47;
+                toolStripMenuItem.Click += CharacterMenu_Click;
                 contextMenuStrip.Items.Add(toolStripMenuItem);
                 toolStripMenuItem = new ToolStripMenuItem("Remove Selected Characters");
-                toolStripMenuItem.Click += method_47;
+                toolStripMenuItem.Click += CharacterMenu_Click;
                 contextMenuStrip.Items.Add(toolStripMenuItem);
                 contextMenuStrip.Show(dgvCharacters, e.X, e.Y);
             }

@@ -89,7 +89,7 @@ namespace RagsDesigner
 					}
 				}
 				// Runs after the radio button is set so that it reads the gender just loaded.
-				UpdateCharacterGender();
+				gbCharGender_Leave(null, null);
 				CharacterActions.Enabled = true;
 				lbCharacterInventory.Enabled = true;
 				gbCharGender.Enabled = true;
@@ -101,6 +101,12 @@ namespace RagsDesigner
 				CharacterActions.RefreshActions();
 				RefreshCharacterDetails();
 			}
+		}
+
+		private void RefreshCharacterDetails()
+		{
+			DisplayCharInventory();
+			PopulateCharCustomProperties();
 		}
 
 		/// <summary>
@@ -144,114 +150,6 @@ namespace RagsDesigner
 			{
 				e.SortResult = string.Compare(e.CellValue1.ToString(), e.CellValue2.ToString());
 				e.Handled = true;
-			}
-		}
-
-		/// <summary>
-		/// Loads the selected tree node's variable into the editor. Nodes without a Tag, such as
-		/// group nodes, clear and disable the value and type panels.
-		/// </summary>
-		private void ShowSelectedVariable(object sender, EventArgs e)
-		{
-			lbArrayItems.Items.Clear();
-			bool flag = tvVariables.SelectedNode.Tag == null;
-			if (flag)
-			{
-				lblCurVarName.Text = "";
-				rtVarInitialVal.Text = "";
-				gbVarInitialValue.Enabled = false;
-				gbVarType.Enabled = false;
-			}
-			else
-			{
-				// The handler is detached while Checked is set from code, so loading a variable
-				// does not run the multidimensional toggle logic. The same pattern is used in
-				// RefreshArrayItems.
-				cbVarMultiDimensional.CheckedChanged -= cbVarMultiDimensional_CheckedChanged;
-				cbVarMultiDimensional.Checked = false;
-				cbVarMultiDimensional.CheckedChanged += cbVarMultiDimensional_CheckedChanged;
-				gbVarInitialValue.Enabled = true;
-				gbVarType.Enabled = true;
-				GameVariable gameVariable = (GameVariable)tvVariables.SelectedNode.Tag;
-				tbVarComments.Text = gameVariable.VarComment;
-				lblCurVarName.Text = gameVariable.varname;
-				switch (gameVariable.vartype)
-				{
-				case GameVariable.VarType.ArrayDate:
-					rbDateTimeArray.Checked = true;
-					dtVarInitialVal.Value = gameVariable.dtDateTime;
-					rtVarInitialVal.Visible = false;
-					dtVarInitialVal.Visible = true;
-					lblInitialValue.Visible = false;
-					tbInitialValue.Visible = false;
-					gbMinMaxValues.Visible = false;
-					RefreshArrayItems();
-					break;
-				case GameVariable.VarType.StringType:
-					rbVarTextType.Checked = true;
-					rtVarInitialVal.Text = gameVariable.sString;
-					rtVarInitialVal.Visible = true;
-					dtVarInitialVal.Visible = false;
-					lblInitialValue.Visible = false;
-					tbInitialValue.Visible = false;
-					gbMinMaxValues.Visible = false;
-					dgvMultiDimensional.Visible = false;
-					lbArrayItems.Visible = true;
-					break;
-				case GameVariable.VarType.ArrayString:
-					rbTextArray.Checked = true;
-					rtVarInitialVal.Text = gameVariable.sString;
-					rtVarInitialVal.Visible = true;
-					dtVarInitialVal.Visible = false;
-					lblInitialValue.Visible = false;
-					tbInitialValue.Visible = false;
-					gbMinMaxValues.Visible = false;
-					RefreshArrayItems();
-					break;
-				case GameVariable.VarType.NumberType:
-					rbVarNumberType.Checked = true;
-					tbInitialValue.Text = gameVariable.dNumType.ToString();
-					cbVarEnforceLimits.Checked = gameVariable.bEnforceRestrictions;
-					// Called directly so the min/max controls match the loaded
-					// bEnforceRestrictions value, whether or not Checked actually changed.
-					cbVarEnforceLimits_CheckedChanged(null, null);
-					tbMinValue.Text = gameVariable.dMin.ToString();
-					tbMaxValue.Text = gameVariable.dMax.ToString();
-					rtVarInitialVal.Visible = false;
-					dtVarInitialVal.Visible = false;
-					lblInitialValue.Visible = true;
-					tbInitialValue.Visible = true;
-					gbMinMaxValues.Visible = true;
-					dgvMultiDimensional.Visible = false;
-					lbArrayItems.Visible = true;
-					break;
-				case GameVariable.VarType.ArrayDouble:
-					rbNumberArray.Checked = true;
-					tbInitialValue.Text = gameVariable.dNumType.ToString();
-					cbVarEnforceLimits.Checked = gameVariable.bEnforceRestrictions;
-					cbVarEnforceLimits_CheckedChanged(null, null);
-					tbMinValue.Text = gameVariable.dMin.ToString();
-					tbMaxValue.Text = gameVariable.dMax.ToString();
-					rtVarInitialVal.Visible = false;
-					dtVarInitialVal.Visible = false;
-					lblInitialValue.Visible = true;
-					tbInitialValue.Visible = true;
-					gbMinMaxValues.Visible = true;
-					RefreshArrayItems();
-					break;
-				case GameVariable.VarType.DateType:
-					rbVarDateTime.Checked = true;
-					dtVarInitialVal.Value = gameVariable.dtDateTime;
-					rtVarInitialVal.Visible = false;
-					dtVarInitialVal.Visible = true;
-					lblInitialValue.Visible = false;
-					tbInitialValue.Visible = false;
-					gbMinMaxValues.Visible = false;
-					dgvMultiDimensional.Visible = false;
-					lbArrayItems.Visible = true;
-					break;
-				}
-				RefreshVariableDetails();
 			}
 		}
 
@@ -300,7 +198,7 @@ namespace RagsDesigner
 					dgvMultiDimensional.Visible = false;
 					lbArrayItems.Visible = true;
 					GameVariable.VarType vartype = gameVariable.vartype;
-					if (vartype != GameVariable.VarType.ArrayDate)
+					if (vartype != GameVariable.VarType.DateTimeArray)
 					{
 						foreach (object obj in gameVariable.VarArray)
 						{
@@ -399,13 +297,13 @@ namespace RagsDesigner
 			{
 				switch (gameVariable.vartype)
 				{
-				case GameVariable.VarType.ArrayDate:
+				case GameVariable.VarType.DateTimeArray:
 					gameVariable.VarArray.Add(dtVarInitialVal.Value);
 					break;
-				case GameVariable.VarType.ArrayString:
+				case GameVariable.VarType.TextArray:
 					gameVariable.VarArray.Add(rtVarInitialVal.Text);
 					break;
-				case GameVariable.VarType.ArrayDouble:
+				case GameVariable.VarType.NumberArray:
 					gameVariable.VarArray.Add(Convert.ToDouble(tbInitialValue.Text));
 					break;
 				}
@@ -622,19 +520,19 @@ namespace RagsDesigner
 				GameVariable.VarType vartype = gameVariable.vartype;
 				switch (vartype)
 				{
-				case GameVariable.VarType.DateType:
-				case GameVariable.VarType.ArrayDate:
+				case GameVariable.VarType.DateTime:
+				case GameVariable.VarType.DateTimeArray:
 					dtVarInitialVal.Value = (DateTime)gameVariable.VarArray[lbArrayItems.SelectedIndex];
 					break;
-				case GameVariable.VarType.StringType:
-				case GameVariable.VarType.ArrayString:
+				case GameVariable.VarType.Text:
+				case GameVariable.VarType.TextArray:
 				{
 					string text = lbArrayItems.SelectedItem.ToString();
 					rtVarInitialVal.Text = text.Substring(text.IndexOf(":") + 1).Trim();
 					break;
 				}
-				case GameVariable.VarType.NumberType:
-				case GameVariable.VarType.ArrayDouble:
+				case GameVariable.VarType.Number:
+				case GameVariable.VarType.NumberArray:
 				{
 					string text2 = lbArrayItems.SelectedItem.ToString();
 					tbInitialValue.Text = text2.Substring(text2.IndexOf(":") + 1).Trim();
@@ -688,7 +586,7 @@ namespace RagsDesigner
 				{
 					switch (gameVariable.vartype)
 					{
-					case GameVariable.VarType.ArrayDate:
+					case GameVariable.VarType.DateTimeArray:
 					{
 						DateTime value3 = (DateTime)obj;
 						// The item is removed before it is inserted at the target index, so the
@@ -698,14 +596,14 @@ namespace RagsDesigner
 						gameVariable.VarArray.Insert(num, value3);
 						break;
 					}
-					case GameVariable.VarType.ArrayDouble:
+					case GameVariable.VarType.NumberArray:
 					{
 						double value = (double)obj;
 						gameVariable.VarArray.RemoveAt(selectedIndex);
 						gameVariable.VarArray.Insert(num, value);
 						break;
 					}
-					case GameVariable.VarType.ArrayString:
+					case GameVariable.VarType.TextArray:
 					{
 						string value2 = obj.ToString();
 						gameVariable.VarArray.RemoveAt(selectedIndex);
@@ -714,7 +612,7 @@ namespace RagsDesigner
 					}
 					}
 					// Rebuilds the whole editor so the index labels are renumbered.
-					ShowSelectedVariable(null, null);
+					tvVariables_AfterSelect(null, null);
 				}
 			}
 		}
@@ -731,13 +629,13 @@ namespace RagsDesigner
 				gameVariable.VarArray.RemoveAt(index);
 				switch (gameVariable.vartype)
 				{
-				case GameVariable.VarType.ArrayDate:
+				case GameVariable.VarType.DateTimeArray:
 					gameVariable.VarArray.Insert(index, dtVarInitialVal.Value);
 					break;
-				case GameVariable.VarType.ArrayString:
+				case GameVariable.VarType.TextArray:
 					gameVariable.VarArray.Insert(index, rtVarInitialVal.Text);
 					break;
-				case GameVariable.VarType.ArrayDouble:
+				case GameVariable.VarType.NumberArray:
 					gameVariable.VarArray.Insert(index, Convert.ToDouble(tbInitialValue.Text));
 					break;
 				}
@@ -747,12 +645,12 @@ namespace RagsDesigner
 
 		private void cbOutExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			SetRoomExit(Exit.Directions.Out, ((RoomComboItem)cbOutExit.SelectedItem).UniqueID);
+			_ResolvedPortal(Exit.Directions.Out, ((RoomComboItem)cbOutExit.SelectedItem).UniqueID);
 		}
 
 		private void cbOutPortal_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			SetRoomPortal(Exit.Directions.Out, ((RoomComboItem)cbOutPortal.SelectedItem).UniqueID.ToString(), ref cbOutPortal);
+			PortalSelectionChanged(Exit.Directions.Out, ((RoomComboItem)cbOutPortal.SelectedItem).UniqueID.ToString(), ref cbOutPortal);
 		}
 
 		private void ActiveExitIn_Leave(object sender, EventArgs e)
@@ -769,12 +667,12 @@ namespace RagsDesigner
 
 		private void cbInExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			SetRoomExit(Exit.Directions.In, ((RoomComboItem)cbInExit.SelectedItem).UniqueID);
+			_ResolvedPortal(Exit.Directions.In, ((RoomComboItem)cbInExit.SelectedItem).UniqueID);
 		}
 
 		private void cbInPortal_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			SetRoomPortal(Exit.Directions.In, ((RoomComboItem)cbInPortal.SelectedItem).UniqueID.ToString(), ref cbInPortal);
+			PortalSelectionChanged(Exit.Directions.In, ((RoomComboItem)cbInPortal.SelectedItem).UniqueID.ToString(), ref cbInPortal);
 		}
 
 		private void mapDesignerToolStripMenuItem_Click(object sender, EventArgs e)

@@ -237,18 +237,18 @@ namespace RagsDesigner
         private void exportXMLToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             // Export is blocked entirely in read-only mode.
-            if (!IsReadOnly())
+            if (CanEditGame())
             {
 
                 ExportXMLSelectionFrm xmlSelectionFrm = new ExportXMLSelectionFrm();
                 if (xmlSelectionFrm.ShowDialog() == DialogResult.OK)
                 {
 
-                    if (saveFileDialog_1.ShowDialog() == DialogResult.OK)
+                    if (exportXmlFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         // The writer is opened after both dialogs return OK, so cancelling either
                         // one creates no file.
-                        StreamWriter sw = new StreamWriter(saveFileDialog_1.FileName);
+                        StreamWriter sw = new StreamWriter(exportXmlFileDialog.FileName);
                         // The writer is passed by ref. The checkboxes pick which sections go into
                         // the export.
                         TheGame.GetXMLData
@@ -274,13 +274,13 @@ namespace RagsDesigner
 
         private void importXMLToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
-            if (openFileDialog_2.ShowDialog() == DialogResult.OK)
+            if (importXmlFileDialog.ShowDialog() == DialogResult.OK)
             {
                 XmlDocument xmlDoc = new XmlDocument(); 
                 // With a null resolver, external DTDs and entities in the imported file are not
                 // fetched.
                 xmlDoc.XmlResolver = null;
-                xmlDoc.LoadXml(File.ReadAllText(openFileDialog_2.FileName));
+                xmlDoc.LoadXml(File.ReadAllText(importXmlFileDialog.FileName));
                 // Only a top-level RAGSGAME element is imported. If there is none, the game data
                 // is left untouched.
                 XmlNodeList nodes =  xmlDoc.SelectNodes("RAGSGAME");
@@ -290,12 +290,12 @@ namespace RagsDesigner
                     XmlNode rootNode = nodes[0];
                     TheGame.SetXMLData(ref rootNode);
 
-                    if (IsReadOnly())
+                    if (!CanEditGame())
                         MessageBox.Show("This game will be in read only mode due to trial limitations.");
                 }
 
-                // StartNewGame runs even when no RAGSGAME root was found.
-                StartNewGame();
+                // UpdateUIFromGame runs even when no RAGSGAME root was found.
+                UpdateUIFromGame();
             }
         }
         #endregion
@@ -304,9 +304,9 @@ namespace RagsDesigner
           
         private void pasteObjectMenuItem_Click(object sender, System.EventArgs e)
         {
-            // gameObject_0 acts as the clipboard. It is filled by copy or by the add-to-library
-            // handler.
-            if (gameObject_0 == null)
+            // currentGameObject acts as the clipboard. It is filled by copy or by the
+            // add-to-library handler.
+            if (currentGameObject == null)
                 return;
 
             // The binary serialize and deserialize round trip produces an independent deep copy,
@@ -314,7 +314,7 @@ namespace RagsDesigner
             BinaryFormatter binFormatter = new BinaryFormatter();
 
             MemoryStream mStream = new MemoryStream();
-            binFormatter.Serialize(mStream, gameObject_0);
+            binFormatter.Serialize(mStream, currentGameObject);
             mStream.Seek(0, SeekOrigin.Begin);
 
             GameObject tempObject = (GameObject)binFormatter.Deserialize(mStream);
@@ -343,12 +343,12 @@ namespace RagsDesigner
                     // Action references to the source's identifier are rewritten to point at the
                     // new copy. Without this, the pasted object's actions would act on the
                     // original object.
-                    TheGame.RefactorAction(ref atemp, gameObject_0.UniqueIdentifier.ToString(), tempObject.UniqueIdentifier.ToString());                   
+                    TheGame.RefactorAction(ref atemp, currentGameObject.UniqueIdentifier.ToString(), tempObject.UniqueIdentifier.ToString());                   
                 }
             }
             else
             {
-                DialogResult result = MessageBox.Show("There is already an object named " + gameObject_0.name + ".  Would you like to rename this object?", "Duplicate Name", MessageBoxButtons.YesNo);
+                DialogResult result = MessageBox.Show("There is already an object named " + currentGameObject.name + ".  Would you like to rename this object?", "Duplicate Name", MessageBoxButtons.YesNo);
                 if (result == DialogResult.Yes)
                 {
 
@@ -379,7 +379,7 @@ namespace RagsDesigner
 
                        
 
-                        LoadObjects();
+                        RefreshItemsList();
                     }
                 }
 
@@ -387,7 +387,7 @@ namespace RagsDesigner
             }
 
             // Refreshes the object tree so the pasted object appears.
-            LoadObjects();
+            RefreshItemsList();
         }
 
         private void copyObjectMenuItem_Click(object sender, System.EventArgs e)
@@ -406,7 +406,7 @@ namespace RagsDesigner
                         binFormatter.Serialize(mStream, tempObject);
                         mStream.Seek(0, SeekOrigin.Begin);
 
-                        gameObject_0 = (GameObject)binFormatter.Deserialize(mStream);
+                        currentGameObject = (GameObject)binFormatter.Deserialize(mStream);
                     }
                 }
         }
@@ -599,12 +599,12 @@ namespace RagsDesigner
 
 
 
-                // The DateTime and Numeric branches call Value.ToString without a null check, so
-                // an emptied cell in those types throws here.
+                // The DateTimeArray and NumberArray branches call Value.ToString without a null check,
+                // so an emptied cell in those types throws here.
                 if (temp != null)
                     switch (temp.vartype)
                     {
-                        case GameVariable.VarType.DateTime:
+                        case GameVariable.VarType.DateTimeArray:
                             {
                                 try
                                 {
@@ -624,7 +624,7 @@ namespace RagsDesigner
                                 temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
                                 break;
                             }
-                        case GameVariable.VarType.Numeric:
+                        case GameVariable.VarType.NumberArray:
                             {
                                 try
                                 {
@@ -641,7 +641,7 @@ namespace RagsDesigner
                                 temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
                                 break;
                             }
-                        case GameVariable.VarType.Text:
+                        case GameVariable.VarType.TextArray:
                             {
                                 if (e.ColumnIndex > -1)
                                 {
@@ -743,16 +743,16 @@ namespace RagsDesigner
             binFormatter.Serialize(mStream, selectedObject);
             mStream.Seek(0, SeekOrigin.Begin);
 
-            gameObject_0 = (GameObject)binFormatter.Deserialize(mStream);
+            currentGameObject = (GameObject)binFormatter.Deserialize(mStream);
             // The clipboard copy gets a fresh identifier, so a later paste starts from this copy
             // rather than from the selected object.
-            gameObject_0.UniqueIdentifier = Guid.NewGuid();
+            currentGameObject.UniqueIdentifier = Guid.NewGuid();
 
 
             // A second copy is taken from the same stream, after the first serialized data. This
             // copy is the one that goes into the library.
             BinaryFormatter serializeObj = new BinaryFormatter();
-            serializeObj.Serialize(mStream, gameObject_0);
+            serializeObj.Serialize(mStream, currentGameObject);
             mStream.Seek(0, SeekOrigin.Begin);
 
             GameObject tempObject = (GameObject)serializeObj.Deserialize(mStream);
@@ -769,7 +769,7 @@ namespace RagsDesigner
             }
 
             // Library names must be unique, ignoring case.
-            if (CheckObjectLibraryItems(gameObject_0.name))
+            if (CheckObjectLibraryItems(currentGameObject.name))
             {
                 ObjectLibrary.Add(tempObject);
 
@@ -779,7 +779,7 @@ namespace RagsDesigner
             }
             else
             {
-                DialogResult result = MessageBox.Show("There is already an object named " + gameObject_0.name + " in the object library.  Would you like to rename this object?", "Duplicate Name", MessageBoxButtons.YesNo);
+                DialogResult result = MessageBox.Show("There is already an object named " + currentGameObject.name + " in the object library.  Would you like to rename this object?", "Duplicate Name", MessageBoxButtons.YesNo);
                 if (result == DialogResult.Yes)
                 {
                     GetNameFrm namefrm = new GetNameFrm("Please Enter Object Name:");
@@ -913,7 +913,7 @@ namespace RagsDesigner
             frm.ShowDialog();
             // The object tree is reloaded after the selection dialog, because it may have inserted
             // library objects into the game.
-            LoadObjects();
+            RefreshItemsList();
             frm.Dispose();
 
             // The library is saved after the dialog closes, in case it was edited there.
@@ -1000,7 +1000,7 @@ namespace RagsDesigner
                 if (!bFound)
                 {
                     TheGame.LayeredClothingZones.Add(frm.txtEntry.Text);
-                    this.LoadLayeredClothingCombos();
+                    this._FillClothingZoneLists();
                     
                 }
                 else
@@ -1019,7 +1019,7 @@ namespace RagsDesigner
                 // Remove only deletes the first exact match. Objects whose LayeredZoneLevels still
                 // refer to this zone are not updated.
                 TheGame.LayeredClothingZones.Remove(lbZones.SelectedItem.ToString());
-                this.LoadLayeredClothingCombos();
+                this._FillClothingZoneLists();
             }
         }
 

@@ -42,7 +42,7 @@ namespace RagsDesigner
 
                 // A blank name, or one equal to the add-new marker text, is dropped without
                 // changing anything.
-                if (dlg.txtEntry.Text.Trim() == string.Empty || dlg.txtEntry.Text.Trim() == "<Add New Room>")
+                if (dlg.txtEntry.Text.Trim() == string.Empty || dlg.txtEntry.Text.Trim() == "<Add New Group>")
                     return;
 
                 TheGame.RoomGroups.Add(dlg.txtEntry.Text);
@@ -127,8 +127,8 @@ namespace RagsDesigner
             if (pict == null)
                 return;
 
-            saveFileDialog_2.FileName = pict.TheName;
-            if (saveFileDialog_2.ShowDialog() != DialogResult.OK)
+            saveToDiskFileDialog.FileName = pict.TheName;
+            if (saveToDiskFileDialog.ShowDialog() != DialogResult.OK)
                 return;
 
             byte[] data = null;
@@ -147,7 +147,7 @@ namespace RagsDesigner
                 data = (byte[]) dr["Data"];
             }
 
-            File.WriteAllBytes(saveFileDialog_2.FileName, data);
+            File.WriteAllBytes(saveToDiskFileDialog.FileName, data);
         }
 
         private void cbHideMainPicDisplay_CheckedChanged(object sender, EventArgs e)
@@ -221,6 +221,13 @@ namespace RagsDesigner
             InitStatusBarList();
         }
 
+        private void InitStatusBarList()
+        {
+            lbStatusBarItems.Items.Clear();
+            foreach (StatusBarItem i in TheGame.StatusBarItems)
+                lbStatusBarItems.Items.Add(i.Name);
+        }
+
         private void tbAuthorName_Leave(object sender, EventArgs e)
         {
             // These Leave handlers can run while no game is loaded, so TheGame is checked first.
@@ -251,17 +258,16 @@ namespace RagsDesigner
 
 		private void ragsShareToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			// The package test runs before the share dialog opens.
+			// The game check runs and its result is shown before the share dialog opens.
 			testPackageToolStripMenuItem_Click(null, null);
 
 			var dlg = new RagsShare();
 			dlg.ShowDialog();
 		}
 
-		private void ragsShareToolStripMenuItem2_Click(object sender, EventArgs e)
+		private void testPackageToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			var dlg = new RagsShare();
-			dlg.ShowDialog();
+			StartVerification(true);
 		}
 
         private void tbMaxValue_KeyDown(object sender, KeyEventArgs e)
@@ -523,6 +529,16 @@ namespace RagsDesigner
             }
 
             PopulatePlayerCustomProperties();
+        }
+
+        void PopulatePlayerCustomProperties()
+        {
+            dgvPlayerCustomProperties.Rows.Clear();
+            foreach (CustomProperty p in TheGame.ThePlayer.CustomProperties)
+            {
+                int iRow = dgvPlayerCustomProperties.Rows.Add(new object[] { p.Name, p.Value });
+                dgvPlayerCustomProperties.Rows[iRow].Tag = p;
+            }
         }
 
         private void btnObjectAddProperty_Click(object sender, EventArgs e)

@@ -9,10 +9,15 @@ namespace RagsDesigner
 {
 	public partial class Form1 : Form
 	{
-        private string string_0 = string.Empty;
-        private string string_1 = string.Empty;
+        private string sOldIV = string.Empty;
+        private string sLicensePieces = string.Empty;
 
-        private string string_2 = "";
+        private string OpenedFile = "";
+
+        private bool bItemsDragging;
+        private bool bArrayItemMouseDown;
+        private bool bResetWindowPositions;
+        private bool bMediaDragging;
 
         public Form1()
         {
@@ -63,9 +68,9 @@ namespace RagsDesigner
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && this.icontainer_0 != null)
+            if (disposing && this.components != null)
             {
-                this.icontainer_0.Dispose();
+                this.components.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -7,7 +7,6 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 using Rags;
-using RagsCustomActions;
 using Microsoft.Win32;
 
 namespace RagsDesigner
