@@ -558,6 +558,8 @@ namespace RagsDesigner
 
         private void cbPicList_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // Mono deselects the box when a room names a picture the list lacks, and raises this event.
+            if (this.cbPicList.SelectedItem == null) return;
             // The match on "None" ignores case. It clears the preview and stores the fixed text
             // "None" as RoomPic.
             if (string.Compare(this.cbPicList.Items[this.cbPicList.SelectedIndex].ToString(), "None", true) == 0)

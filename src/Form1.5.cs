@@ -430,6 +430,8 @@ namespace RagsDesigner
 
         private void cbNorthPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            // Mono deselects a box given a SelectedItem it does not hold (as _ResolvedPortal does) and raises this event.
+            if (this.cbNorthPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.North, ((Rags.RoomComboItem)this.cbNorthPortal.SelectedItem).UniqueID.ToString(), ref cbNorthPortal);
         }
 
@@ -462,46 +464,55 @@ namespace RagsDesigner
 
         private void cbSouthPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbSouthPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.South, ((Rags.RoomComboItem)this.cbSouthPortal.SelectedItem).UniqueID.ToString(), ref this.cbSouthPortal);
         }
 
         private void cbWestPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbWestPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.West, ((Rags.RoomComboItem)this.cbWestPortal.SelectedItem).UniqueID.ToString(), ref this.cbWestPortal);
         }
 
         private void cbEastPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbEastPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.East, ((Rags.RoomComboItem)this.cbEastPortal.SelectedItem).UniqueID.ToString(), ref this.cbEastPortal);
         }
 
         private void cbUpPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbUpPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.Up, ((Rags.RoomComboItem)this.cbUpPortal.SelectedItem).UniqueID.ToString(), ref this.cbUpPortal);
         }
 
         private void cbDownPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbDownPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.Down, ((Rags.RoomComboItem)this.cbDownPortal.SelectedItem).UniqueID.ToString(), ref this.cbDownPortal);
         }
 
         private void cbNorthWestPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbNorthWestPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.NorthWest, ((Rags.RoomComboItem)this.cbNorthWestPortal.SelectedItem).UniqueID.ToString(), ref this.cbNorthWestPortal);
         }
 
         private void cbNorthEastPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbNorthEastPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.NorthEast, ((Rags.RoomComboItem)this.cbNorthEastPortal.SelectedItem).UniqueID.ToString(), ref this.cbNorthEastPortal);
         }
 
         private void cbSouthWestPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbSouthWestPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.SouthWest, ((Rags.RoomComboItem)this.cbSouthWestPortal.SelectedItem).UniqueID.ToString(), ref this.cbSouthWestPortal);
         }
 
         private void cbSouthEastPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (this.cbSouthEastPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.SouthEast, ((Rags.RoomComboItem)this.cbSouthEastPortal.SelectedItem).UniqueID.ToString(), ref this.cbSouthEastPortal);
         }
         #endregion

@@ -650,6 +650,7 @@ namespace RagsDesigner
 
 		private void cbOutPortal_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (cbOutPortal.SelectedItem == null) return;
 			PortalSelectionChanged(Exit.Directions.Out, ((RoomComboItem)cbOutPortal.SelectedItem).UniqueID.ToString(), ref cbOutPortal);
 		}
 
@@ -672,6 +673,7 @@ namespace RagsDesigner
 
 		private void cbInPortal_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (cbInPortal.SelectedItem == null) return;
 			PortalSelectionChanged(Exit.Directions.In, ((RoomComboItem)cbInPortal.SelectedItem).UniqueID.ToString(), ref cbInPortal);
 		}
 
