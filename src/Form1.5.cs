@@ -220,6 +220,12 @@ namespace RagsDesigner
             }
         }
 
+        private void tbCharacterNameOverride_Leave(object sender, System.EventArgs e)
+        {
+            if (this.dgvCharacters.SelectedRows.Count == 1)
+                ((Rags.Character)this.dgvCharacters.SelectedRows[0].Tag).CharnameOverride = this.tbCharacterNameOverride.Text;
+        }
+
         private void tbPlayerDescription_Leave(object sender, System.EventArgs e)
         {
             TheGame.ThePlayer.Description = this.tbPlayerDescription.Text;

@@ -2434,6 +2434,7 @@ namespace RagsDesigner
             tbCharacterNameOverride.Location = new Point(120, 35);
             tbCharacterNameOverride.Size = new Size(250, 20);
             tbCharacterNameOverride.Name = "tbCharacterNameOverride";
+            tbCharacterNameOverride.Leave += tbCharacterNameOverride_Leave;
             rbCharMale.AutoSize = true;
             rbCharMale.Location = new Point(10, 18);
             rbCharMale.Text = "Male";
