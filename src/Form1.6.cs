@@ -464,7 +464,7 @@ namespace RagsDesigner
 
         private void tbInitialValue_Validated(object sender, EventArgs e)
         {
-            ((GameVariable)tvVariables.SelectedNode.Tag).dNumType = Convert.ToDouble(tbInitialValue.Text);
+            ((GameVariable)tvVariables.SelectedNode.Tag).dNumType = Convert.ToDouble(Form1.TheGame.PerformTextReplacements(tbInitialValue.Text, null, ""));
         }
 
         /// <summary>

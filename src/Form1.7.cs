@@ -304,7 +304,7 @@ namespace RagsDesigner
 					gameVariable.VarArray.Add(rtVarInitialVal.Text);
 					break;
 				case GameVariable.VarType.NumberArray:
-					gameVariable.VarArray.Add(Convert.ToDouble(tbInitialValue.Text));
+					gameVariable.VarArray.Add(Convert.ToDouble(TheGame.PerformTextReplacements(tbInitialValue.Text, null, "")));
 					break;
 				}
 				RefreshArrayItems();
@@ -636,7 +636,7 @@ namespace RagsDesigner
 					gameVariable.VarArray.Insert(index, rtVarInitialVal.Text);
 					break;
 				case GameVariable.VarType.NumberArray:
-					gameVariable.VarArray.Insert(index, Convert.ToDouble(tbInitialValue.Text));
+					gameVariable.VarArray.Insert(index, Convert.ToDouble(TheGame.PerformTextReplacements(tbInitialValue.Text, null, "")));
 					break;
 				}
 				RefreshArrayItems();
