@@ -91,6 +91,9 @@ namespace RagsDesigner
 
         private void cmDgvMultiDim_Opening(object sender, CancelEventArgs e)
         {
+            // Mono selects the clicked cell after MouseDown, so the row under the mouse is selected again here.
+            Point p = dgvMultiDimensional.PointToClient(Cursor.Position);
+            dgvMultiDimensional_MouseDown(dgvMultiDimensional, new MouseEventArgs(MouseButtons.Right, 1, p.X, p.Y, 0));
         }
 
         private void autoSaveSettingsToolStripMenuItem_Click(object sender, EventArgs e)

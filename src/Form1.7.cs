@@ -547,8 +547,9 @@ namespace RagsDesigner
 			bool flag = e.Button == MouseButtons.Left && bArrayItemMouseDown && lbArrayItems.SelectedItems.Count > 0;
 			if (flag)
 			{
-				// The drag payload is only a marker string. The item being moved is read from
-				// SelectedIndex when it is dropped.
+				// The drag payload is only a marker string. The item being moved is the one selected
+				// when the drag starts (Mono moves the selection with the mouse during the drag).
+				iArrayDragIndex = lbArrayItems.SelectedIndex;
 				DoDragDrop("lbVarArray", DragDropEffects.All);
 			}
 		}
@@ -579,7 +580,7 @@ namespace RagsDesigner
 				// are ignored.
 				int num = lbArrayItems.IndexFromPoint(point);
 				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
-				int selectedIndex = lbArrayItems.SelectedIndex;
+				int selectedIndex = iArrayDragIndex;
 				object obj = gameVariable.VarArray[selectedIndex];
 				bool flag2 = num > -1;
 				if (flag2)

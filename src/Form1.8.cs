@@ -599,8 +599,8 @@ namespace RagsDesigner
 
 
 
-                // The DateTimeArray and NumberArray branches call Value.ToString without a null check,
-                // so an emptied cell in those types throws here.
+                // An emptied cell (null value, as Mono gives the first cell typed into the new row) is
+                // stored as blank text in every branch.
                 if (temp != null)
                     switch (temp.vartype)
                     {
@@ -610,7 +610,7 @@ namespace RagsDesigner
                                 {
                                     // Blank text is accepted as-is. Only non-blank text must
                                     // parse.
-                                    if (dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString().Trim() != "")
+                                    if (Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value).Trim() != "")
                                         Convert.ToDateTime(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString());
                                 }
                                 catch
@@ -621,14 +621,14 @@ namespace RagsDesigner
                                     dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value = DateTime.Now.ToString();
                                 }
 
-                                temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
+                                temparr[e.ColumnIndex] = Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value);
                                 break;
                             }
                         case GameVariable.VarType.NumberArray:
                             {
                                 try
                                 {
-                                    if (dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString().Trim() != "")
+                                    if (Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value).Trim() != "")
                                         Convert.ToDouble(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString());
                                 }
                                 catch
@@ -638,7 +638,7 @@ namespace RagsDesigner
                                     dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value = 0;
                                 }
 
-                                temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
+                                temparr[e.ColumnIndex] = Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value);
                                 break;
                             }
                         case GameVariable.VarType.TextArray:

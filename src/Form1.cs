@@ -16,6 +16,7 @@ namespace RagsDesigner
 
         private bool bItemsDragging;
         private bool bArrayItemMouseDown;
+        private int iArrayDragIndex;
         private bool bResetWindowPositions;
         private bool bMediaDragging;
 
