@@ -405,6 +405,16 @@ namespace RagsDesigner
         }
 
         /// <summary>
+        /// Mono validates every control when the window closes (Windows only the focused one), so
+        /// untouched variable number boxes kept the designer from closing; only enabled, visible
+        /// controls are validated.
+        /// </summary>
+        public override bool ValidateChildren()
+        {
+            return ValidateChildren(ValidationConstraints.Enabled | ValidationConstraints.Visible);
+        }
+
+        /// <summary>
         /// Text replacements are run before parsing, so a value that only becomes a number after
         /// replacement is accepted. Cancelling keeps focus in the box until the value parses.
         /// </summary>

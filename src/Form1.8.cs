@@ -667,9 +667,10 @@ namespace RagsDesigner
         /// </summary>
         private void dgvMultiDimensional_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            GameVariable temp = tvVariables.SelectedNode.Tag as GameVariable;
+            // The grid also clears its rows when the window is disposed; those delete nothing.
+            GameVariable temp = Disposing ? null : tvVariables.SelectedNode.Tag as GameVariable;
 
-            for (int i = 0; i < e.RowCount; i++)
+            for (int i = 0; temp != null && i < e.RowCount; i++)
             {
                 // The same index is removed RowCount times because each removal shifts the
                 // following rows down. Removing rows 2 to 4 takes out index 2 three times.
