@@ -599,8 +599,8 @@ namespace RagsDesigner
 
 
 
-                // The DateTimeArray and NumberArray branches call Value.ToString without a null check,
-                // so an emptied cell in those types throws here.
+                // An emptied cell (null value, as Mono gives the first cell typed into the new row) is
+                // stored as blank text in every branch.
                 if (temp != null)
                     switch (temp.vartype)
                     {
@@ -610,7 +610,7 @@ namespace RagsDesigner
                                 {
                                     // Blank text is accepted as-is. Only non-blank text must
                                     // parse.
-                                    if (dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString().Trim() != "")
+                                    if (Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value).Trim() != "")
                                         Convert.ToDateTime(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString());
                                 }
                                 catch
@@ -621,14 +621,14 @@ namespace RagsDesigner
                                     dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value = DateTime.Now.ToString();
                                 }
 
-                                temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
+                                temparr[e.ColumnIndex] = Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value);
                                 break;
                             }
                         case GameVariable.VarType.NumberArray:
                             {
                                 try
                                 {
-                                    if (dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString().Trim() != "")
+                                    if (Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value).Trim() != "")
                                         Convert.ToDouble(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString());
                                 }
                                 catch
@@ -638,7 +638,7 @@ namespace RagsDesigner
                                     dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value = 0;
                                 }
 
-                                temparr[e.ColumnIndex] = dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value.ToString();
+                                temparr[e.ColumnIndex] = Convert.ToString(dgvMultiDimensional[e.ColumnIndex, e.RowIndex].Value);
                                 break;
                             }
                         case GameVariable.VarType.TextArray:
@@ -667,9 +667,10 @@ namespace RagsDesigner
         /// </summary>
         private void dgvMultiDimensional_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            GameVariable temp = tvVariables.SelectedNode.Tag as GameVariable;
+            // The grid also clears its rows when the window is disposed; those delete nothing.
+            GameVariable temp = Disposing ? null : tvVariables.SelectedNode.Tag as GameVariable;
 
-            for (int i = 0; i < e.RowCount; i++)
+            for (int i = 0; temp != null && i < e.RowCount; i++)
             {
                 // The same index is removed RowCount times because each removal shifts the
                 // following rows down. Removing rows 2 to 4 takes out index 2 three times.
