@@ -29,7 +29,7 @@ namespace RagsDesigner
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
                 string str = (string)e.Data.GetData(DataFormats.StringFormat);
-                btnAssignRoomObjects_Click(null, null);
+                AddContainedObjects();
             }
         }
 
