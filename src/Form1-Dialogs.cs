@@ -355,7 +355,7 @@ namespace RagsDesigner
             filter.ShowDialog();
 
             // The filter dialog can change which commands and conditions are shown, so the
-            // first-step combos in all four action editors are filled again afterward.
+            // first-step combos in all five action editors are filled again afterward.
             Rags.Command.PopulateComboWithCommands(RoomActions.cbCommandStep1, true);
             Rags.Condition.PopulateComboWithConditions(RoomActions.cbConditionStep1, true);
             Rags.Command.PopulateComboWithCommands(PlayerActions.cbCommandStep1, true);
@@ -364,6 +364,8 @@ namespace RagsDesigner
             Rags.Condition.PopulateComboWithConditions(ObjectActions.cbConditionStep1, true);
             Rags.Command.PopulateComboWithCommands(TimerActions.cbCommandStep1, true);
             Rags.Condition.PopulateComboWithConditions(TimerActions.cbConditionStep1, true);
+            Rags.Command.PopulateComboWithCommands(CharacterActions.cbCommandStep1, true);
+            Rags.Condition.PopulateComboWithConditions(CharacterActions.cbConditionStep1, true);
         }
 
         private void searchToolStripMenuItem_Click(object sender, EventArgs e)
