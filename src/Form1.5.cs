@@ -508,7 +508,14 @@ namespace RagsDesigner
 
         private void viewOnlineHelpToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start("http://www.adventure-site.example/phpBB2/viewforum.php?f=6&sid=SESSION_ID");
+            try
+            {
+                Process.Start("http://www.adventure-site.example/phpBB2/viewforum.php?f=6&sid=SESSION_ID");
+            }
+            catch (Exception Ex)
+            {
+                MessageBox.Show(Ex.Message);
+            }
         }
 
         #region Timer Methods

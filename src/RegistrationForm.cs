@@ -48,7 +48,14 @@ namespace RagsDesigner
         private void btnGetAKey_Click(object sender, EventArgs e)
         {
             MessageBox.Show("You will now be directed to the Rags registration page.If you have any troubles getting to the registration site, you can simply go to http://www.gamemaker.example/purchase.aspx.");
-            Process.Start("IEXPLORE.EXE", "http://www.gamemaker.example/purchase.aspx");
+            try
+            {
+                Process.Start("IEXPLORE.EXE", "http://www.gamemaker.example/purchase.aspx");
+            }
+            catch (Exception Ex)
+            {
+                MessageBox.Show(Ex.Message);
+            }
         }
 
         private void btnRegister_Click(object sender, EventArgs e)
