@@ -2901,6 +2901,7 @@ namespace RagsDesigner
             udTimerOrder.Location = new Point(120, 20);
             udTimerOrder.Size = new Size(80, 20);
             udTimerOrder.Name = "udTimerOrder";
+            udTimerOrder.Minimum = 1;
             udTimerOrder.ValueChanged += udTimerOrder_ValueChanged;
             gbExecutionOrder.Enabled = false;
             gbExecutionOrder.Location = new Point(10, 215);
