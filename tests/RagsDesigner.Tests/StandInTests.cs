@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -8,6 +7,7 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Rags;
 using Xunit;
 
@@ -32,19 +32,63 @@ namespace RagsDesigner.Tests
             }
         }
 
-        // RegistrationForm.btnRegister_Click shows a MessageBox on every path, so this makes the form's
-        // WebClient call and reads the answer the way the form does.
+        // Help > Register with the form's own buttons (run from the dialog's message loop, so their messages can be
+        // answered too): Register shows the refusal and writes no lock file; Get A Key, with no browser to start,
+        // ends in a message and the designer stays open.
         [Fact]
         public void RegistrationIsRefused()
         {
-            string answer = WithServer("2.4.0.0", () =>
+            using (var d = new Designer())
             {
-                using (var client = new WebClient())
-                    return Encoding.UTF8.GetString(client.UploadValues("http://gamemaker.example/RagsIPN4.php",
-                        new NameValueCollection { { "key", "ABC-123" }, { "email", "me@mail.example" }, { "id", "00:11:22:33:44:55" } }));
-            });
-            string[] colResponse = answer.Split(',');
-            Assert.Equal(0, Convert.ToInt32(colResponse[0].Substring(colResponse[0].IndexOf(":") + 1)));
+                d.Answer(DialogResult.None, f => f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    Func<string, TextBox> box = name => (TextBox)typeof(RegistrationForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                    box("tbEmail").Text = "me@mail.example";
+                    box("tbKey").Text = "ABC-123";
+                    try
+                    {
+                        foreach (string button in new[] { "btnRegister_Click", "btnGetAKey_Click" })
+                            typeof(RegistrationForm).GetMethod(button, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, null });
+                    }
+                    finally { f.Close(); }
+                }))).Answer(DialogResult.OK).Answer(DialogResult.OK).Answer(DialogResult.OK);
+                WithServer("2.4.0.0", () => { d.Click("registerToolStripMenuItem_Click"); return 0; });
+                Assert.Equal(4, d.Shown.Count);
+                Assert.Equal("RegistrationForm", d.Shown[0]);
+                Assert.StartsWith("I'm sorry, this key and email combination has not been registered.", d.Shown[1]);
+                Assert.StartsWith("You will now be directed to the Rags registration page.", d.Shown[2]);
+                Assert.False(File.Exists(Path.Combine(d.Profile, "Rags", "lock.lck")));
+            }
+        }
+
+        // Help > Rags Share: the game check's message first, then the dialog uploads the saved game.
+        [Fact]
+        public void ShareRunsTheGameCheckThenUploadsTheSavedGame()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "share-" + Guid.NewGuid().ToString("N") + ".rag");
+            try
+            {
+                using (var d = new Designer())
+                {
+                    Form1.TheGame.CreateDatabase(path);
+                    Form1.TheGame.UpdateDatabase();
+                    string result = null;
+                    d.Answer(DialogResult.OK).Answer(DialogResult.None, f => f.BeginInvoke((MethodInvoker)(() =>
+                    {
+                        typeof(RagsShare).GetMethod("btnShare_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, null });
+                        result = ((TextBox)typeof(RagsShare).GetField("tbResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).Text;
+                        f.Close();
+                    })));
+                    WithServer("2.4.0.0", () => { d.Click("ragsShareToolStripMenuItem_Click"); return 0; });
+                    Assert.StartsWith("Current errors detected in your rags game:", d.Shown[0]);
+                    Assert.Equal("RagsShare", d.Shown[1]);
+                    Assert.Equal("Received " + Path.GetFileName(path) + " (" + new FileInfo(path).Length + " bytes)", result.Trim());
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         // CheckForUpdates is private and static and runs from Form1_Load on a pool thread; the flag is read by
