@@ -139,6 +139,8 @@ public partial class Form1 : Form
             if (!flag2)
             {
                 TheGame = new Game();
+                Game.DBName = string.Empty;
+                this.openGameFileDialog.FileName = string.Empty;
             }
         }
         Game.bUpgrading = false;
