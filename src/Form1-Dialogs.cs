@@ -396,6 +396,19 @@ namespace RagsDesigner
             TheGame.SortOrderInventory = (Rags.Game.SortOrder)cbSortOrderInventory.SelectedIndex;
         }
 
+        private void cbBackGroundMusic_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (cbBackGroundMusic.SelectedItem != null)
+            {
+                TheGame.bgMusic = cbBackGroundMusic.SelectedItem.ToString();
+            }
+        }
+
+        private void cbLoopMusic_CheckedChanged(object sender, EventArgs e)
+        {
+            TheGame.bRepeatbgMusic = cbLoopMusic.Checked;
+        }
+
         private void cbImportant_CheckedChanged(object sender, EventArgs e)
         {
             if (tvItems.SelectedNode != null)

@@ -519,6 +519,7 @@ public partial class Form1 : Form
         this.tbGameVersion.Text = TheGame.GameVersion;
         this.tbAuthorName.Text = TheGame.AuthorName;
         this.cbTurnOffNotifications.Checked = TheGame.bTurnOffNotifications;
+        this.cbLoopMusic.Checked = TheGame.bRepeatbgMusic;
         this.cbSortOrderInventory.SelectedIndex = (int) TheGame.SortOrderInventory;
         this.cbSortOrderCharacters.SelectedIndex = (int) TheGame.SortOrderCharacters;
         this.cbSortOrderRoomItem.SelectedIndex = (int) TheGame.SortOrderRoomObjects;
@@ -779,5 +780,6 @@ public partial class Form1 : Form
             this.cbCharPortName.Items.Add(((GamePicture) TheGame.PictureList[i]).TheName);
             this.cbBackGroundMusic.Items.Add(((GamePicture) TheGame.PictureList[i]).TheName);
         }
+        this.cbBackGroundMusic.SelectedItem = TheGame.bgMusic;
     }
 }

@@ -1392,10 +1392,12 @@ namespace RagsDesigner
             cbBackGroundMusic.Location = new Point(620, 97);
             cbBackGroundMusic.Size = new Size(200, 21);
             cbBackGroundMusic.Name = "cbBackGroundMusic";
+            cbBackGroundMusic.SelectedIndexChanged += cbBackGroundMusic_SelectedIndexChanged;
             cbLoopMusic.AutoSize = true;
             cbLoopMusic.Location = new Point(830, 99);
             cbLoopMusic.Text = "Loop";
             cbLoopMusic.Name = "cbLoopMusic";
+            cbLoopMusic.CheckedChanged += cbLoopMusic_CheckedChanged;
             cbHideMainPicDisplay.AutoSize = true;
             cbHideMainPicDisplay.Location = new Point(10, 20);
             cbHideMainPicDisplay.Text = "Hide Main Picture Display";
