@@ -727,7 +727,7 @@ namespace RagsDesigner
 			// Location, size, splitter positions and the startup option are written only in the
 			// Normal state. This keeps the bounds of a maximized or minimized window from being
 			// saved. The window state itself is always written.
-			bool flag3 = WindowState == FormWindowState.Normal;
+			bool flag3 = WindowState == FormWindowState.Normal && !bResetWindowPositions;
 			if (flag3)
 			{
 				XmlElement xmlElement3 = xmlDocument.CreateElement("Setting");
