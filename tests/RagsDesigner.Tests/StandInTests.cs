@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Rags;
 using Xunit;
@@ -66,9 +67,6 @@ namespace RagsDesigner.Tests
         static readonly string[] Scripts = ("Action Characters Check Command Condition CustomProperty EnhancedInputData Exit jquery-1.5.1.min modernizr-2.0.6 " +
             "objects Player RagsImage Room StatusBarItem testing TextHandler Timer Utilities Variable").Split(' ');
 
-        static string JsList(IEnumerable items) =>
-            "[" + string.Join(",", items.Cast<object>().Select(o => (string)o.GetType().GetMethod("GetJSData").Invoke(o, null))) + "]";
-
         static string Node(string args)
         {
             var info = new ProcessStartInfo("node", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -81,41 +79,38 @@ namespace RagsDesigner.Tests
             }
         }
 
-        // The export asks for its folder with a modal FolderBrowserDialog, so this writes what the handler
-        // writes from the same pieces: the embedded files, the page and Game.js from the templates and GetJSData.
+        // File > Save To Web Format through Form1's handler; Mono's FolderBrowserDialog is a modal form the harness answers.
         [Fact]
         public void WebExportOfTwoRoomsWritesEveryFileAndAGameScriptNodeRuns()
         {
             string folder = Path.Combine(Path.GetTempPath(), "webexport-" + Guid.NewGuid().ToString("N"));
             try
             {
-                var game = new Game { Title = "Two Rooms", OpeningMessage = "Say \"hi\".\r\nIt's dark." };
-                var hall = new Room { Name = "Hall", SDesc = "a \"grand\" hall", Description = "Dust\\ and\r\nechoes." };
-                game.RoomList.Add(hall);
-                game.RoomList.Add(new Room { Name = "Cellar's end" });
-                game.ThePlayer.Name = "Hero";
-                game.ThePlayer.StartingRoom = hall;
-                Assembly designer = typeof(Form1).Assembly;
+                using (Designer d = new Designer())
+                {
+                    Game game = Form1.TheGame;
+                    game.Title = "Two Rooms";
+                    game.OpeningMessage = "Say \"hi\".\r\nIt's dark.";
+                    var hall = new Room { Name = "Hall", SDesc = "a \"grand\" hall", Description = "Dust\\ and\r\nechoes." };
+                    game.RoomList.Add(hall);
+                    game.RoomList.Add(new Room { Name = "Cellar's end" });
+                    game.ThePlayer.Name = "Hero";
+                    game.ThePlayer.StartingRoom = hall;
+                    Directory.CreateDirectory(folder);
+                    d.Get<System.Windows.Forms.FolderBrowserDialog>("folderBrowserDialog").SelectedPath = folder;
+                    d.Answer(System.Windows.Forms.DialogResult.OK);
+                    d.Click("saveToWebFormatToolStripMenuItem_Click");
+                }
                 foreach (string file in Images.Select(n => "images/" + n + ".png").Concat(Scripts.Select(n => "js/" + n + ".js")).Concat(new[] { "css/style.css", "css/html5reset.css" }))
                 {
-                    string path = Path.Combine(folder, file);
-                    Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    using (Stream resource = designer.GetManifestResourceStream("RagsDesigner.Resources." + Path.GetFileName(file)))
-                    using (FileStream output = File.Create(path))
-                    {
-                        Assert.True(resource != null, file);
-                        resource.CopyTo(output);
-                        Assert.True(output.Length > 0, file);
-                    }
+                    Assert.True(new FileInfo(Path.Combine(folder, file)).Length > 0, file);
                 }
-                File.WriteAllText(Path.Combine(folder, "Two Rooms.html"), string.Format(HtmlExportTemplates.HtmlPage, game.Title));
+                // Every image the page links is there under that name (file names are case sensitive here).
+                foreach (Match link in Regex.Matches(File.ReadAllText(Path.Combine(folder, "Two Rooms.html")), "src=\"(images/[^\"]+)\""))
+                {
+                    Assert.True(File.Exists(Path.Combine(folder, link.Groups[1].Value)), link.Groups[1].Value);
+                }
                 string gameJs = Path.Combine(folder, "js", "Game.js");
-                File.WriteAllText(gameJs, HtmlExportTemplates.GameScriptHeader + string.Format(HtmlExportTemplates.GameDataFormat,
-                    game.Title, game.OpeningMessage.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>").Replace("\n", "<br>"),
-                    "false", "false", "false", game.AuthorName, game.GameVersion, game.GameInformation, game.bgMusic, "false",
-                    JsList(game.PictureList), JsList(game.RoomList), game.ThePlayer.GetJSData(), JsList(game.CharacterList), JsList(game.ObjectList),
-                    JsList(game.VariableList), JsList(game.TimerList), JsList(game.StatusBarItems), "[]") + HtmlExportTemplates.GameScriptFooter);
-
                 Node("--check \"" + gameJs + "\"");
                 string run = Path.Combine(folder, "run.js");
                 File.WriteAllText(run, "for (const n of ['Game', 'Room', 'Player', 'RagsImage', 'Characters', 'objects', 'Variable', 'Timer', 'StatusBarItem'])" +
