@@ -139,6 +139,8 @@ public partial class Form1 : Form
             if (!flag2)
             {
                 TheGame = new Game();
+                Game.DBName = string.Empty;
+                this.openGameFileDialog.FileName = string.Empty;
             }
         }
         Game.bUpgrading = false;
@@ -517,6 +519,7 @@ public partial class Form1 : Form
         this.tbGameVersion.Text = TheGame.GameVersion;
         this.tbAuthorName.Text = TheGame.AuthorName;
         this.cbTurnOffNotifications.Checked = TheGame.bTurnOffNotifications;
+        this.cbLoopMusic.Checked = TheGame.bRepeatbgMusic;
         this.cbSortOrderInventory.SelectedIndex = (int) TheGame.SortOrderInventory;
         this.cbSortOrderCharacters.SelectedIndex = (int) TheGame.SortOrderCharacters;
         this.cbSortOrderRoomItem.SelectedIndex = (int) TheGame.SortOrderRoomObjects;
@@ -777,5 +780,6 @@ public partial class Form1 : Form
             this.cbCharPortName.Items.Add(((GamePicture) TheGame.PictureList[i]).TheName);
             this.cbBackGroundMusic.Items.Add(((GamePicture) TheGame.PictureList[i]).TheName);
         }
+        this.cbBackGroundMusic.SelectedItem = TheGame.bgMusic;
     }
 }
