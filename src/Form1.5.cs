@@ -370,10 +370,6 @@ namespace RagsDesigner
         }
         #endregion
         #region Form Methods
-        // .NET validates only the active control on close (Validate(true)); Mono validates every child, so a blank
-        // number box on the Variables tab cancelled File > Exit.
-        public override bool ValidateChildren() => Validate(true);
-
         private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             ApplyTimerData();
