@@ -663,7 +663,14 @@ namespace RagsDesigner
                 bUpdateAvailable = false;
                 if (MessageBox.Show("There is a newer version of the Rags Suite available.  Would you like to update now?", "Update Available", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    System.Diagnostics.Process.Start("IEXPLORE.EXE", "http://www.adventure-site.example/Downloads.aspx");
+                    try
+                    {
+                        System.Diagnostics.Process.Start("IEXPLORE.EXE", "http://www.adventure-site.example/Downloads.aspx");
+                    }
+                    catch (Exception Ex)
+                    {
+                        MessageBox.Show(Ex.Message);
+                    }
                 }
             }
         }

@@ -329,10 +329,13 @@ namespace RagsDesigner.Tests
             using (Designer d = new Designer())
             {
                 typeof(Form1).GetField("bUpdateAvailable", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-                d.Answer(DialogResult.No);
+                d.Answer(DialogResult.Yes);
                 d.Click("updateCheckTimer_Tick");
                 d.Click("updateCheckTimer_Tick");
-                Assert.Equal("There is a newer version of the Rags Suite available.  Would you like to update now?", Assert.Single(d.Shown));
+                // Yes starts a browser; where none can be started the designer says so and stays open.
+                Assert.Equal("There is a newer version of the Rags Suite available.  Would you like to update now?", d.Shown[0]);
+                Assert.Equal(2, d.Shown.Count);
+                Assert.False(d.Form.IsDisposed);
             }
         }
 
