@@ -2899,6 +2899,7 @@ namespace RagsDesigner
             label50.Location = new Point(10, 23);
             label50.Text = "Order:";
             udTimerOrder.Location = new Point(120, 20);
+            udTimerOrder.Minimum = 1;
             udTimerOrder.Size = new Size(80, 20);
             udTimerOrder.Name = "udTimerOrder";
             udTimerOrder.ValueChanged += udTimerOrder_ValueChanged;
