@@ -559,6 +559,12 @@ namespace RagsDesigner
                 t.LiveTimer = this.cbLiveTimer.Checked;
         }
 
+        private void udSecondsToFire_ValueChanged(object sender, EventArgs e)
+        {
+            if (this.dgvTimers.SelectedRows.Count == 1 && this.dgvTimers.SelectedRows[0].Tag is Rags.Timer t)
+                t.TimerSeconds = (int)this.udSecondsToFire.Value;
+        }
+
         private void ApplyTimerData()
         {
             if (this.dgvTimers.SelectedRows.Count != 1 || !(this.dgvTimers.SelectedRows[0].Tag is Rags.Timer t))

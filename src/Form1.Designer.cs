@@ -2921,6 +2921,7 @@ namespace RagsDesigner
             udSecondsToFire.Maximum = new decimal(new int[] { 100000, 0, 0, 0 });
             udSecondsToFire.Size = new Size(80, 20);
             udSecondsToFire.Name = "udSecondsToFire";
+            udSecondsToFire.ValueChanged += udSecondsToFire_ValueChanged;
             groupBox12.Enabled = false;
             groupBox12.Location = new Point(10, 280);
             groupBox12.Size = new Size(330, 80);
