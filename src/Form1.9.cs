@@ -887,5 +887,76 @@ namespace RagsDesigner
             // The boxes are refreshed to match whatever row is selected after the rebuild.
             dgvTimerProperties_SelectionChanged(null, null);
         }
+
+        private void btnTimerAddProp_Click(object sender, EventArgs e)
+        {
+            string name = tbTimerPropName.Text;
+            string value = tbTimerPropVal.Text;
+            if (name.Trim() == string.Empty)
+            {
+                MessageBox.Show("Please fill in a valid property name before clicking the add button.");
+                return;
+            }
+
+            var timer = (Rags.Timer)dgvTimers.SelectedRows[0].Tag;
+            if (timer == null)
+                return;
+
+            foreach (CustomProperty prop in timer.CustomProperties)
+            {
+                if (prop.Name == name)
+                {
+                    MessageBox.Show("Please select a unique property name.  The name " + name + " is already in the custom properties list.");
+                    return;
+                }
+            }
+
+            // Every timer gets its own instance, so the values can differ per timer.
+            foreach (Rags.Timer t in TheGame.TimerList)
+                t.CustomProperties.Add(new CustomProperty(name, value));
+            PopulateTimerCustomProperties();
+        }
+
+        private void btnTimerUpdateProp_Click(object sender, EventArgs e)
+        {
+            var timer = (Rags.Timer)dgvTimers.SelectedRows[0].Tag;
+            if (timer == null)
+                return;
+
+            var prop = dgvTimerProperties.SelectedRows[0].Tag as CustomProperty;
+            if (prop == null)
+                return;
+
+            prop.Value = tbTimerPropVal.Text;
+            PopulateTimerCustomProperties();
+        }
+
+        private void btnTimerDeleteProp_Click(object sender, EventArgs e)
+        {
+            var timer = (Rags.Timer)dgvTimers.SelectedRows[0].Tag;
+            if (timer == null)
+                return;
+
+            var prop = dgvTimerProperties.SelectedRows[0].Tag as CustomProperty;
+            if (prop == null)
+                return;
+
+            if (MessageBox.Show("Warning: This will delete this custom property from all timers. Do you wish to continue?", "Warning", MessageBoxButtons.YesNo) != DialogResult.Yes)
+                return;
+
+            foreach (Rags.Timer t in TheGame.TimerList)
+            {
+                foreach (CustomProperty p in t.CustomProperties)
+                {
+                    if (prop.Name == p.Name)
+                    {
+                        t.CustomProperties.Remove(p);
+                        break;
+                    }
+                }
+            }
+
+            PopulateTimerCustomProperties();
+        }
     } // Form1
 } // namespace RagsDesigner

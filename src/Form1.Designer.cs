@@ -2964,14 +2964,17 @@ namespace RagsDesigner
             btnTimerAddProp.Size = new Size(90, 23);
             btnTimerAddProp.Text = "Add";
             btnTimerAddProp.Name = "btnTimerAddProp";
+            btnTimerAddProp.Click += btnTimerAddProp_Click;
             btnTimerUpdateProp.Location = new Point(110, 390);
             btnTimerUpdateProp.Size = new Size(90, 23);
             btnTimerUpdateProp.Text = "Update";
             btnTimerUpdateProp.Name = "btnTimerUpdateProp";
+            btnTimerUpdateProp.Click += btnTimerUpdateProp_Click;
             btnTimerDeleteProp.Location = new Point(210, 390);
             btnTimerDeleteProp.Size = new Size(90, 23);
             btnTimerDeleteProp.Text = "Delete";
             btnTimerDeleteProp.Name = "btnTimerDeleteProp";
+            btnTimerDeleteProp.Click += btnTimerDeleteProp_Click;
             groupBox11.Location = new Point(10, 10);
             groupBox11.Size = new Size(530, 430);
             groupBox11.Text = "Custom Properties";
