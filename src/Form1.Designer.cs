@@ -2916,6 +2916,7 @@ namespace RagsDesigner
             label50.Location = new Point(10, 23);
             label50.Text = "Order:";
             udTimerOrder.Location = new Point(120, 20);
+            udTimerOrder.Minimum = 1;
             udTimerOrder.Size = new Size(80, 20);
             udTimerOrder.Name = "udTimerOrder";
             udTimerOrder.Minimum = 1;
@@ -2938,6 +2939,7 @@ namespace RagsDesigner
             udSecondsToFire.Maximum = new decimal(new int[] { 100000, 0, 0, 0 });
             udSecondsToFire.Size = new Size(80, 20);
             udSecondsToFire.Name = "udSecondsToFire";
+            udSecondsToFire.ValueChanged += udSecondsToFire_ValueChanged;
             groupBox12.Enabled = false;
             groupBox12.Location = new Point(10, 280);
             groupBox12.Size = new Size(330, 80);
@@ -2980,14 +2982,17 @@ namespace RagsDesigner
             btnTimerAddProp.Size = new Size(90, 23);
             btnTimerAddProp.Text = "Add";
             btnTimerAddProp.Name = "btnTimerAddProp";
+            btnTimerAddProp.Click += btnTimerAddProp_Click;
             btnTimerUpdateProp.Location = new Point(110, 390);
             btnTimerUpdateProp.Size = new Size(90, 23);
             btnTimerUpdateProp.Text = "Update";
             btnTimerUpdateProp.Name = "btnTimerUpdateProp";
+            btnTimerUpdateProp.Click += btnTimerUpdateProp_Click;
             btnTimerDeleteProp.Location = new Point(210, 390);
             btnTimerDeleteProp.Size = new Size(90, 23);
             btnTimerDeleteProp.Text = "Delete";
             btnTimerDeleteProp.Name = "btnTimerDeleteProp";
+            btnTimerDeleteProp.Click += btnTimerDeleteProp_Click;
             groupBox11.Location = new Point(10, 10);
             groupBox11.Size = new Size(530, 430);
             groupBox11.Text = "Custom Properties";
