@@ -2919,7 +2919,6 @@ namespace RagsDesigner
             udTimerOrder.Minimum = 1;
             udTimerOrder.Size = new Size(80, 20);
             udTimerOrder.Name = "udTimerOrder";
-            udTimerOrder.Minimum = 1;
             udTimerOrder.ValueChanged += udTimerOrder_ValueChanged;
             gbExecutionOrder.Enabled = false;
             gbExecutionOrder.Location = new Point(10, 215);
