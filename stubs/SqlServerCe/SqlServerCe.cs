@@ -153,36 +153,51 @@ namespace System.Data.SqlServerCe
         }
     }
 
+    /// <summary>
+    /// Reads all rows when the command runs and releases the SQLite statement at once, so no statement
+    /// outlives its connection when a caller never closes the reader.
+    /// </summary>
     public class SqlCeDataReader : IDisposable
     {
-        private readonly SqliteCommand command;
-        private readonly SqliteDataReader reader;
+        private readonly List<object[]> rows = new List<object[]>();
+        private readonly Dictionary<string, int> columns = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private int current = -1;
 
         internal SqlCeDataReader(SqliteCommand command)
         {
-            this.command = command;
-            reader = command.ExecuteReader();
+            using (command)
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    columns[reader.GetName(i)] = i;
+                }
+                while (reader.Read())
+                {
+                    object[] row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
+            }
         }
 
-        public object this[string name] => reader[name];
+        public object this[string name] => rows[current][columns[name]];
 
-        public object this[int index] => reader[index];
+        public object this[int index] => rows[current][index];
 
-        public bool Read() => reader.Read();
+        public bool Read() => ++current < rows.Count;
 
         public string GetString(int index)
         {
-            if (reader.IsDBNull(index))
+            if (rows[current][index] is DBNull)
             {
                 throw new System.Data.SqlTypes.SqlNullValueException();
             }
-            return reader.GetString(index);
+            return (string)rows[current][index];
         }
 
         public void Close()
         {
-            reader.Close();
-            command.Dispose();
         }
 
         public void Dispose() => Close();
