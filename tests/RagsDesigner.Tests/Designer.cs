@@ -106,6 +106,7 @@ namespace RagsDesigner.Tests
                 Game.TheCon.Dispose();
                 Game.TheCon = null;
             }
+            Directory.Delete(Profile, true);
         }
     }
 }
