@@ -15,6 +15,7 @@ namespace RagsDesigner
         private Game game;
 
         private Panel pnlMap;
+        private Button btnClose;
 
         private Dictionary<Guid, Label> boxes = new Dictionary<Guid, Label>();
 
@@ -144,14 +145,20 @@ namespace RagsDesigner
         private void InitializeComponent()
         {
             pnlMap = new Panel();
+            btnClose = new Button();
             SuspendLayout();
             pnlMap.AutoScroll = true;
             pnlMap.AutoScrollMargin = new Size(20, 20);
             pnlMap.Dock = DockStyle.Fill;
             pnlMap.Paint += new PaintEventHandler(pnlMap_Paint);
             pnlMap.Scroll += (s, e) => pnlMap.Invalidate();
+            btnClose.DialogResult = DialogResult.Cancel;
+            btnClose.Dock = DockStyle.Bottom;
+            btnClose.Text = "Close";
             ClientSize = new Size(800, 600);
             Controls.Add(pnlMap);
+            Controls.Add(btnClose);
+            CancelButton = btnClose;
             StartPosition = FormStartPosition.CenterParent;
             Text = "Map Designer";
             ResumeLayout(false);
