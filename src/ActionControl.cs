@@ -128,21 +128,9 @@ namespace RagsDesigner
             string[] shown = new string[kinds.Length];
             for (int i = 0; i < kinds.Length; i++)
             {
-                shown[i] = parts[i];
-                if (kinds[i] == PartKind.Room)
-                {
-                    foreach (Room room in game.RoomList)
-                    {
-                        if (room.UniqueID.ToString() == parts[i]) shown[i] = room.Name;
-                    }
-                }
-                else if (kinds[i] == PartKind.Object)
-                {
-                    foreach (GameObject gameObject in game.ObjectList)
-                    {
-                        if (gameObject.UniqueIdentifier.ToString() == parts[i]) shown[i] = gameObject.name;
-                    }
-                }
+                Room room = kinds[i] == PartKind.Room && Guid.TryParse(parts[i], out Guid id) ? game.GetRoomByID(id) : null;
+                GameObject gameObject = kinds[i] == PartKind.Object ? game.GetObjectByName(parts[i]) : null;
+                shown[i] = room != null ? room.Name : gameObject != null ? gameObject.name : parts[i];
             }
             return kinds.Length == 0 ? string.Empty : " (" + string.Join(", ", shown) + ")";
         }

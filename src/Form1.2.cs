@@ -197,7 +197,6 @@ public partial class Form1 : Form
             this.RefreshCharacterGrid();
             this.RefreshTimerGrid();
             this.RefreshVariableTree();
-            this.InitStatusBarList();
             this.RefreshLayeredImages();
             PlayerActions.RefreshActions();
             if (this.dgvCharacters.Rows.Count > 0)
@@ -302,12 +301,7 @@ public partial class Form1 : Form
         this.tbPlayerDescription.Text = TheGame.ThePlayer.Description;
         this.cbWeightRestrictions.Checked = TheGame.ThePlayer.bEnforceWeight;
         this.tbWeightLimit.Text = TheGame.ThePlayer.dWeightLimit.ToString();
-        this.dgvPlayerCustomProperties.Rows.Clear();
-        foreach (CustomProperty property in TheGame.ThePlayer.CustomProperties)
-        {
-            int index = this.dgvPlayerCustomProperties.Rows.Add(new string[] { property.Name, property.Value });
-            this.dgvPlayerCustomProperties.Rows[index].Tag = property;
-        }
+        this.PopulatePlayerCustomProperties();
         this.RefreshPlayerInventory();
     }
 
@@ -523,10 +517,7 @@ public partial class Form1 : Form
         this.cbSortOrderInventory.SelectedIndex = (int) TheGame.SortOrderInventory;
         this.cbSortOrderCharacters.SelectedIndex = (int) TheGame.SortOrderCharacters;
         this.cbSortOrderRoomItem.SelectedIndex = (int) TheGame.SortOrderRoomObjects;
-        foreach (StatusBarItem item in TheGame.StatusBarItems)
-        {
-            this.lbStatusBarItems.Items.Add(item.Name);
-        }
+        this.InitStatusBarList();
     }
 
     private void RefreshMedia()

@@ -12,12 +12,12 @@ namespace RagsDesigner
         private MemoryStream gameStream;
         private OpenFileDialog openGameFileDialog;
         private SaveFileDialog saveGameFileDialog;
-        private bool flag1;
-        private bool flag2;
+        private bool bItemsDragging;
+        private bool bArrayItemMouseDown;
         private bool flag3;
         private IContainer components;
         private bool flag4;
-        private bool flag5;
+        private bool bMediaDragging;
         private OpenFileDialog openMediaFileDialog;
         private ContextMenu contextMenu;
         private MenuItem contextMenuItem1;

@@ -14,11 +14,8 @@ namespace RagsDesigner
 
         private string OpenedFile = "";
 
-        private bool bItemsDragging;
-        private bool bArrayItemMouseDown;
         private int iArrayDragIndex;
         private bool bResetWindowPositions;
-        private bool bMediaDragging;
 
         public Form1()
         {
