@@ -599,8 +599,8 @@ namespace RagsDesigner
 
 
 
-                // An emptied cell (null value, as Mono gives the first cell typed into the new row) is
-                // stored as blank text in every branch.
+                // An emptied cell (null value) is stored as blank text in every branch. Mono gives null
+                // for the first value typed into the new row too; dgvMultiDimensional_UserAddedRow stores it.
                 if (temp != null)
                     switch (temp.vartype)
                     {
@@ -662,6 +662,15 @@ namespace RagsDesigner
         }
 
         
+        /// <summary>
+        /// Mono commits the first value typed into the new row while that row still reads empty, then adds the
+        /// next new row and enters it: the cell above can be read now and is stored again.
+        /// </summary>
+        private void dgvMultiDimensional_UserAddedRow(object sender, DataGridViewRowEventArgs e)
+        {
+            dgvMultiDimensional_CellValueChanged(sender, new DataGridViewCellEventArgs(dgvMultiDimensional.CurrentCell.ColumnIndex, e.Row.Index - 1));
+        }
+
         /// <summary>
         /// Keeps VarArray in step with the grid when rows are deleted.
         /// </summary>

@@ -2779,6 +2779,7 @@ namespace RagsDesigner
             dgvMultiDimensional.Name = "dgvMultiDimensional";
             dgvMultiDimensional.CellContentClick += dgvMultiDimensional_CellContentClick;
             dgvMultiDimensional.CellValueChanged += dgvMultiDimensional_CellValueChanged;
+            dgvMultiDimensional.UserAddedRow += dgvMultiDimensional_UserAddedRow;
             dgvMultiDimensional.RowsRemoved += dgvMultiDimensional_RowsRemoved_1;
             dgvMultiDimensional.MouseDown += dgvMultiDimensional_MouseDown;
             tabPage20.Text = "General";

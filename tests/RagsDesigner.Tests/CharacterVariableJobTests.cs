@@ -299,12 +299,11 @@ namespace RagsDesigner.Tests
             Assert.Equal(2, cells.ColumnCount);
             cells[0, 0].Value = "1";
             cells[1, 0].Value = "x";
-            // Typing into the new row: Mono reports the cell as emptied first.
+            // Typed into the first cell of the new row as a user's keystrokes reach the grid.
             cells.CurrentCell = cells[0, 1];
             cells.BeginEdit(false);
             cells.EditingControl.Text = "3";
             cells.EndEdit();
-            cells[0, 1].Value = "3";
             cells[1, 1].Value = "4";
             Assert.Equal(new[] { "GetDimensionWidthFrm", "GetDimensionWidthFrm", "You have entered an invalid numeric value.  It has been defaulted." }, d.Shown.Skip(2));
             Func<string> rows = () => string.Join(";", grid.VarArray.Cast<ArrayList>().Select(r => string.Join(",", r.Cast<string>())));
