@@ -74,6 +74,8 @@ namespace RagsDesigner
 			// writes the value back into the item just read, so loading an entry also rewrites its
 			// flags in order.
 			QuickMenuItem item = (QuickMenuItem) lbMenuItems.SelectedItem;
+			if (item == null)
+				return;
 			tbMenuItemName.Text = item.Name;
 			
 			if (item.bCarryable)
@@ -191,57 +193,68 @@ namespace RagsDesigner
 			{
 				groupBox1.Enabled = true;
 			}
-			((QuickMenuItem) lbMenuItems.SelectedItem).bObjects = cbObjects.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bObjects = cbObjects.Checked;
 		}
 
 		private void cbRooms_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bRooms = cbRooms.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bRooms = cbRooms.Checked;
 		}
 
 		private void cbPlayer_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bPlayer = cbPlayer.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bPlayer = cbPlayer.Checked;
 		}
 
 		private void cbCharacters_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bCharacters = cbCharacters.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bCharacters = cbCharacters.Checked;
 		}
 
 		private void cbObjectCarryable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bCarryable = cbObjectCarryable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bCarryable = cbObjectCarryable.Checked;
 		}
 
 		private void cbObjectWearable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bWearable = cbObjectWearable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bWearable = cbObjectWearable.Checked;
 		}
 
 		private void cbObjectContainer_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bContainer = cbObjectContainer.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bContainer = cbObjectContainer.Checked;
 		}
 
 		private void cbObjectOpenable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bOpenable = cbObjectOpenable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bOpenable = cbObjectOpenable.Checked;
 		}
 
 		private void cbObjectLockable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bLockable = cbObjectLockable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bLockable = cbObjectLockable.Checked;
 		}
 
 		private void cbObjectEnterable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bEnterable = cbObjectEnterable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bEnterable = cbObjectEnterable.Checked;
 		}
 
 		private void cbObjectReadable_CheckedChanged(object sender, System.EventArgs e)
 		{
-			((QuickMenuItem) lbMenuItems.SelectedItem).bReadable = cbObjectReadable.Checked;
+			if (lbMenuItems.SelectedItem != null)
+				((QuickMenuItem) lbMenuItems.SelectedItem).bReadable = cbObjectReadable.Checked;
 		}
 
 		private void btnEdit_Click(object sender, System.EventArgs e)
@@ -279,6 +292,7 @@ namespace RagsDesigner
 				
 				UpdateUI();
 			}
+			gn.Dispose();
 		}
 
 		private void tbMenuItemName_Leave(object sender, System.EventArgs e)

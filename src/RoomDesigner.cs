@@ -221,7 +221,19 @@ namespace RagsDesigner
         {
             if (ofdPicture.ShowDialog() != DialogResult.Cancel)
             {
-                picRoom.Image = Image.FromFile(ofdPicture.FileName);
+                try
+                {
+                    Image image = picRoom.Image;
+                    picRoom.Image = Image.FromFile(ofdPicture.FileName);
+                    if (image != null)
+                    {
+                        image.Dispose();
+                    }
+                }
+                catch (Exception exception)
+                {
+                    MessageBox.Show("Error loading picture " + ofdPicture.FileName + ".\r\n" + exception.Message);
+                }
             }
         }
 

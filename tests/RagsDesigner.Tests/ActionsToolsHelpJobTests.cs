@@ -245,6 +245,22 @@ namespace RagsDesigner.Tests
                 d.Click("editQuickCommandsToolStripMenuItem_Click");
                 Assert.Equal("Talk To", new Game().QuickCommands.Cast<QuickMenuItem>().Last().Name);
                 Assert.Equal(8, Form1.TheGame.QuickCommands.Count);
+
+                // With nothing selected, and then with no command left, the list and the flag boxes change nothing.
+                Then(d, f =>
+                {
+                    QuickMenuitemsFrm frm = (QuickMenuitemsFrm)f;
+                    frm.lbMenuItems.SelectedIndex = -1;
+                    while (frm.lbMenuItems.Items.Count > 0)
+                    {
+                        frm.lbMenuItems.SelectedIndex = 0;
+                        Invoke(frm, "btnDelete_Click");
+                    }
+                    Field<CheckBox>(frm, "cbRooms").Checked = true;
+                });
+                d.Click("editQuickCommandsToolStripMenuItem_Click");
+                Assert.Null(failed);
+                Assert.Empty(new Game().QuickCommands);
             }
         }
 
