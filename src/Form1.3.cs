@@ -64,11 +64,11 @@ namespace RagsDesigner
                 dgvRoomList.Rows[dgvRoomList.Rows.Count - 1].Selected = true;
 
                 System.ComponentModel.ListSortDirection direction = System.ComponentModel.ListSortDirection.Ascending;
-                // The direction is Descending for both None and Descending glyphs, and Ascending
-                // only when the column shows an Ascending glyph.
+                // The direction is Ascending for both None and Ascending glyphs, and Descending
+                // only when the column shows a Descending glyph.
                 if (dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.None)
                 {
-                    direction = System.ComponentModel.ListSortDirection.Descending;
+                    direction = System.ComponentModel.ListSortDirection.Ascending;
                 }
                 else if(dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.Descending)
                 {

@@ -225,7 +225,15 @@ namespace RagsDesigner
 		{
 			if (tvItems.SelectedNode != null)
 			{
-				((GameObject)tvItems.SelectedNode.Tag).dWeight = Convert.ToDouble(txtWeight.Text);
+				try
+				{
+					((GameObject)tvItems.SelectedNode.Tag).dWeight = Convert.ToDouble(txtWeight.Text);
+				}
+				catch
+				{
+					MessageBox.Show("Please Enter A Valid Number For Weight.");
+					txtWeight.Text = ((GameObject)tvItems.SelectedNode.Tag).dWeight.ToString();
+				}
 			}
 		}
 

@@ -322,6 +322,7 @@ namespace RagsDesigner
             catch
             {
                 MessageBox.Show("Please Enter A Valid Number For Carry Weight Limit.");
+                this.tbWeightLimit.Text = TheGame.ThePlayer.dWeightLimit.ToString();
                 this.tbWeightLimit.Focus();
                 return;
             }
@@ -387,7 +388,7 @@ namespace RagsDesigner
 
                 if (gameStream != null)
                 {
-                    if (ms.Length == gameStream.Length)
+                    if (System.Linq.Enumerable.SequenceEqual(ms.ToArray(), gameStream.ToArray()))
                         bUnsaved = false;
                 }
 
@@ -571,7 +572,7 @@ namespace RagsDesigner
 
         private void cbTimerInitiallyActive_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.dgvTimers.SelectedRows[0] != null)
+            if (this.dgvTimers.SelectedRows.Count > 0)
             {
                 ((Rags.Timer)this.dgvTimers.SelectedRows[0].Tag).Active = this.cbTimerInitiallyActive.Checked;
             }
@@ -772,6 +773,7 @@ namespace RagsDesigner
                 catch
                 {
                     MessageBox.Show("You must enter a valid number in the status width field.");
+                    this.tbStatusWidth.Text = TheGame.GetStatusBarItemByName(this.lbStatusBarItems.SelectedItem.ToString()).Width.ToString();
                     this.tbStatusWidth.Focus();
                     return;
                 }

@@ -454,6 +454,7 @@ namespace RagsDesigner
 					break;
 				}
 			}
+			insertVariableFrm.Dispose();
 			return result;
 		}
 

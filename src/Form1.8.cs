@@ -679,10 +679,11 @@ namespace RagsDesigner
             // The grid also clears its rows when the window is disposed; those delete nothing.
             GameVariable temp = Disposing ? null : tvVariables.SelectedNode.Tag as GameVariable;
 
-            for (int i = 0; temp != null && i < e.RowCount; i++)
+            for (int i = 0; temp != null && i < e.RowCount && e.RowIndex < temp.VarArray.Count; i++)
             {
                 // The same index is removed RowCount times because each removal shifts the
-                // following rows down. Removing rows 2 to 4 takes out index 2 three times.
+                // following rows down. Removing rows 2 to 4 takes out index 2 three times. A row
+                // not edited yet has no entry, so there is nothing to remove for it.
                 temp.VarArray.RemoveAt(e.RowIndex);
             }
         }
@@ -755,8 +756,14 @@ namespace RagsDesigner
 
             currentGameObject = (GameObject)binFormatter.Deserialize(mStream);
             // The clipboard copy gets a fresh identifier, so a later paste starts from this copy
-            // rather than from the selected object.
+            // rather than from the selected object. Its actions are redirected to that identifier
+            // too, so the paste redirects them to the pasted object.
             currentGameObject.UniqueIdentifier = Guid.NewGuid();
+            for (int i = 0; i < currentGameObject.Actions.Count; i++)
+            {
+                Rags.Action atemp = (Rags.Action)currentGameObject.Actions[i];
+                TheGame.RefactorAction(ref atemp, selectedObject.UniqueIdentifier.ToString(), currentGameObject.UniqueIdentifier.ToString());
+            }
 
 
             // A second copy is taken from the same stream, after the first serialized data. This
@@ -901,9 +908,9 @@ namespace RagsDesigner
             }
             finally
             {
-                // If the FileStream constructor throws, fs is still null here and this line throws
-                // a NullReferenceException that hides the original error.
-                fs.Flush(); fs.Close(); fs.Dispose();
+                // If the FileStream constructor throws, fs is still null here and the original
+                // error goes on.
+                fs?.Flush(); fs?.Close(); fs?.Dispose();
                 fs = null;
             }
         }

@@ -145,9 +145,9 @@ namespace RagsDesigner.Tests
                 Enter(d, "txtObjectDescription", "A sturdy box.");
                 Enter(d, "tbObjectPreposition", "a");
                 Enter(d, "txtWeight", "2.5");
-                Record.Exception(() => Enter(d, "txtWeight", "abc"));
+                Enter(d, "txtWeight", "abc");
                 Assert.Equal(new object[] { "a wooden box", "A sturdy box.", "a", 2.5 }, new object[] { box.sdesc, box.description, box.preposition, box.dWeight });
-                Assert.Empty(d.Shown);
+                Assert.Equal(new[] { "Please Enter A Valid Number For Weight.", "2.5" }, d.Shown.Append(d.Get<TextBox>("txtWeight").Text));
             }
         }
 
@@ -288,6 +288,8 @@ namespace RagsDesigner.Tests
                 {
                     Form1.ObjectLibrary = new ArrayList();
                     GameObject hat = Add(d, "hat");
+                    hat.Actions.Add(new Rags.Action("wear"));
+                    ((Rags.Action)hat.Actions[0]).Commands.Add(new Command { Part1 = hat.UniqueIdentifier.ToString() });
                     d.Click("addToObjectLibraryMenuItem_Click");
                     Assert.Equal("The hat has been added to the library successfully.", d.Shown.Last());
                     d.Answer(DialogResult.Yes).Name("bonnet");
@@ -307,6 +309,10 @@ namespace RagsDesigner.Tests
                     d.Click("editObjectLibraryToolStripMenuItem_Click");
                     Assert.Equal(new[] { "hat", "bonnet" }, Form1.TheGame.ObjectList.Cast<GameObject>().Select(o => o.name));
                     Assert.Single(Tree(d).Nodes.Find("bonnet", true));
+                    // The clipboard holds the last object added to the library; its paste acts on itself.
+                    d.Call("tvItems_KeyDown", null, new KeyEventArgs(Keys.V | Keys.Control));
+                    GameObject pasted = (GameObject)Form1.TheGame.ObjectList[2];
+                    Assert.Equal(pasted.UniqueIdentifier.ToString(), ((Command)((Rags.Action)pasted.Actions[0]).Commands[0]).Part1);
                 }
             }
             finally

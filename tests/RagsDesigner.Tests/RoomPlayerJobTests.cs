@@ -90,6 +90,7 @@ namespace RagsDesigner.Tests
                     d.Name("Room " + i).Click("btnAddRoom_Click");
                 d.Click("btnAddRoom_Click");
                 Assert.StartsWith("Sorry, you've reached the trial limit for rooms.", d.Shown.Last());
+                Assert.Equal(new[] { "Hall", "Room 2", "Room 3", "Room 4", "Room 5" }, d.Get<DataGridView>("dgvRoomList").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
                 Room last = (Room)Form1.TheGame.RoomList[4];
                 Assert.Equal("smell=dust", Props(last));
                 Select(d, hall);
@@ -257,6 +258,14 @@ namespace RagsDesigner.Tests
                 Set(d, "tbWeightLimit_Leave", "tbWeightLimit", "40");
                 Set(d, "tbWeightLimit_Leave", "tbWeightLimit", "4x");
                 Assert.Equal("Please Enter A Valid Number For Carry Weight Limit.", d.Shown.Last());
+                // Leaving the box for another refuses once and puts the kept limit back.
+                d.Get<TabControl>("tabControl1").SelectedIndex = 2;
+                TextBox limit = d.Get<TextBox>("tbWeightLimit");
+                limit.Focus();
+                limit.Text = "4y";
+                d.Get<TextBox>("txtPlayerName").Focus();
+                Application.DoEvents();
+                Assert.Equal(new[] { "40", "Please Enter A Valid Number For Carry Weight Limit." }, d.Shown.Skip(1).Prepend(limit.Text));
                 Player p = Form1.TheGame.ThePlayer;
                 Assert.Equal(new object[] { "Alice", "A cook.", true, true, true, 40.0 }, new object[] { p.Name, p.Description, p.bPromptForName, p.bPromptForGender, p.bEnforceWeight, p.dWeightLimit });
                 Assert.Same(rooms[1], p.StartingRoom);

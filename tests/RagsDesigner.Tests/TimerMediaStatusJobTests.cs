@@ -327,7 +327,7 @@ namespace RagsDesigner.Tests
             width.Text = "wide";
             d.Click("tbStatusWidth_Leave");
             Assert.Equal("You must enter a valid number in the status width field.", d.Shown.Last());
-            Assert.Equal(100, time.Width);
+            Assert.Equal(new object[] { 100, "100" }, new object[] { time.Width, width.Text });
             width.Text = "150";
             d.Click("tbStatusWidth_Leave");
             d.Get<CheckBox>("cbStatusItemInitiallyVisible").Checked = false;
