@@ -48,7 +48,7 @@ namespace RagsDesigner
                         }
 
                         SqlCeConnection conn = Rags.Game.GetDBConnection();
-                        // if the target group is a child of the dragged group, move the target up to the dragged group's parent first
+                        // if the target group is below the dragged group, move the target up to the dragged group's parent first
                         SqlCeCommand cmdGetParent = new SqlCeCommand("select Parent from ItemGroups where Name=@name", conn);
                         cmdGetParent.Parameters.AddWithValue("@name", NodeDraggedOnTo.Text);
                         SqlCeDataReader reader = cmdGetParent.ExecuteReader();
@@ -57,10 +57,21 @@ namespace RagsDesigner
                         {
                             TargetParent = reader.GetString(0);
                         }
+                        reader.Close();
+                        // The target's parents are followed up to the root, so a target anywhere
+                        // below the dragged group is found, not only a direct child.
+                        while (TargetParent != string.Empty && !TargetParent.Equals(tvItems.SelectedNode.Text))
+                        {
+                            cmdGetParent = new SqlCeCommand("select Parent from ItemGroups where Name=@name", conn);
+                            cmdGetParent.Parameters.AddWithValue("@name", TargetParent);
+                            reader = cmdGetParent.ExecuteReader();
+                            TargetParent = reader.Read() ? reader.GetString(0) : string.Empty;
+                            reader.Close();
+                        }
                         // Without this step the drop would make a loop in the group tree. If the
-                        // target's parent is the dragged group, the target is first lifted to the
-                        // dragged group's parent. For example, with A holding B, dropping A on B
-                        // first moves B up to A's old parent, then puts A under B.
+                        // target is below the dragged group, the target is first lifted to the
+                        // dragged group's parent. For example, with A holding B and B holding C,
+                        // dropping A on C first moves C up to A's old parent, then puts A under C.
                         if (TargetParent.Equals(tvItems.SelectedNode.Text))
                         {
                             SqlCeCommand cmdGetDraggedParent = new SqlCeCommand("select Parent from ItemGroups where Name=@name", conn);
@@ -71,6 +82,7 @@ namespace RagsDesigner
                             {
                                 DraggedParent = reader.GetString(0);
                             }
+                            reader.Close();
                             SqlCeCommand cmdMoveUp = new SqlCeCommand("update ItemGroups set Parent=@Parent\r\n" +
                                 "                            where Name=@name", conn);
                             cmdMoveUp.Parameters.AddWithValue("@parent", DraggedParent);
@@ -218,10 +230,12 @@ namespace RagsDesigner
             "                    where Name=@name", conn);
             findExistingGroup.Parameters.AddWithValue("@name", GroupName);
             SqlCeDataReader reader = findExistingGroup.ExecuteReader();
+            bool GroupExists = reader.Read();
+            reader.Close();
 
             // Group names must be unique. Parents and the GroupName of items are stored as plain
             // names, so a duplicate would make every link to that name point at two groups.
-            if(reader.Read())
+            if(GroupExists)
             {
                 MessageBox.Show("Sorry, a group with that name already exists.  Please use a different name.");
                 return;
@@ -477,7 +491,7 @@ namespace RagsDesigner
                         }
 
                         SqlCeConnection conn = Rags.Game.GetDBConnection();
-                        // if the target group is a child of the dragged group, move the target up to the dragged group's parent first
+                        // if the target group is below the dragged group, move the target up to the dragged group's parent first
                         SqlCeCommand cmdGetParent = new SqlCeCommand("select Parent from VariableGroups where Name=@name", conn);
                         cmdGetParent.Parameters.AddWithValue("@name", NodeDraggedOnTo.Text);
                         SqlCeDataReader reader = cmdGetParent.ExecuteReader();
@@ -486,10 +500,21 @@ namespace RagsDesigner
                         {
                             TargetParent = reader.GetString(0);
                         }
+                        reader.Close();
+                        // The target's parents are followed up to the root, so a target anywhere
+                        // below the dragged group is found, not only a direct child.
+                        while (TargetParent != string.Empty && !TargetParent.Equals(tvVariables.SelectedNode.Text))
+                        {
+                            cmdGetParent = new SqlCeCommand("select Parent from VariableGroups where Name=@name", conn);
+                            cmdGetParent.Parameters.AddWithValue("@name", TargetParent);
+                            reader = cmdGetParent.ExecuteReader();
+                            TargetParent = reader.Read() ? reader.GetString(0) : string.Empty;
+                            reader.Close();
+                        }
                         // Without this step the drop would make a loop in the group tree. If the
-                        // target's parent is the dragged group, the target is first lifted to the
-                        // dragged group's parent. For example, with A holding B, dropping A on B
-                        // first moves B up to A's old parent, then puts A under B.
+                        // target is below the dragged group, the target is first lifted to the
+                        // dragged group's parent. For example, with A holding B and B holding C,
+                        // dropping A on C first moves C up to A's old parent, then puts A under C.
                         if (TargetParent.Equals(tvVariables.SelectedNode.Text))
                         {
                             SqlCeCommand cmdGetDraggedParent = new SqlCeCommand("select Parent from VariableGroups where Name=@name", conn);
@@ -500,6 +525,7 @@ namespace RagsDesigner
                             {
                                 DraggedParent = reader.GetString(0);
                             }
+                            reader.Close();
                             SqlCeCommand cmdMoveUp = new SqlCeCommand("update VariableGroups set Parent=@Parent\r\n" +
                                 "                            where Name=@name", conn);
                             cmdMoveUp.Parameters.AddWithValue("@parent", DraggedParent);

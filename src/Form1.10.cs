@@ -23,15 +23,17 @@ namespace RagsDesigner
 		/// </summary>
 		private void CopyResourceToFolder(string resourceName, string targetFolder)
 		{
-			Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RagsDesigner.Resources." + resourceName);
-			FileStream fileStream = new FileStream(Path.Combine(targetFolder, resourceName), FileMode.Create);
-			// The extra byte is never written; the Length - 1 in the two calls below depends on
-			// it.
-			byte[] array = new byte[manifestResourceStream.Length + 1L];
-			manifestResourceStream.Read(array, 0, array.Length - 1);
-			fileStream.Write(array, 0, array.Length - 1);
-			fileStream.Flush();
-			fileStream.Close();
+			using(Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RagsDesigner.Resources." + resourceName))
+			using(FileStream fileStream = new FileStream(Path.Combine(targetFolder, resourceName), FileMode.Create))
+			{
+				// The extra byte is never written; the Length - 1 in the two calls below depends on
+				// it.
+				byte[] array = new byte[manifestResourceStream.Length + 1L];
+				manifestResourceStream.Read(array, 0, array.Length - 1);
+				fileStream.Write(array, 0, array.Length - 1);
+				fileStream.Flush();
+				fileStream.Close();
+			}
 		}
 
 		/// <summary>
@@ -137,13 +139,12 @@ namespace RagsDesigner
 					    		var sqlCeCommand = new SqlCeCommand("select Data from Media where \r\n                            Name=@Name", dbconnection);
 								sqlCeCommand.Parameters.AddWithValue("@Name", entry.TheName);
 								var sqlCeDataReader = sqlCeCommand.ExecuteReader();
+								// A picture with no row in the Media table gets no file.
 								if(sqlCeDataReader.Read())
 								{
 									pictureData = (byte[])sqlCeDataReader["Data"];
+									File.WriteAllBytes(Path.Combine(imagesFolder, entry.TheName), pictureData);
 								}
-								// pictureData is declared outside the loop, so if no row is found
-								// it still holds whatever value it had before.
-								File.WriteAllBytes(Path.Combine(imagesFolder, entry.TheName), pictureData);
 								sqlCeDataReader.Close();
 								sqlCeDataReader.Dispose();
 								sqlCeCommand.Dispose();
@@ -244,10 +245,9 @@ namespace RagsDesigner
 								clothingZonesJson += ",";
 							}
 							count++;
-							// Clothing zone names are wrapped in double quotes with no escaping,
-							// so a zone name that contains a quote ends up inside the quoted
-							// string as is.
-							clothingZonesJson = clothingZonesJson + "\"" + arg + "\"";
+							// Clothing zone names are wrapped in double quotes, with backslashes
+							// and quotes in the name escaped.
+							clothingZonesJson = clothingZonesJson + "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 						}
 						clothingZonesJson += "]";
 						// Game.js is GameScriptHeader, then GameDataFormat with the 19 arguments below
@@ -289,8 +289,12 @@ namespace RagsDesigner
 				SqlCeConnection dbconnection = Rags.Game.GetDBConnection();
 				SqlCeCommand sqlCeCommand = new SqlCeCommand("select Name from MediaGroups\r\n                    where Name=@name", dbconnection);
 				sqlCeCommand.Parameters.AddWithValue("@name", groupName);
-				var sqlCeDataReader = sqlCeCommand.ExecuteReader();
-				if(!sqlCeDataReader.Read())
+				// Before the game has a database there are no groups to look up.
+				var sqlCeDataReader = dbconnection == null ? null : sqlCeCommand.ExecuteReader();
+				bool groupExists = sqlCeDataReader != null && sqlCeDataReader.Read();
+				sqlCeDataReader?.Close();
+				sqlCeCommand.Dispose();
+				if(!groupExists)
 				{
 					var selectedNode = tvMedia.SelectedNode;
 					if(selectedNode != null)
@@ -328,6 +332,12 @@ namespace RagsDesigner
 						MessageBox.Show("The game must be created before we can proceed.  Please select a filename.");
 						this.saveToolStripMenuItem_Click(null, null);
 						dbconnection = Rags.Game.GetDBConnection();
+						// A cancelled save leaves no database, so the group is not added.
+						if(dbconnection == null)
+						{
+							LoadMediaTreeView();
+							return;
+						}
 					}
 					var sqlCeCommand2 = new SqlCeCommand("insert into MediaGroups (Name,Parent)\r\n                            values (@name,@parent)", dbconnection);
 					sqlCeCommand2.Parameters.AddWithValue("@name", groupName);
@@ -409,10 +419,20 @@ namespace RagsDesigner
 						{
 							targetParent = sqlCeDataReader.GetString(0);
 						}
-						// If the target is currently a child of the dragged group, the target
-						// first takes the dragged group's parent. Without this, the two groups
-						// would end up as each other's parent and the pair would drop out of the
-						// tree.
+						sqlCeDataReader.Close();
+						// The target's parents are followed up to the top level, so a target
+						// anywhere below the dragged group is found, not only a direct child.
+						while(targetParent != string.Empty && !targetParent.Equals(this.tvMedia.SelectedNode.Text))
+						{
+							sqlCeCommand = new SqlCeCommand("select Parent from MediaGroups where Name=@name", sqlCeConnection);
+							sqlCeCommand.Parameters.AddWithValue("@name", targetParent);
+							sqlCeDataReader = sqlCeCommand.ExecuteReader();
+							targetParent = sqlCeDataReader.Read() ? sqlCeDataReader.GetString(0) : string.Empty;
+							sqlCeDataReader.Close();
+						}
+						// If the target is currently below the dragged group, the target first
+						// takes the dragged group's parent. Without this, the groups would end up
+						// in a loop of parents and would drop out of the tree.
 						if(targetParent.Equals(this.tvMedia.SelectedNode.Text))
 						{
 							sqlCeCommand = new SqlCeCommand("select Parent from MediaGroups where Name=@name", sqlCeConnection);
@@ -423,6 +443,7 @@ namespace RagsDesigner
 							{
 								selectedParent = sqlCeDataReader.GetString(0);
 							}
+							sqlCeDataReader.Close();
 							var sqlCeCommand4 = new SqlCeCommand("update MediaGroups set Parent=@Parent\r\n                            where Name=@name", sqlCeConnection);
 							sqlCeCommand4.Parameters.AddWithValue("@parent", selectedParent);
 							sqlCeCommand4.Parameters.AddWithValue("@name", treeNode.Text);

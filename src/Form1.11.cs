@@ -30,7 +30,7 @@ namespace RagsDesigner
 
         private void insertRowToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            DataGridViewRow DGRow = dgvMultiDimensional.SelectedRows[0];
+            DataGridViewRow DGRow = dgvMultiDimensional.SelectedRows.Count > 0 ? dgvMultiDimensional.SelectedRows[0] : null;
             if (DGRow != null)
             {
                 int iRow = DGRow.Index;
@@ -81,6 +81,10 @@ namespace RagsDesigner
             }
             catch (Exception Ex)
             {
+                if (!File.Exists(OpenedFile) && File.Exists(OpenedFile + ".bak"))
+                {
+                    File.Move(OpenedFile + ".bak", OpenedFile);
+                }
                 MessageBox.Show(Ex.Message);
             }
             finally

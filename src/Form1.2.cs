@@ -3,10 +3,13 @@ namespace RagsDesigner;
 using Rags;
 using RagsDesigner.Properties;
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
 using System.Threading;
@@ -30,6 +33,8 @@ public partial class Form1 : Form
 
     private void OpenGame(string filename)
     {
+        Game previousGame = TheGame;
+        string previousDBName = Game.DBName;
         this.openGameFileDialog.FileName = filename;
         bool flag = false;
         try
@@ -62,7 +67,9 @@ public partial class Form1 : Form
             TheGame = null;
             try
             {
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter {
+                    Binder = new OldGameBinder()
+                };
                 TheGame = (Game) formatter.Deserialize(inStream);
                 theStream.Close();
                 theStream.Dispose();
@@ -77,7 +84,10 @@ public partial class Form1 : Form
             }
             catch
             {
-                TheGame = null;
+                // The game that was open stays open, with its database and file name.
+                TheGame = previousGame;
+                Game.DBName = previousDBName;
+                this.openGameFileDialog.FileName = this.OpenedFile;
                 MessageBox.Show("Sorry, This RAGS Game file is unreadable.", "Unreadable game");
                 return;
             }
@@ -335,21 +345,15 @@ public partial class Form1 : Form
             {
                 this.CreateBackupFile();
                 Cursor.Current = Cursors.WaitCursor;
-                try
+                TheGame.UpdateDatabase();
+                DateTime now = DateTime.Now;
+                while (!Game.bDoneWithWaitDlg)
                 {
-                    TheGame.UpdateDatabase();
-                    DateTime now = DateTime.Now;
-                    while (!Game.bDoneWithWaitDlg)
+                    Application.DoEvents();
+                    if ((DateTime.Now - now).Seconds > 30)
                     {
-                        Application.DoEvents();
-                        if ((DateTime.Now - now).Seconds > 30)
-                        {
-                            Game.bDoneWithWaitDlg = true;
-                        }
+                        Game.bDoneWithWaitDlg = true;
                     }
-                }
-                catch
-                {
                 }
                 this.Text = "Rags Designer - " + this.OpenedFile;
             }
@@ -398,8 +402,8 @@ public partial class Form1 : Form
                 }
                 else
                 {
-                    File.Copy(Game.DBName, this.OpenedFile, true);
                     Game.TheCon.Close();
+                    File.Copy(Game.DBName, this.OpenedFile, true);
                     Game.DBName = this.OpenedFile;
                 }
                 TheGame.UpdateDatabase();
@@ -496,7 +500,13 @@ public partial class Form1 : Form
         this.dgvRoomList_SelectionChanged(null, null);
         if (TheGame.ThePlayer.StartingRoom != null)
         {
-            this.cbPlayerStartRoom.SelectedItem = TheGame.ThePlayer.StartingRoom.Name;
+            foreach (RoomComboItem item4 in this.cbPlayerStartRoom.Items)
+            {
+                if (item4.UniqueID == TheGame.ThePlayer.StartingRoom.UniqueID)
+                {
+                    this.cbPlayerStartRoom.SelectedItem = item4;
+                }
+            }
         }
     }
 
@@ -715,6 +725,8 @@ public partial class Form1 : Form
                 TreeNode node = parentNode.Nodes.Add(reader["Name"].ToString(), reader["Name"].ToString(), 3, 3);
                 this.RefreshParentGroup(ref node, groupType);
             }
+            reader.Close();
+            command.Dispose();
         }
         catch
         {
@@ -772,5 +784,26 @@ public partial class Form1 : Form
             this.cbBackGroundMusic.Items.Add(((GamePicture) TheGame.PictureList[i]).TheName);
         }
         this.cbBackGroundMusic.SelectedItem = TheGame.bgMusic;
+    }
+
+    /// <summary>
+    /// Binds the types named in an old-format game file: the game model's own types and the framework
+    /// types its fields hold. Any other type makes the file unreadable.
+    /// </summary>
+    private sealed class OldGameBinder : SerializationBinder
+    {
+        private static readonly Type[] FrameworkTypes = new Type[] {
+            typeof(ArrayList), typeof(List<CustomProperty>), typeof(Guid), typeof(Font), typeof(FontStyle), typeof(GraphicsUnit), typeof(Bitmap)
+        };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if ((type == null) || ((type.Assembly != typeof(Game).Assembly) && (Array.IndexOf(FrameworkTypes, type) < 0)))
+            {
+                throw new SerializationException("Type " + typeName + " is not part of a game.");
+            }
+            return type;
+        }
     }
 }

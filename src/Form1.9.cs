@@ -146,6 +146,8 @@ namespace RagsDesigner
             {
                 data = (byte[]) dr["Data"];
             }
+            dr.Close();
+            cmd.Dispose();
 
             File.WriteAllBytes(saveToDiskFileDialog.FileName, data);
         }
@@ -694,7 +696,7 @@ namespace RagsDesigner
 
             // The property is edited through the row Tag, which is the same instance the character
             // holds.
-            var prop = dgvCharProperties.SelectedRows[0].Tag as CustomProperty;
+            var prop = dgvCharProperties.SelectedRows.Count > 0 ? dgvCharProperties.SelectedRows[0].Tag as CustomProperty : null;
             if (prop == null)
                 return;
 
@@ -708,7 +710,7 @@ namespace RagsDesigner
             if (ch == null)
                 return;
 
-            var prop = dgvCharProperties.SelectedRows[0].Tag as CustomProperty;
+            var prop = dgvCharProperties.SelectedRows.Count > 0 ? dgvCharProperties.SelectedRows[0].Tag as CustomProperty : null;
             if (prop == null)
                 return;
 

@@ -181,6 +181,10 @@ namespace RagsDesigner.Tests
             Set<TextBox>("tbCharPropValue", "grumpy");
             d.Click("btnCharUpdateProperty_Click");
             Assert.Equal(new[] { "happy", "grumpy" }, Chars.Select(c => c.CustomProperties.Single().Value));
+            // The grid is filled again with no row selected: the buttons then do nothing.
+            d.Click("btnCharUpdateProperty_Click");
+            d.Click("btnCharDeleteProperty_Click");
+            Assert.Equal(new[] { "happy", "grumpy" }, Chars.Select(c => c.CustomProperties.Single().Value));
             props.Rows[0].Selected = true;
             d.Answer(DialogResult.Yes);
             d.Click("btnCharDeleteProperty_Click");
@@ -316,6 +320,11 @@ namespace RagsDesigner.Tests
             d.Call("cmDgvMultiDim_Opening", null, new CancelEventArgs());
             d.Click("insertRowToolStripMenuItem_Click");
             Assert.Equal("1,0;,;3,4", rows());
+            // Opened below the rows, the menu leaves no row selected and Insert Row does nothing.
+            Cursor.Position = cells.PointToScreen(new Point(2, cells.Height - 2));
+            d.Call("cmDgvMultiDim_Opening", null, new CancelEventArgs());
+            d.Click("insertRowToolStripMenuItem_Click");
+            Assert.Equal("1,0;,;3,4", rows());
             cells.ClearSelection();
             cells.Rows[0].Selected = true;
             d.Click("deleteRowToolStripMenuItem_Click");
@@ -354,6 +363,14 @@ namespace RagsDesigner.Tests
             tree = d.Get<TreeView>("tvVariables");
             Assert.Equal(new[] { "name", "Stats" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal("Stats\\Inner\\score", tree.Nodes.Find("score", true)[0].FullPath);
+
+            // A group dropped on a group two levels below it: that group moves up to take its place.
+            Var("Inner");
+            Add("toolStripMenuItem13_Click", "Deep");
+            tree.ExpandAll();
+            Var("Stats");
+            d.Call("tvVariables_DragDrop", null, Drop("tvVariables", tree, tree.Nodes.Find("Deep", true)[0].Bounds));
+            Assert.Equal("Deep\\Stats\\Inner\\score", tree.Nodes.Find("score", true)[0].FullPath);
         }
 
         [Fact]

@@ -141,6 +141,13 @@ namespace RagsDesigner.Tests
                 Assert.Equal(2, d.Get<DataGridView>("dgvRoomList").Rows.Count);
                 Assert.Equal("Second", Form1.TheGame.Title);
                 Assert.Equal(2, d.Shown.Count);
+
+                // A save that cannot write the game (its file emptied meanwhile) says so and does not mark it saved.
+                File.WriteAllText(file, "");
+                d.Form.Text = "";
+                d.Click("saveToolStripMenuItem_Click");
+                Assert.StartsWith("Error saving file " + file, d.Shown.Last());
+                Assert.Equal("", d.Form.Text);
             }
         }
 
@@ -225,6 +232,21 @@ namespace RagsDesigner.Tests
                 Assert.Empty(d.Shown);
                 Assert.Equal("Old castle", d.Get<TextBox>("txtGameTitle").Text);
                 Assert.Equal("Keep", d.Get<DataGridView>("dgvRoomList").Rows[0].Cells[0].Value);
+
+                // An unreadable file leaves the open game open: an old-format file holding a type that is no
+                // part of a game, or a file of another kind.
+                string other = Path.Combine(dir, "other.rag");
+                old.RoomGroups.Add(new Version(1, 2));
+                data = new MemoryStream();
+                new BinaryFormatter().Serialize(data, old);
+                EncDec.Encrypt(data, other, d.Get<string>("sOldIV"));
+                d.Call("OpenGame", other);
+                File.WriteAllText(other, "Not a game");
+                d.Call("OpenGame", other);
+                Assert.Equal(Enumerable.Repeat("Sorry, This RAGS Game file is unreadable.", 2), d.Shown);
+                Type(d, "txtGameTitle", "New castle", "txtGameTitle_Leave");
+                d.Click("saveToolStripMenuItem_Click");
+                Assert.Equal("New castle", new Game(file).Title);
             }
         }
 

@@ -374,6 +374,12 @@ namespace RagsDesigner.Tests
                     Assert.Equal(new[] { "coin" }, Texts(d.Get<ListBox>("lbContainedObjects").Items));
                     Assert.Equal("red", d.Get<DataGridView>("dgvObjectProperties").Rows[0].Cells[1].Value);
                     Assert.Equal("Open", d.Get<ActionControl>("ObjectActions").tvActionsConditions.Nodes[0].Text);
+
+                    // A group dropped on a group two levels below it: that group moves up to take its place.
+                    Select(d, "Treasure");
+                    d.Name("Deep").Click("menuItem_8_Click");
+                    DragInTree(d, "Gems", "Deep");
+                    Assert.Equal("Deep\\Gems\\Treasure", Node(d, "Treasure").FullPath);
                 }
             }
             finally

@@ -284,6 +284,13 @@ namespace RagsDesigner.Tests
         public void MediaGroupsAreAddedNestedFilledByDragAndRemoved()
         {
             using Designer d = new Designer();
+            // A group added to a game not yet saved asks for a file first.
+            string first = Path.Combine(dir, "first.rag");
+            d.Name("Sounds").Answer(DialogResult.OK);
+            Choose(d, "saveGameFileDialog", first);
+            d.Click("addGroupToolStripMenuItem_Click");
+            Assert.Equal(first, Game.DBName);
+            Assert.NotNull(Node(d, "Sounds"));
             MediaGame(d);
             TreeView tree = d.Get<TreeView>("tvMedia");
             tree.SelectedNode = null;
@@ -303,6 +310,15 @@ namespace RagsDesigner.Tests
             GamePicture bell = G.GetGamePictureByName("bell.wav");
             Assert.Equal("Chimes", bell.GroupName);
             Assert.Equal("Chimes", Node(d, "bell.wav").Parent.Text);
+
+            // A group dropped on a group two levels below it: that group moves up to take its place.
+            Pick(d, "Chimes");
+            d.Name("Bells");
+            d.Click("addGroupToolStripMenuItem_Click");
+            tree.ExpandAll();
+            Pick(d, "Sounds");
+            d.Call("tvMedia_DragDrop", tree, Drop(d, "Bells"));
+            Assert.Equal("Bells\\Sounds\\Chimes", Node(d, "Chimes").FullPath);
 
             Pick(d, "Chimes");
             d.Answer(DialogResult.Yes);
