@@ -403,7 +403,10 @@ public partial class Form1 : Form
                 else
                 {
                     Game.TheCon.Close();
-                    File.Copy(Game.DBName, this.OpenedFile, true);
+                    if (Game.DBName != this.OpenedFile)
+                    {
+                        File.Copy(Game.DBName, this.OpenedFile, true);
+                    }
                     Game.DBName = this.OpenedFile;
                 }
                 TheGame.UpdateDatabase();

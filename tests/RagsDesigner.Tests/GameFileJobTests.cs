@@ -142,6 +142,13 @@ namespace RagsDesigner.Tests
                 Assert.Equal("Second", Form1.TheGame.Title);
                 Assert.Equal(2, d.Shown.Count);
 
+                // Save As onto the open game's own file saves it there.
+                Type(d, "txtGameTitle", "Third", "txtGameTitle_Leave");
+                d.Set("saveGameFileDialog", new SaveFileDialog { FileName = file });
+                d.Answer(DialogResult.None, f => f.BeginInvoke((MethodInvoker)(() => Press(f, "Save")))).Answer(DialogResult.Yes);
+                d.Click("saveAsToolStripMenuItem_Click");
+                Assert.Equal("Third", new Game(file).Title);
+
                 // A save that cannot write the game (its file emptied meanwhile) says so and does not mark it saved.
                 File.WriteAllText(file, "");
                 d.Form.Text = "";
