@@ -672,10 +672,12 @@ namespace RagsDesigner
             "                    where Name=@name", conn);
             findExistingGroup.Parameters.AddWithValue("@name", GroupName);
             SqlCeDataReader reader = findExistingGroup.ExecuteReader();
+            bool GroupExists = reader.Read();
+            reader.Close();
 
             // Group names must be unique. Parents and the GroupName of variables are stored as
             // plain names, so a duplicate would make every link to that name point at two groups.
-            if (reader.Read())
+            if (GroupExists)
             {
                 MessageBox.Show("Sorry, a group with that name already exists.  Please use a different name.");
                 return;

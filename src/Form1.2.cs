@@ -345,15 +345,23 @@ public partial class Form1 : Form
             {
                 this.CreateBackupFile();
                 Cursor.Current = Cursors.WaitCursor;
-                TheGame.UpdateDatabase();
-                DateTime now = DateTime.Now;
-                while (!Game.bDoneWithWaitDlg)
+                try
                 {
-                    Application.DoEvents();
-                    if ((DateTime.Now - now).Seconds > 30)
+                    TheGame.UpdateDatabase();
+                    DateTime now = DateTime.Now;
+                    while (!Game.bDoneWithWaitDlg)
                     {
-                        Game.bDoneWithWaitDlg = true;
+                        Application.DoEvents();
+                        if ((DateTime.Now - now).Seconds > 30)
+                        {
+                            Game.bDoneWithWaitDlg = true;
+                        }
                     }
+                }
+                catch
+                {
+                    // A failed update is shown below, and the title is not marked saved.
+                    throw;
                 }
                 this.Text = "Rags Designer - " + this.OpenedFile;
             }
