@@ -153,7 +153,7 @@ namespace RagsDesigner
 			}
 		}
 
-		private void IgnoreSortCompare(object sender, DataGridViewSortCompareEventArgs e)
+		private void dgvMultimedia_SortCompare(object sender, DataGridViewSortCompareEventArgs e)
 		{
 		}
 
@@ -369,7 +369,7 @@ namespace RagsDesigner
 				{
 					num = textBox.SelectionStart;
 				}
-				string text = insertVariableToolStripMenuItem();
+				string text = ShowInsertVariableDialog();
 				// An empty result means the dialog was cancelled or nothing was selected, so the
 				// text is left unchanged.
 				bool flag4 = text != string.Empty;
@@ -395,7 +395,7 @@ namespace RagsDesigner
 		/// <summary>
 		/// Shows the insert-variable dialog and returns the chosen token, or an empty string.
 		/// </summary>
-		public string insertVariableToolStripMenuItem()
+		public string ShowInsertVariableDialog()
 		{
 			string result = string.Empty;
 			InsertVariableFrm insertVariableFrm = new InsertVariableFrm(ref TheGame);
@@ -468,7 +468,7 @@ namespace RagsDesigner
 				if (flag2)
 				{
 					int selectionStart = richTextBox.SelectionStart;
-					string text = insertVariableToolStripMenuItem();
+					string text = ShowInsertVariableDialog();
 					bool flag3 = text != string.Empty;
 					if (flag3)
 					{

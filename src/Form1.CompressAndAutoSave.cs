@@ -111,11 +111,11 @@ namespace RagsDesigner
 
         private void ApplyAutoSaveSettings()
         {
-            timer2.Enabled = bUseAutoSave;
-            timer2.Interval = iAutoSaveMinutes * 60000;
+            autoSaveTimer.Enabled = bUseAutoSave;
+            autoSaveTimer.Interval = iAutoSaveMinutes * 60000;
         }
 
-        private void timer_1_Tick(object sender, EventArgs e)
+        private void autoSaveTimer_Tick(object sender, EventArgs e)
         {
             if (TheGame != null)
             {

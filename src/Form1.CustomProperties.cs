@@ -283,7 +283,7 @@ namespace RagsDesigner
                     // The caret position is read before the picker opens, since the dialog may
                     // move focus.
                     int ipos = box.SelectionStart;
-                    string var = insertVariableToolStripMenuItem();
+                    string var = ShowInsertVariableDialog();
                     if (var != string.Empty)
                         box.Text = box.Text.Insert(ipos, var);
                 }
@@ -298,7 +298,7 @@ namespace RagsDesigner
                 if (box != null)
                 {
                     int ipos = box.SelectionStart;
-                    string var = insertVariableToolStripMenuItem();
+                    string var = ShowInsertVariableDialog();
                     if (var != string.Empty)
                         box.Text = box.Text.Insert(ipos, var);
                 }

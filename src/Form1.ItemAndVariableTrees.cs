@@ -197,7 +197,7 @@ namespace RagsDesigner
                 }
             }
         }
-        private void menuItem_8_Click(System.Object sender, System.EventArgs e)
+        private void addGroupMenuItem_Click(System.Object sender, System.EventArgs e)
         {
             GetNameFrm GetItemName = new GetNameFrm( "Enter Group Name:" );
             if (GetItemName.ShowDialog() != DialogResult.OK)
@@ -294,7 +294,7 @@ namespace RagsDesigner
             // The tree is rebuilt from the database, which replaces the node added above.
             RefreshItemsList();
         }
-        private void menuItem_9_Click(System.Object sender, System.EventArgs e)
+        private void removeGroupMenuItem_Click(System.Object sender, System.EventArgs e)
         {
             // Only group nodes, which have a null Tag, can be removed here, and only after the
             // user confirms.

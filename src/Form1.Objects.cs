@@ -87,7 +87,7 @@ namespace RagsDesigner
 			RefreshItemsList();
 		}
 
-		private void IgnoredEvent(object sender, EventArgs e)
+		private void txtObjectName_TextChanged(object sender, EventArgs e)
 		{
 		}
 
@@ -133,7 +133,7 @@ namespace RagsDesigner
 			}
 		}
 
-		private void IgnoredPaint(object sender, PaintEventArgs e)
+		private void picPreview_Paint(object sender, PaintEventArgs e)
 		{
 		}
 
@@ -603,7 +603,7 @@ namespace RagsDesigner
 			((GameObject)tvItems.SelectedNode.Tag).bLocked = true;
 		}
 
-		private void IgnoredEvent2(object sender, EventArgs e)
+		private void lbContainedObjects_SelectedIndexChanged(object sender, EventArgs e)
 		{
 		}
 

@@ -493,9 +493,9 @@ namespace RagsDesigner
         }
 
         /// <summary>
-        /// Does nothing. It can be bound to any event that needs a handler with no effect.
+        /// Does nothing.
         /// </summary>
-        private void NoOpEventHandler(object sender, EventArgs e)
+        private void ActiveExitWest_CheckedChanged(object sender, EventArgs e)
         {
         }
 

@@ -168,10 +168,10 @@ namespace RagsDesigner
         }
 
         /// <summary>
-        /// Builds the game check report. bool_7 controls whether a clean result is shown; when
+        /// Builds the game check report. bShowCleanResult controls whether a clean result is shown; when
         /// errors are found the report is always shown.
         /// </summary>
-        private void StartVerification(bool bool_7)
+        private void StartVerification(bool bShowCleanResult)
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("Current errors detected in your rags game:\r\n");
@@ -194,7 +194,7 @@ namespace RagsDesigner
             if (stringBuilder.Length == 44)
             {
                 stringBuilder.Append("No Serious Errors Detected.");
-                if (bool_7)
+                if (bShowCleanResult)
                 {
                     MessageBox.Show(stringBuilder.ToString(), "Game Check");
                 }
@@ -231,11 +231,11 @@ namespace RagsDesigner
                 // Any other choice leaves the new Game as created by its constructor.
                 if (newGameFrm.radioButton2.Checked)
                 {
-                    method_55();
+                    CreateTwoRoomGame();
                 }
                 else if (newGameFrm.radioButton3.Checked)
                 {
-                    method_56();
+                    CreateFourRoomGame();
                 }
                 // UpdateUIFromGame runs after a template fills TheGame, so the UI loads the
                 // finished rooms.
@@ -249,7 +249,7 @@ namespace RagsDesigner
         /// Two room template. Each link is made in both directions with both exits active, so the
         /// player can walk north and then back south.
         /// </summary>
-        private void method_55()
+        private void CreateTwoRoomGame()
         {
             Room room = new Room();
             room.Description = "Beginning test room.";
@@ -275,7 +275,7 @@ namespace RagsDesigner
         /// Four room template. The start room leads north to a hub room, which has west and east
         /// exits to two more rooms. Every exit has a matching return exit.
         /// </summary>
-        private void method_56()
+        private void CreateFourRoomGame()
         {
             TheGame.Title = "Simple four room game";
             TheGame.OpeningMessage = "This is a simple four room game demonstration.";
@@ -326,11 +326,11 @@ namespace RagsDesigner
                 {
                     if (newGameFrm.radioButton2.Checked)
                     {
-                        method_55();
+                        CreateTwoRoomGame();
                     }
                     else if (newGameFrm.radioButton3.Checked)
                     {
-                        method_56();
+                        CreateFourRoomGame();
                     }
                 }
                 displayNewGameDialogAtStartupToolStripMenuItem.Checked = newGameFrm.checkBox1.Checked;
@@ -339,7 +339,7 @@ namespace RagsDesigner
             UpdateUIFromGame();
         }
 
-        private void method_57(object sender, EventArgs e)
+        private void lbCharacterInventory_SelectedIndexChanged(object sender, EventArgs e)
         {
         }
 
@@ -590,7 +590,7 @@ namespace RagsDesigner
             }
         }
 
-        private void menuItem_2_Click(object sender, EventArgs e)
+        private void renameObjectMenuItem_Click(object sender, EventArgs e)
         {
             GameObject gameObject = (GameObject)tvItems.SelectedNode.Tag;
             if (gameObject != null)

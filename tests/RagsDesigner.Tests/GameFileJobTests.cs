@@ -63,7 +63,7 @@ namespace RagsDesigner.Tests
                 d.Call("LoadUserPreferences");
                 Assert.Equal(new Point(40, 30), d.Form.Location);
                 Assert.Equal(new Size(900, 640), d.Form.Size);
-                System.Windows.Forms.Timer autoSave = d.Get<System.Windows.Forms.Timer>("timer2");
+                System.Windows.Forms.Timer autoSave = d.Get<System.Windows.Forms.Timer>("autoSaveTimer");
                 Assert.True(autoSave.Enabled);
                 Assert.Equal(7 * 60000, autoSave.Interval);
                 ToolStripMenuItem option = d.Get<ToolStripMenuItem>("displayNewGameDialogAtStartupToolStripMenuItem");
@@ -340,12 +340,12 @@ namespace RagsDesigner.Tests
                     Press(f, "OK");
                 });
                 d.Click("autoSaveSettingsToolStripMenuItem_Click");
-                System.Windows.Forms.Timer autoSave = d.Get<System.Windows.Forms.Timer>("timer2");
+                System.Windows.Forms.Timer autoSave = d.Get<System.Windows.Forms.Timer>("autoSaveTimer");
                 Assert.True(autoSave.Enabled);
                 Assert.Equal(3 * 60000, autoSave.Interval);
 
                 Type(d, "txtGameTitle", "Saved by the timer", "txtGameTitle_Leave");
-                d.Click("timer_1_Tick");
+                d.Click("autoSaveTimer_Tick");
                 New(d, f => f.radioButton1);
                 d.Call("OpenGame", file);
                 Assert.Equal("Saved by the timer", Form1.TheGame.Title);

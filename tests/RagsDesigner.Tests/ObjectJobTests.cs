@@ -100,7 +100,7 @@ namespace RagsDesigner.Tests
             {
                 GameObject lamp = Add(d, "lamp");
                 d.Name("lantern");
-                d.Click("menuItem_2_Click");
+                d.Click("renameObjectMenuItem_Click");
                 Assert.Equal("lantern", lamp.name);
                 Assert.Same(lamp, Tree(d).SelectedNode.Tag);
                 d.Answer(DialogResult.Yes);
@@ -346,7 +346,7 @@ namespace RagsDesigner.Tests
                     foreach (string selected in new[] { null, "Treasure", null, null })
                     {
                         Tree(d).SelectedNode = selected == null ? null : Node(d, selected);
-                        d.Click("menuItem_8_Click");
+                        d.Click("addGroupMenuItem_Click");
                     }
                     Assert.Equal("Sorry, a group with that name already exists.  Please use a different name.", d.Shown.Last());
                     Assert.Equal("Treasure", Node(d, "Gems").Parent.Text);
@@ -360,7 +360,7 @@ namespace RagsDesigner.Tests
                     Assert.Equal("Junk", Node(d, "Gems").Parent.Text);
                     Tree(d).SelectedNode = Node(d, "Junk");
                     d.Answer(DialogResult.Yes);
-                    d.Click("menuItem_9_Click");
+                    d.Click("removeGroupMenuItem_Click");
                     Assert.Empty(Tree(d).Nodes.Find("Junk", true));
                     Assert.Null(Node(d, "Gems").Parent);
                     Assert.Equal("", chest.GroupName);
@@ -383,7 +383,7 @@ namespace RagsDesigner.Tests
 
                     // A group dropped on a group two levels below it: that group moves up to take its place.
                     Select(d, "Treasure");
-                    d.Name("Deep").Click("menuItem_8_Click");
+                    d.Name("Deep").Click("addGroupMenuItem_Click");
                     DragInTree(d, "Gems", "Deep");
                     Assert.Equal("Deep\\Gems\\Treasure", Node(d, "Treasure").FullPath);
                 }
