@@ -17,8 +17,7 @@ namespace RagsDesigner
 		/// </summary>
 		private void dgvCharacters_SelectionChanged(object sender, EventArgs e)
 		{
-			bool flag = dgvCharacters.SelectedRows.Count != 1;
-			if (flag)
+			if (dgvCharacters.SelectedRows.Count != 1)
 			{
 				lbCharacterInventory.Enabled = false;
 				cbCharPortName.Enabled = false;
@@ -36,16 +35,14 @@ namespace RagsDesigner
 				lblCharName2.Text = character.Charname;
 				CharacterActions.SetObjectName(character.Charname);
 				cbCharInventoryInteraction.Checked = character.bAllowInventoryInteraction;
-				bool flag2 = character != null;
-				if (flag2)
+				if (character != null)
 				{
 					foreach (RoomComboItem roomComboItem in cbCharInitialRoom.Items)
 					{
 						// CurrentRoom is stored as a string, so each room's UniqueID is turned
 						// into a string before comparing. If no room matches, the combo keeps its
 						// previous selection.
-						bool flag3 = roomComboItem.UniqueID.ToString() != character.CurrentRoom;
-						if (!flag3)
+						if (roomComboItem.UniqueID.ToString() == character.CurrentRoom)
 						{
 							cbCharInitialRoom.SelectedItem = roomComboItem;
 							break;
@@ -54,8 +51,7 @@ namespace RagsDesigner
 				}
 				cbCharPortName.Enabled = true;
 				// An empty portrait name is shown as the "None" entry in the portrait combo.
-				bool flag4 = character.CharPortrait == string.Empty;
-				if (flag4)
+				if (character.CharPortrait == string.Empty)
 				{
 					cbCharPortName.SelectedItem = "None";
 				}
@@ -65,8 +61,7 @@ namespace RagsDesigner
 				}
 				txtCharDesc.Text = character.Description;
 				tbCharacterNameOverride.Text = character.CharnameOverride;
-				bool flag5 = character != null;
-				if (flag5)
+				if (character != null)
 				{
 					Player.Gender charGender = character.CharGender;
 					if (charGender != Player.Gender.Male)
@@ -115,35 +110,31 @@ namespace RagsDesigner
 		/// </summary>
 		private void dgvCharacters_SortCompare(object sender, DataGridViewSortCompareEventArgs e)
 		{
-			bool flag = dgvCharacters.Columns[0].HeaderCell.SortGlyphDirection == SortOrder.Descending;
-			if (flag)
+			if (dgvCharacters.Columns[0].HeaderCell.SortGlyphDirection == SortOrder.Descending)
 			{
 				string strA = e.CellValue1.ToString();
 				string strB = e.CellValue2.ToString();
-				int num = -1;
-				int num2 = -1;
+				int indexA = -1;
+				int indexB = -1;
 				// Both indexes stay -1 for a name not found in the list, so such rows compare as
 				// equal to each other. The loop stops as soon as both names have been found.
 				for (int i = 0; i < TheGame.CharacterList.Count; i++)
 				{
 					Character character = (Character)TheGame.CharacterList[i];
-					bool flag2 = character.Charname == strA;
-					if (flag2)
+					if (character.Charname == strA)
 					{
-						num = i;
+						indexA = i;
 					}
-					bool flag3 = character.Charname == strB;
-					if (flag3)
+					if (character.Charname == strB)
 					{
-						num2 = i;
+						indexB = i;
 					}
-					bool flag4 = num != -1 && num2 != -1;
-					if (flag4)
+					if (indexA != -1 && indexB != -1)
 					{
 						break;
 					}
 				}
-				e.SortResult = num2.CompareTo(num);
+				e.SortResult = indexB.CompareTo(indexA);
 				e.Handled = true;
 			}
 			else
@@ -159,8 +150,7 @@ namespace RagsDesigner
 
 		private void btnFont_Click(object sender, EventArgs e)
 		{
-			bool flag = fontDialog.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (fontDialog.ShowDialog() == DialogResult.OK)
 			{
 				TheGame.GameFont = fontDialog.Font;
 				// Shows name and size, for example "Arial 12".
@@ -180,17 +170,14 @@ namespace RagsDesigner
 			int selectedIndex = lbArrayItems.SelectedIndex;
 			lbArrayItems.Items.Clear();
 			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
-			bool flag = gameVariable == null;
-			if (!flag)
+			if (gameVariable != null)
 			{
 				ArrayList arrayList = null;
-				bool flag2 = gameVariable.VarArray.Count > 0;
-				if (flag2)
+				if (gameVariable.VarArray.Count > 0)
 				{
 					arrayList = (gameVariable.VarArray[0] as ArrayList);
 				}
-				bool flag3 = gameVariable.VarArray.Count == 0 || arrayList == null;
-				if (flag3)
+				if (gameVariable.VarArray.Count == 0 || arrayList == null)
 				{
 					cbVarMultiDimensional.CheckedChanged -= cbVarMultiDimensional_CheckedChanged;
 					cbVarMultiDimensional.Checked = false;
@@ -221,11 +208,9 @@ namespace RagsDesigner
 							items2.Add(count.ToString("000") + " : " + dateTime.ToString("dddd, MMMM, dd yyyy hh:mm:ss tt", Game.myDTFI));
 						}
 					}
-					bool flag4 = selectedIndex != -1;
-					if (flag4)
+					if (selectedIndex != -1)
 					{
-						bool flag5 = selectedIndex > lbArrayItems.Items.Count - 1;
-						if (flag5)
+						if (selectedIndex > lbArrayItems.Items.Count - 1)
 						{
 							selectedIndex = lbArrayItems.Items.Count - 1;
 						}
@@ -234,8 +219,7 @@ namespace RagsDesigner
 				}
 				else
 				{
-					bool flag6 = arrayList != null;
-					if (flag6)
+					if (arrayList != null)
 					{
 						dgvMultiDimensional.Visible = true;
 						lbArrayItems.Visible = false;
@@ -267,8 +251,7 @@ namespace RagsDesigner
 							// A row that is not an ArrayList is replaced in the variable itself by
 							// a row of empty strings, one per column. After this step every row is
 							// an ArrayList.
-							bool flag7 = arrayList == null;
-							if (flag7)
+							if (arrayList == null)
 							{
 								gameVariable.VarArray[j] = new ArrayList();
 								arrayList = (gameVariable.VarArray[j] as ArrayList);
@@ -279,8 +262,7 @@ namespace RagsDesigner
 							}
 							for (int k = 0; k < arrayList.Count; k++)
 							{
-								object obj2 = arrayList[k];
-								dgvMultiDimensional[k, j].Value = obj2.ToString();
+								dgvMultiDimensional[k, j].Value = arrayList[k].ToString();
 							}
 						}
 						dgvMultiDimensional.RowsRemoved += dgvMultiDimensional_RowsRemoved;
@@ -292,8 +274,7 @@ namespace RagsDesigner
 		private void btnAddArrayItem_Click(object sender, EventArgs e)
 		{
 			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
-			bool flag = gameVariable != null;
-			if (flag)
+			if (gameVariable != null)
 			{
 				switch (gameVariable.vartype)
 				{
@@ -315,12 +296,10 @@ namespace RagsDesigner
 
 		private void btnRemoveArrayItem_Click(object sender, EventArgs e)
 		{
-			bool flag = lbArrayItems.SelectedIndex == -1;
-			if (!flag)
+			if (lbArrayItems.SelectedIndex != -1)
 			{
 				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
-				bool flag2 = gameVariable != null;
-				if (flag2)
+				if (gameVariable != null)
 				{
 					// List positions match VarArray indexes one to one, because RefreshArrayItems
 					// adds one entry per element in order.
@@ -332,15 +311,12 @@ namespace RagsDesigner
 
 		private void tbObjectPreposition_Leave(object sender, EventArgs e)
 		{
-			bool flag = tvItems.SelectedNode != null;
-			if (flag)
+			if (tvItems.SelectedNode != null)
 			{
-				bool flag2 = tvItems.SelectedNode.Tag != null;
-				if (flag2)
+				if (tvItems.SelectedNode.Tag != null)
 				{
 					GameObject gameObject = tvItems.SelectedNode.Tag as GameObject;
-					bool flag3 = gameObject != null;
-					if (flag3)
+					if (gameObject != null)
 					{
 						gameObject.preposition = tbObjectPreposition.Text;
 						TheGame.ValidateText(tbObjectPreposition.Text);
@@ -353,39 +329,33 @@ namespace RagsDesigner
 		{
 			// Alt+V opens the variable picker and inserts the chosen token at the caret. Any other
 			// key is ignored. The same handler serves both TextBox and ComboBox senders.
-			bool flag = e.KeyData != (Keys.V | Keys.Alt);
-			if (!flag)
+			if (e.KeyData == (Keys.V | Keys.Alt))
 			{
 				TextBox textBox = sender as TextBox;
 				ComboBox comboBox = sender as ComboBox;
-				int num = 0;
-				bool flag2 = comboBox != null;
-				if (flag2)
+				int selectionStart = 0;
+				if (comboBox != null)
 				{
-					num = comboBox.SelectionStart;
+					selectionStart = comboBox.SelectionStart;
 				}
-				bool flag3 = textBox != null;
-				if (flag3)
+				if (textBox != null)
 				{
-					num = textBox.SelectionStart;
+					selectionStart = textBox.SelectionStart;
 				}
 				string text = ShowInsertVariableDialog();
 				// An empty result means the dialog was cancelled or nothing was selected, so the
 				// text is left unchanged.
-				bool flag4 = text != string.Empty;
-				if (flag4)
+				if (text != string.Empty)
 				{
-					bool flag5 = textBox != null;
-					if (flag5)
+					if (textBox != null)
 					{
-						textBox.Text = textBox.Text.Insert(num, text);
+						textBox.Text = textBox.Text.Insert(selectionStart, text);
 					}
 					else
 					{
-						bool flag6 = comboBox != null;
-						if (flag6)
+						if (comboBox != null)
 						{
-							comboBox.Text = comboBox.Text.Insert(num, text);
+							comboBox.Text = comboBox.Text.Insert(selectionStart, text);
 						}
 					}
 				}
@@ -421,30 +391,26 @@ namespace RagsDesigner
 			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.direction]");
 			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.destname]");
 			insertVariableFrm.lbSysVariables.Items.Insert(0, "[exit.destid]");
-			bool flag = insertVariableFrm.ShowDialog() == DialogResult.OK;
-			if (flag)
+			if (insertVariableFrm.ShowDialog() == DialogResult.OK)
 			{
 				// Tab 0 holds system tokens, tab 1 game variables and tab 2 custom properties. Any
 				// other tab returns the free text typed in tbText.
 				switch (insertVariableFrm.tabControl1.SelectedIndex)
 				{
 				case 0:
-					bool flag2 = insertVariableFrm.lbSysVariables.SelectedItem == null;
-					if (!flag2)
+					if (insertVariableFrm.lbSysVariables.SelectedItem != null)
 					{
 						result = insertVariableFrm.lbSysVariables.SelectedItem.ToString();
 					}
 					break;
 				case 1:
-					bool flag3 = insertVariableFrm.lbVariables.SelectedItem == null;
-					if (!flag3)
+					if (insertVariableFrm.lbVariables.SelectedItem != null)
 					{
 						result = insertVariableFrm.lbVariables.SelectedItem.ToString();
 					}
 					break;
 				case 2:
-					bool flag4 = insertVariableFrm.lbCustProp.SelectedItem != null;
-					if (flag4)
+					if (insertVariableFrm.lbCustProp.SelectedItem != null)
 					{
 						result = insertVariableFrm.lbCustProp.SelectedItem.ToString();
 					}
@@ -460,17 +426,14 @@ namespace RagsDesigner
 
 		private void rtVarInitialVal_KeyDown(object sender, KeyEventArgs e)
 		{
-			bool flag = e.KeyData != (Keys.V | Keys.Alt);
-			if (!flag)
+			if (e.KeyData == (Keys.V | Keys.Alt))
 			{
 				RichTextBox richTextBox = sender as RichTextBox;
-				bool flag2 = richTextBox != null;
-				if (flag2)
+				if (richTextBox != null)
 				{
 					int selectionStart = richTextBox.SelectionStart;
 					string text = ShowInsertVariableDialog();
-					bool flag3 = text != string.Empty;
-					if (flag3)
+					if (text != string.Empty)
 					{
 						richTextBox.Text = richTextBox.Text.Insert(selectionStart, text);
 					}
@@ -480,12 +443,10 @@ namespace RagsDesigner
 
 		private void cbCharInventoryInteraction_Leave(object sender, EventArgs e)
 		{
-			bool flag = dgvCharacters.SelectedRows.Count > 0;
-			if (flag)
+			if (dgvCharacters.SelectedRows.Count > 0)
 			{
 				Character character = (Character)dgvCharacters.SelectedRows[0].Tag;
-				bool flag2 = character != null;
-				if (flag2)
+				if (character != null)
 				{
 					character.bAllowInventoryInteraction = cbCharInventoryInteraction.Checked;
 				}
@@ -494,11 +455,9 @@ namespace RagsDesigner
 
 		private void lbArrayItems_MouseDown(object sender, MouseEventArgs e)
 		{
-			bool flag = e.Button == MouseButtons.Left;
-			if (flag)
+			if (e.Button == MouseButtons.Left)
 			{
-				bool flag2 = lbArrayItems.SelectedIndex != -1;
-				if (flag2)
+				if (lbArrayItems.SelectedIndex != -1)
 				{
 					// Reloading the editor on every left press means that clicking an item that is
 					// already selected still resets the edit fields to its stored value.
@@ -513,8 +472,7 @@ namespace RagsDesigner
 		private void lbArrayItems_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			btnUpdateArrayItem.Enabled = false;
-			bool flag = lbArrayItems.SelectedItem == null;
-			if (!flag)
+			if (lbArrayItems.SelectedItem != null)
 			{
 				btnUpdateArrayItem.Enabled = true;
 				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
@@ -535,8 +493,8 @@ namespace RagsDesigner
 				case GameVariable.VarType.Number:
 				case GameVariable.VarType.NumberArray:
 				{
-					string text2 = lbArrayItems.SelectedItem.ToString();
-					tbInitialValue.Text = text2.Substring(text2.IndexOf(":") + 1).Trim();
+					string text = lbArrayItems.SelectedItem.ToString();
+					tbInitialValue.Text = text.Substring(text.IndexOf(":") + 1).Trim();
 					break;
 				}
 				}
@@ -545,8 +503,7 @@ namespace RagsDesigner
 
 		private void lbArrayItems_MouseMove(object sender, MouseEventArgs e)
 		{
-			bool flag = e.Button == MouseButtons.Left && bArrayItemMouseDown && lbArrayItems.SelectedItems.Count > 0;
-			if (flag)
+			if (e.Button == MouseButtons.Left && bArrayItemMouseDown && lbArrayItems.SelectedItems.Count > 0)
 			{
 				// The drag payload is only a marker string. The item being moved is the one selected
 				// when the drag starts (Mono moves the selection with the mouse during the drag).
@@ -564,8 +521,7 @@ namespace RagsDesigner
 		{
 			// Only drags carrying this marker are accepted, so text dragged in from elsewhere
 			// cannot be dropped here.
-			bool flag = e.Data.GetDataPresent(DataFormats.StringFormat) && (string)e.Data.GetData(DataFormats.StringFormat) == "lbVarArray";
-			if (flag)
+			if (e.Data.GetDataPresent(DataFormats.StringFormat) && (string)e.Data.GetData(DataFormats.StringFormat) == "lbVarArray")
 			{
 				e.Effect = DragDropEffects.All;
 			}
@@ -573,43 +529,41 @@ namespace RagsDesigner
 
 		private void lbArrayItems_DragDrop(object sender, DragEventArgs e)
 		{
-			bool flag = e.Data.GetDataPresent(DataFormats.StringFormat);
-			if (flag)
+			if (e.Data.GetDataPresent(DataFormats.StringFormat))
 			{
 				Point point = lbArrayItems.PointToClient(new Point(e.X, e.Y));
 				// IndexFromPoint gives -1 when the drop lands below the last item, and such drops
 				// are ignored.
-				int num = lbArrayItems.IndexFromPoint(point);
+				int dropIndex = lbArrayItems.IndexFromPoint(point);
 				GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
 				int selectedIndex = iArrayDragIndex;
-				object obj = gameVariable.VarArray[selectedIndex];
-				bool flag2 = num > -1;
-				if (flag2)
+				object draggedItem = gameVariable.VarArray[selectedIndex];
+				if (dropIndex > -1)
 				{
 					switch (gameVariable.vartype)
 					{
 					case GameVariable.VarType.DateTimeArray:
 					{
-						DateTime value3 = (DateTime)obj;
+						DateTime value = (DateTime)draggedItem;
 						// The item is removed before it is inserted at the target index, so the
 						// target index refers to the list after removal. Moving item 1 onto item 3
 						// leaves it at index 3.
 						gameVariable.VarArray.RemoveAt(selectedIndex);
-						gameVariable.VarArray.Insert(num, value3);
+						gameVariable.VarArray.Insert(dropIndex, value);
 						break;
 					}
 					case GameVariable.VarType.NumberArray:
 					{
-						double value = (double)obj;
+						double value = (double)draggedItem;
 						gameVariable.VarArray.RemoveAt(selectedIndex);
-						gameVariable.VarArray.Insert(num, value);
+						gameVariable.VarArray.Insert(dropIndex, value);
 						break;
 					}
 					case GameVariable.VarType.TextArray:
 					{
-						string value2 = obj.ToString();
+						string value = draggedItem.ToString();
 						gameVariable.VarArray.RemoveAt(selectedIndex);
-						gameVariable.VarArray.Insert(num, value2);
+						gameVariable.VarArray.Insert(dropIndex, value);
 						break;
 					}
 					}
@@ -623,8 +577,7 @@ namespace RagsDesigner
 		{
 			GameVariable gameVariable = tvVariables.SelectedNode.Tag as GameVariable;
 			int index = lbArrayItems.SelectedIndex;
-			bool flag = index > -1 && gameVariable != null;
-			if (flag)
+			if (index > -1 && gameVariable != null)
 			{
 				// Removing and then inserting at the same index replaces the element while keeping
 				// its position.
@@ -709,21 +662,19 @@ namespace RagsDesigner
 			// Settings live in the user's roaming application-data folder under "Rags". The
 			// folder, and a file with an empty root, are created on first save so that Load
 			// succeeds.
-			string text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Rags");
-			bool flag = !Directory.Exists(text);
-			if (flag)
+			string configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Rags");
+			if (!Directory.Exists(configFolder))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(configFolder);
 			}
-			string text2 = Path.Combine(text, "RagsConfig.xml");
-			bool flag2 = !File.Exists(text2);
-			if (flag2)
+			string configFile = Path.Combine(configFolder, "RagsConfig.xml");
+			if (!File.Exists(configFile))
 			{
 				string contents = "<Configuration> </Configuration>";
-				File.WriteAllText(text2, contents);
+				File.WriteAllText(configFile, contents);
 			}
 			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.Load(text2);
+			xmlDocument.Load(configFile);
 			XmlNodeList xmlNodeList = null;
 			XmlElement xmlElement = null;
 			xmlNodeList = xmlDocument.SelectNodes("Configuration/DesignerDisplaySettings");
@@ -731,8 +682,7 @@ namespace RagsDesigner
 			// Location, size, splitter positions and the startup option are written only in the
 			// Normal state. This keeps the bounds of a maximized or minimized window from being
 			// saved. The window state itself is always written.
-			bool flag3 = WindowState == FormWindowState.Normal && !bResetWindowPositions;
-			if (flag3)
+			if (WindowState == FormWindowState.Normal && !bResetWindowPositions)
 			{
 				XmlElement xmlElement3 = xmlDocument.CreateElement("Setting");
 				xmlElement3.SetAttribute("Name", "DesignerLocation");
@@ -781,8 +731,7 @@ namespace RagsDesigner
 			xmlElement.AppendChild(xmlElement2);
 			// The whole DesignerDisplaySettings element is replaced rather than merged, so any
 			// setting not written on this save is dropped from the file.
-			bool flag4 = xmlNodeList[0] != null;
-			if (flag4)
+			if (xmlNodeList[0] != null)
 			{
 				XmlNode xmlNode = xmlNodeList[0];
 				xmlNode.ParentNode.ReplaceChild(xmlElement, xmlNode);
@@ -792,13 +741,12 @@ namespace RagsDesigner
 				xmlNodeList = xmlDocument.SelectNodes("Configuration");
 				// If the file has no Configuration root, the new settings are not attached, but
 				// the file is still saved.
-				bool flag5 = xmlNodeList[0] != null;
-				if (flag5)
+				if (xmlNodeList[0] != null)
 				{
 					xmlNodeList[0].AppendChild(xmlElement);
 				}
 			}
-			xmlDocument.Save(text2);
+			xmlDocument.Save(configFile);
 		}
 	}
 }
