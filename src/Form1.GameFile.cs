@@ -36,7 +36,7 @@ public partial class Form1 : Form
         Game previousGame = TheGame;
         string previousDBName = Game.DBName;
         this.openGameFileDialog.FileName = filename;
-        bool flag = false;
+        bool bUnreadableAsDatabase = false;
         try
         {
             Game.DBName = filename;
@@ -50,9 +50,9 @@ public partial class Form1 : Form
         }
         catch (Exception)
         {
-            flag = true;
+            bUnreadableAsDatabase = true;
         }
-        if (flag)
+        if (bUnreadableAsDatabase)
         {
             MemoryStream inStream = new MemoryStream();
             CryptoStream theStream = null;
@@ -106,9 +106,9 @@ public partial class Form1 : Form
         this.cbLoopMusic.Checked = TheGame.bRepeatbgMusic;
         if (TheGame.bPasswordProtected)
         {
-            int num = 0;
-            bool flag2 = false;
-            while (num < 3)
+            int attempts = 0;
+            bool bPasswordAccepted = false;
+            while (attempts < 3)
             {
                 GetNameFrm frm = new GetNameFrm("Enter Password:");
                 DialogResult result = frm.ShowDialog();
@@ -131,7 +131,7 @@ public partial class Form1 : Form
                 {
                     if (frm.txtEntry.Text == TheGame.GamePassword)
                     {
-                        flag2 = true;
+                        bPasswordAccepted = true;
                         this.tbGamePassword.Text = frm.txtEntry.Text;
                         TheGame.GamePassword = EncDec.ComputeHash(frm.txtEntry.Text, "SHA1", null);
                         break;
@@ -139,14 +139,14 @@ public partial class Form1 : Form
                 }
                 else if (EncDec.VerifyHash(frm.txtEntry.Text, "SHA1", TheGame.GamePassword))
                 {
-                    flag2 = true;
+                    bPasswordAccepted = true;
                     this.tbGamePassword.Text = frm.txtEntry.Text;
                     break;
                 }
                 MessageBox.Show("Incorrect Password.  Please Try Again.");
-                num++;
+                attempts++;
             }
-            if (!flag2)
+            if (!bPasswordAccepted)
             {
                 TheGame = new Game();
                 Game.DBName = string.Empty;

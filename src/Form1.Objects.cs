@@ -493,9 +493,8 @@ namespace RagsDesigner
 				RefreshVariableTree();
 				// Only top-level nodes are searched, so the new variable is found here only when
 				// it ended up at the root.
-				foreach (object obj in tvVariables.Nodes)
+				foreach (TreeNode treeNode in tvVariables.Nodes)
 				{
-					TreeNode treeNode = (TreeNode)obj;
 					if (treeNode.Tag == gameVariable2)
 					{
 						tvVariables.SelectedNode = treeNode;
@@ -512,9 +511,8 @@ namespace RagsDesigner
 			RefreshParentGroup(ref treeNode, "Variables");
 			// Group nodes built by RefreshParentGroup are moved to the tree root so that variables
 			// can be placed under them by GroupName.
-			foreach (object obj in treeNode.Nodes)
+			foreach (TreeNode treeNode2 in treeNode.Nodes)
 			{
-				TreeNode treeNode2 = (TreeNode)obj;
 				tvVariables.Nodes.Add(treeNode2);
 			}
 			int i = 0;
@@ -705,9 +703,8 @@ namespace RagsDesigner
 				{
 					return;
 				}
-				foreach (object obj in dgvCharacters.SelectedRows)
+				foreach (DataGridViewRow dataGridViewRow in dgvCharacters.SelectedRows)
 				{
-					DataGridViewRow dataGridViewRow = (DataGridViewRow)obj;
 					TheGame.CharacterList.Remove(dataGridViewRow.Tag);
 				}
 				RefreshCharacterGrid();
@@ -741,9 +738,8 @@ namespace RagsDesigner
 			GetNameFrm getNameFrm = new GetNameFrm("Please enter character name:");
 			if (getNameFrm.ShowDialog() == DialogResult.OK)
 			{
-				foreach (object obj in TheGame.CharacterList)
+				foreach (Character character in TheGame.CharacterList)
 				{
-					Character character = (Character)obj;
 					// Names are compared upper-cased, so "Bob" and "BOB" count as duplicates.
 					if (character.Charname.ToUpper() == getNameFrm.txtEntry.Text.ToUpper())
 					{
@@ -768,9 +764,8 @@ namespace RagsDesigner
 				dgvCharacters.ClearSelection();
 				// After the grid is rebuilt, the new character's row is selected by exact name and
 				// scrolled into view before the sort is reapplied.
-				foreach (object obj2 in dgvCharacters.Rows)
+				foreach (DataGridViewRow dataGridViewRow in dgvCharacters.Rows)
 				{
-					DataGridViewRow dataGridViewRow = (DataGridViewRow)obj2;
 					character2 = (Character)dataGridViewRow.Tag;
 					if (character2.Charname == getNameFrm.txtEntry.Text)
 					{
@@ -792,9 +787,8 @@ namespace RagsDesigner
 		private void RefreshCharacterGrid()
 		{
 			dgvCharacters.Rows.Clear();
-			foreach (object obj in TheGame.CharacterList)
+			foreach (Character character in TheGame.CharacterList)
 			{
-				Character character = (Character)obj;
 				DataGridViewRow dataGridViewRow = new DataGridViewRow();
 				DataGridViewTextBoxCell dataGridViewTextBoxCell = new DataGridViewTextBoxCell();
 				dataGridViewTextBoxCell.Value = character.Charname;

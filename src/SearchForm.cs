@@ -55,82 +55,82 @@ namespace RagsDesigner
                         }
                     }
                 }
-                foreach (Rags.Action action2 in Form1.TheGame.ThePlayer.Actions)
+                foreach (Rags.Action action in Form1.TheGame.ThePlayer.Actions)
                 {
-                    StringBuilder stringBuilder2 = new StringBuilder();
-                    action2.GetXMLData(ref stringBuilder2);
-                    if (stringBuilder2.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
+                    StringBuilder stringBuilder = new StringBuilder();
+                    action.GetXMLData(ref stringBuilder);
+                    if (stringBuilder.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
                     {
-                        XmlDocument xmlDocument2 = new XmlDocument();
-                        xmlDocument2.LoadXml(stringBuilder2.ToString());
-                        XmlNodeList xmlNodeList2 = xmlDocument2.SelectNodes("Action/Name");
-                        string resultText2 = "Unknown";
-                        if (xmlNodeList2.Count > 0)
+                        XmlDocument xmlDocument = new XmlDocument();
+                        xmlDocument.LoadXml(stringBuilder.ToString());
+                        XmlNodeList xmlNodeList = xmlDocument.SelectNodes("Action/Name");
+                        string resultText = "Unknown";
+                        if (xmlNodeList.Count > 0)
                         {
-                            resultText2 = "Action: " + xmlNodeList2[0].InnerText;
+                            resultText = "Action: " + xmlNodeList[0].InnerText;
                         }
                         // There is only one player, so no name is needed to find the owner when
                         // navigating.
-                        this.dgResults.Rows.Add(new object[] { "Player", "Player Actions", resultText2 });
+                        this.dgResults.Rows.Add(new object[] { "Player", "Player Actions", resultText });
                     }
                 }
                 foreach (Rags.GameObject gameObject in Form1.TheGame.ObjectList)
                 {
-                    foreach (Rags.Action action3 in gameObject.Actions)
+                    foreach (Rags.Action action in gameObject.Actions)
                     {
-                        StringBuilder stringBuilder3 = new StringBuilder();
-                        action3.GetXMLData(ref stringBuilder3);
-                        if (stringBuilder3.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
+                        StringBuilder stringBuilder = new StringBuilder();
+                        action.GetXMLData(ref stringBuilder);
+                        if (stringBuilder.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
                         {
-                            XmlDocument xmlDocument3 = new XmlDocument();
-                            xmlDocument3.LoadXml(stringBuilder3.ToString());
-                            XmlNodeList xmlNodeList3 = xmlDocument3.SelectNodes("Action/Name");
-                            string resultText3 = "Unknown";
-                            if (xmlNodeList3.Count > 0)
+                            XmlDocument xmlDocument = new XmlDocument();
+                            xmlDocument.LoadXml(stringBuilder.ToString());
+                            XmlNodeList xmlNodeList = xmlDocument.SelectNodes("Action/Name");
+                            string resultText = "Unknown";
+                            if (xmlNodeList.Count > 0)
                             {
-                                resultText3 = "Action: " + xmlNodeList3[0].InnerText;
+                                resultText = "Action: " + xmlNodeList[0].InnerText;
                             }
-                            this.dgResults.Rows.Add(new object[] { "Item", gameObject.name, resultText3 });
+                            this.dgResults.Rows.Add(new object[] { "Item", gameObject.name, resultText });
                         }
                     }
                 }
                 foreach (Rags.Character character in Form1.TheGame.CharacterList)
                 {
-                    foreach (Rags.Action action4 in character.Actions)
+                    foreach (Rags.Action action in character.Actions)
                     {
-                        StringBuilder stringBuilder4 = new StringBuilder();
-                        action4.GetXMLData(ref stringBuilder4);
-                        if (stringBuilder4.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
+                        StringBuilder stringBuilder = new StringBuilder();
+                        action.GetXMLData(ref stringBuilder);
+                        if (stringBuilder.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
                         {
-                            XmlDocument xmlDocument4 = new XmlDocument();
-                            xmlDocument4.LoadXml(stringBuilder4.ToString());
-                            XmlNodeList xmlNodeList4 = xmlDocument4.SelectNodes("Action/Name");
-                            string resultText4 = "Unknown";
-                            if (xmlNodeList4.Count > 0)
+                            XmlDocument xmlDocument = new XmlDocument();
+                            xmlDocument.LoadXml(stringBuilder.ToString());
+                            XmlNodeList xmlNodeList = xmlDocument.SelectNodes("Action/Name");
+                            string resultText = "Unknown";
+                            if (xmlNodeList.Count > 0)
                             {
-                                resultText4 = "Action: " + xmlNodeList4[0].InnerText;
+                                resultText = "Action: " + xmlNodeList[0].InnerText;
                             }
-                            this.dgResults.Rows.Add(new object[] { "Character", character.Charname, resultText4 });
+                            this.dgResults.Rows.Add(new object[] { "Character", character.Charname, resultText });
                         }
                     }
                 }
                 foreach (Rags.Timer timer in Form1.TheGame.TimerList)
                 {
-                    foreach (Rags.Action action5 in timer.Actions)
+                    foreach (Rags.Action action in timer.Actions)
                     {
-                        StringBuilder stringBuilder5 = new StringBuilder();
-                        action5.GetXMLData(ref stringBuilder5);
-                        if (stringBuilder5.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
+                        StringBuilder stringBuilder = new StringBuilder();
+                        action.GetXMLData(ref stringBuilder);
+                        if (stringBuilder.ToString().IndexOf(this.textBox1.Text, StringComparison.CurrentCultureIgnoreCase) > -1)
                         {
-                            XmlDocument xmlDocument5 = new XmlDocument();
-                            xmlDocument5.LoadXml(stringBuilder5.ToString());
-                            XmlNodeList xmlNodeList5 = xmlDocument5.SelectNodes("Action/Name");
-                            string resultText5 = "Unknown";
-                            if (xmlNodeList5.Count > 0)
+                            XmlDocument xmlDocument = new XmlDocument();
+                            xmlDocument.LoadXml(stringBuilder.ToString());
+                            XmlNodeList xmlNodeList = xmlDocument.SelectNodes("Action/Name");
+                            string resultText = "Unknown";
+                            if (xmlNodeList.Count > 0)
                             {
-                                resultText5 = "Action: " + xmlNodeList5[0].InnerText;
+                                resultText = "Action: " + xmlNodeList[0].InnerText;
                             }
-                            this.dgResults.Rows.Add(new object[] { "Timer", timer.Name, resultText5 });
+                            this.dgResults.Rows.Add(new object[] { "Timer", timer.Name, resultText });
                         }
                     }
                 }
@@ -172,18 +172,18 @@ namespace RagsDesigner
             // The grid's blank new-row placeholder has null cells, so selecting it does nothing.
             if (this.dgResults.Rows[index].Cells[0].Value != null)
             {
-                string text = this.dgResults.Rows[index].Cells[0].Value.ToString();
-                string text2 = this.dgResults.Rows[index].Cells[1].Value.ToString();
-                string text3 = this.dgResults.Rows[index].Cells[2].Value.ToString();
-                if (text != "Room")
+                string ownerType = this.dgResults.Rows[index].Cells[0].Value.ToString();
+                string ownerName = this.dgResults.Rows[index].Cells[1].Value.ToString();
+                string resultText = this.dgResults.Rows[index].Cells[2].Value.ToString();
+                if (ownerType != "Room")
                 {
-                    if (text != "Item")
+                    if (ownerType != "Item")
                     {
-                        if (text != "Character")
+                        if (ownerType != "Character")
                         {
-                            if (text != "Player")
+                            if (ownerType != "Player")
                             {
-                                if (text == "Timer")
+                                if (ownerType == "Timer")
                                 {
                                     // These tab indexes are fixed positions in the main editor's
                                     // tab controls. Reordering those tabs sends navigation to the
@@ -196,7 +196,7 @@ namespace RagsDesigner
                                         // The timer grid keeps the name in column 1, while the
                                         // room and character grids use column 0. With duplicate
                                         // names, only the first row is selected.
-                                        if (dataGridViewRow.Cells[1].Value.ToString() == text2)
+                                        if (dataGridViewRow.Cells[1].Value.ToString() == ownerName)
                                         {
                                             this.tempparent.dgvTimers.Rows[dataGridViewRow.Index].Selected = true;
                                             break;
@@ -205,14 +205,14 @@ namespace RagsDesigner
                                     // The action is looked up in the timer action control after
                                     // the row has been selected. The control is expected to show
                                     // the selected timer's actions by then.
-                                    this.SelectAction(text3, this.tempparent.TimerActions);
+                                    this.SelectAction(resultText, this.tempparent.TimerActions);
                                 }
                             }
                             else
                             {
                                 this.tempparent.tabControl1.SelectedIndex = 2;
                                 this.tempparent.tabControl4.SelectedIndex = 2;
-                                this.SelectAction(text3, this.tempparent.PlayerActions);
+                                this.SelectAction(resultText, this.tempparent.PlayerActions);
                             }
                         }
                         else
@@ -222,13 +222,13 @@ namespace RagsDesigner
                             this.tempparent.dgvCharacters.ClearSelection();
                             foreach (DataGridViewRow dataGridViewRow2 in this.tempparent.dgvCharacters.Rows)
                             {
-                                if (dataGridViewRow2.Cells[0].Value.ToString() == text2)
+                                if (dataGridViewRow2.Cells[0].Value.ToString() == ownerName)
                                 {
                                     this.tempparent.dgvCharacters.Rows[dataGridViewRow2.Index].Selected = true;
                                     break;
                                 }
                             }
-                            this.SelectAction(text3, this.tempparent.CharacterActions);
+                            this.SelectAction(resultText, this.tempparent.CharacterActions);
                         }
                     }
                     else
@@ -237,7 +237,7 @@ namespace RagsDesigner
                         this.tempparent.tabControl3.SelectedIndex = 3;
                         // TreeNodeCollection.Find matches on each node's Name key, not its
                         // displayed Text, and searches all levels.
-                        TreeNode[] array = this.tempparent.tvItems.Nodes.Find(text2, true);
+                        TreeNode[] array = this.tempparent.tvItems.Nodes.Find(ownerName, true);
                         if (array.Length != 0)
                         {
                             this.tempparent.tvItems.SelectedNode = array[0];
@@ -246,15 +246,15 @@ namespace RagsDesigner
                         {
                             // Fallback: selects the first node, depth-first, whose command or
                             // condition contains the search term.
-                            foreach (object node in this.tempparent.tvItems.Nodes)
+                            foreach (TreeNode node in this.tempparent.tvItems.Nodes)
                             {
-                                if (this.SelectMatchingItemNode((TreeNode)node, this.tempparent.tvItems, text2))
+                                if (this.SelectMatchingItemNode(node, this.tempparent.tvItems, ownerName))
                                 {
                                     break;
                                 }
                             }
                         }
-                        this.SelectAction(text3, this.tempparent.ObjectActions);
+                        this.SelectAction(resultText, this.tempparent.ObjectActions);
                     }
                 }
                 else
@@ -264,13 +264,13 @@ namespace RagsDesigner
                     this.tempparent.dgvRoomList.ClearSelection();
                     foreach (DataGridViewRow dataGridViewRow3 in this.tempparent.dgvRoomList.Rows)
                     {
-                        if (dataGridViewRow3.Cells[0].Value.ToString() == text2)
+                        if (dataGridViewRow3.Cells[0].Value.ToString() == ownerName)
                         {
                             this.tempparent.dgvRoomList.Rows[dataGridViewRow3.Index].Selected = true;
                             break;
                         }
                     }
-                    this.SelectAction(text3, this.tempparent.RoomActions);
+                    this.SelectAction(resultText, this.tempparent.RoomActions);
                 }
             }
         }
@@ -282,37 +282,37 @@ namespace RagsDesigner
         /// </summary>
         private bool SelectMatchingItemNode(TreeNode treeNode, TreeView treeView, string name)
         {
-            bool flag = false;
+            bool bFound = false;
             Command command = treeNode.Tag as Command;
             Condition condition = treeNode.Tag as Condition;
             if (command != null)
             {
                 // The search box is read again at selection time. If the term is edited after
                 // searching, navigation uses the new text, not the one that produced the row.
-                if (flag = command.ContainsValue(this.textBox1.Text))
+                if (bFound = command.ContainsValue(this.textBox1.Text))
                 {
                     treeView.SelectedNode = treeNode;
                 }
             }
             else if (condition != null)
             {
-                if (flag = condition.ContainsValue(this.textBox1.Text))
+                if (bFound = condition.ContainsValue(this.textBox1.Text))
                 {
                     treeView.SelectedNode = treeNode;
                 }
             }
             // A matching node's own children are not searched.
-            if (!flag)
+            if (!bFound)
             {
                 foreach (TreeNode childNode in treeNode.Nodes)
                 {
-                    if (flag = SelectMatchingItemNode(childNode, treeView, name))
+                    if (bFound = SelectMatchingItemNode(childNode, treeView, name))
                     {
                         break;
                     }
                 }
             }
-            return flag;
+            return bFound;
         }
 
         private void SelectAction(string resultText, ActionControl actionControl)
@@ -327,9 +327,8 @@ namespace RagsDesigner
             string value = parts[1].Trim();
         	// Only top-level nodes are compared, by exact text. The first action with that name
         	// wins.
-        	foreach (object node in actionControl.tvActionsConditions.Nodes)
+        	foreach (TreeNode treeNode in actionControl.tvActionsConditions.Nodes)
             {
-                TreeNode treeNode = (TreeNode)node;
                 if (treeNode.Text == value)
                 {
                     // The action is selected first, so it stays selected if none of its commands
@@ -337,9 +336,8 @@ namespace RagsDesigner
                     actionControl.tvActionsConditions.SelectedNode = treeNode;
                     // Expanding keeps a nested match visible once it is selected below.
                     treeNode.ExpandAll();
-                    foreach (object childNode in treeNode.Nodes)
+                    foreach (TreeNode childTreeNode in treeNode.Nodes)
                     {
-                        TreeNode childTreeNode = (TreeNode)childNode;
                         if (this.SelectMatchingActionNode(childTreeNode, actionControl))
                         {
                             break;
@@ -356,34 +354,34 @@ namespace RagsDesigner
         /// </summary>
         private bool SelectMatchingActionNode(TreeNode treeNode, ActionControl actionControl)
         {
-            bool flag = false;
+            bool bFound = false;
             Command command = treeNode.Tag as Command;
             Condition condition = treeNode.Tag as Condition;
             if (command != null)
             {
-                if (flag = command.ContainsValue(this.textBox1.Text))
+                if (bFound = command.ContainsValue(this.textBox1.Text))
                 {
                     actionControl.tvActionsConditions.SelectedNode = treeNode;
                 }
             }
             else if (condition != null)
             {
-                if (flag = condition.ContainsValue(this.textBox1.Text))
+                if (bFound = condition.ContainsValue(this.textBox1.Text))
                 {
                     actionControl.tvActionsConditions.SelectedNode = treeNode;
                 }
             }
-            if (!flag)
+            if (!bFound)
             {
             	foreach (TreeNode childNode in treeNode.Nodes)
                 {
-                    if (flag = SelectMatchingActionNode(childNode, actionControl))
+                    if (bFound = SelectMatchingActionNode(childNode, actionControl))
                     {
                         break;
                     }
                 }
             }
-            return flag;
+            return bFound;
         }
 
         protected override void Dispose(bool disposing)
