@@ -154,7 +154,7 @@ namespace RagsDesigner
 			{
 				TheGame.GameFont = fontDialog.Font;
 				// Shows name and size, for example "Arial 12".
-				tbFont.Text = TheGame.GameFont.Name.ToString() + " " + TheGame.GameFont.Size.ToString();
+				tbFont.Text = TheGame.GameFont.Name + " " + TheGame.GameFont.Size.ToString();
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace RagsDesigner
 							dgvMultiDimensional.Columns[i].HeaderText = i.ToString();
 							dgvMultiDimensional.Columns[i].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 							// Integer division: with 3 columns each weight is 33, not 33.3.
-							dgvMultiDimensional.Columns[i].FillWeight = (float)(100 / dgvMultiDimensional.ColumnCount);
+							dgvMultiDimensional.Columns[i].FillWeight = 100 / dgvMultiDimensional.ColumnCount;
 							dgvMultiDimensional.Columns[i].SortMode = DataGridViewColumnSortMode.NotSortable;
 						}
 						// One extra row is added beyond the data rows.

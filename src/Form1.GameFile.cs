@@ -102,7 +102,7 @@ public partial class Form1 : Form
         {
             TheGame.GameFont = new Font("Microsoft Sans Serif", 8.25f);
         }
-        this.tbFont.Text = TheGame.GameFont.Name.ToString() + " " + TheGame.GameFont.Size.ToString();
+        this.tbFont.Text = TheGame.GameFont.Name + " " + TheGame.GameFont.Size.ToString();
         this.cbLoopMusic.Checked = TheGame.bRepeatbgMusic;
         if (TheGame.bPasswordProtected)
         {
@@ -557,7 +557,7 @@ public partial class Form1 : Form
         this.dgvRoomList.Rows.Clear();
         sOldIV = "²µ±±³àòå²²";
         sLicensePieces = "åòçê²µÀÅÒç¹¸»ÍÊÍÊ»»»ÍÊËËÉ\u00A0¢¥";
-        this.tbFont.Text = TheGame.GameFont.Name.ToString() + " " + TheGame.GameFont.Size.ToString();
+        this.tbFont.Text = TheGame.GameFont.Name + " " + TheGame.GameFont.Size.ToString();
         this.cbLoopMusic.Checked = TheGame.bRepeatbgMusic;
         this.cbBackGroundMusic.Text = TheGame.bgMusic;
         ObjectActions.SetPageType(ActionControl.PageType.object_);

@@ -18,8 +18,7 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
-                if (str == "tvItems")
+                if ((string)e.Data.GetData(DataFormats.StringFormat) == "tvItems")
                     e.Effect = DragDropEffects.All;
             }
         }
@@ -28,7 +27,6 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
                 AddContainedObjects();
             }
         }
@@ -37,7 +35,6 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
                 btnAssignRoomObjects_Click(null, null);
             }
         }
@@ -85,7 +82,6 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
                 btnAddInventory_Click(null, null);
             }
         }
@@ -98,8 +94,7 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
-                if (str == "tvNode")
+                if ((string)e.Data.GetData(DataFormats.StringFormat) == "tvNode")
                     e.Effect = DragDropEffects.All;
             }
 
@@ -109,7 +104,6 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
                 if (tvMedia.SelectedNode != null && tvMedia.SelectedNode.Tag != null)
                 {
                     cbPlayerPortrait.SelectedItem = tvMedia.SelectedNode.Text;
@@ -121,7 +115,6 @@ namespace RagsDesigner
         {
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                string str = (string)e.Data.GetData(DataFormats.StringFormat);
                 if (tvMedia.SelectedNode != null && tvMedia.SelectedNode.Tag != null)
                 {
                     cbPicList.SelectedItem = tvMedia.SelectedNode.Text;

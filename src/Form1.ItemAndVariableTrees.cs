@@ -13,7 +13,6 @@ namespace RagsDesigner
             // Ensure that the list item index is contained in the data.
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                String strTest = (string)e.Data.GetData(DataFormats.StringFormat);
                 TreeViewHitTestInfo HitInfo = tvItems.HitTest(tvItems.PointToClient(new System.Drawing.Point(e.X, e.Y)));
                 TreeNode NodeDraggedOnTo = HitInfo.Node;
                 // make sure we're dragging on to a group
@@ -455,7 +454,6 @@ namespace RagsDesigner
             // Ensure that the list item index is contained in the data.
             if (e.Data.GetDataPresent(DataFormats.StringFormat))
             {
-                String strTest = (string)e.Data.GetData(DataFormats.StringFormat);
                 TreeViewHitTestInfo HitInfo = tvVariables.HitTest(tvVariables.PointToClient(new System.Drawing.Point(e.X, e.Y)));
                 TreeNode NodeDraggedOnTo = HitInfo.Node;
                 // make sure we're dragging on to a group

@@ -51,7 +51,6 @@ namespace RagsDesigner
 
             XmlNodeList list = null;
             list = doc.SelectNodes("Configuration/DesignerAutoSaveSettings");
-            XmlElement element = doc.CreateElement("DesignerAutoSaveSettings");
 
       
 
@@ -67,7 +66,7 @@ namespace RagsDesigner
                    
                     // Every child node must carry a Name attribute. A node without one makes this
                     // line throw, because nothing here catches it.
-                    string sSettingName = node.Attributes["Name"].Value.ToString();
+                    string sSettingName = node.Attributes["Name"].Value;
 
                     if (sSettingName == "UseAutoSave")
                     {
@@ -159,7 +158,6 @@ namespace RagsDesigner
 
             XmlNodeList list = null;
             list = doc.SelectNodes("Configuration/DesignerDisplaySettings");
-            XmlElement element = doc.CreateElement("DesignerDisplaySettings");
 
 
 
@@ -169,7 +167,7 @@ namespace RagsDesigner
                 
                 foreach (XmlNode node in list[0].ChildNodes)
                 {
-                    string sSettingName = node.Attributes["Name"].Value.ToString();
+                    string sSettingName = node.Attributes["Name"].Value;
                     if (sSettingName == "DesignerLocation")
                     {
                         string sSettingValue = node.Attributes["Value"].Value;
@@ -221,7 +219,7 @@ namespace RagsDesigner
                     {
                         // The stored value must be a FormWindowState member name such as
                         // "Maximized". Any other text makes Enum.Parse throw.
-                        this.WindowState = (FormWindowState)Enum.Parse(typeof(FormWindowState), node.Attributes["Value"].Value.ToString());
+                        this.WindowState = (FormWindowState)Enum.Parse(typeof(FormWindowState), node.Attributes["Value"].Value);
                     }
 
 

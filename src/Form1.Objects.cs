@@ -804,7 +804,7 @@ namespace RagsDesigner
 			for (int i = 0; i < TheGame.TimerList.Count; i++)
 			{
 				DataGridViewRow dataGridViewRow = new DataGridViewRow();
-				dataGridViewRow.Tag = (Rags.Timer)TheGame.TimerList[i];
+				dataGridViewRow.Tag = TheGame.TimerList[i];
 				DataGridViewTextBoxCell dataGridViewTextBoxCell = new DataGridViewTextBoxCell();
 				dataGridViewRow.Cells.Add(dataGridViewTextBoxCell);
 				dataGridViewTextBoxCell.ReadOnly = true;
@@ -817,7 +817,7 @@ namespace RagsDesigner
 				dataGridViewTextBoxCell.Value = ((Rags.Timer)TheGame.TimerList[i]).Name;
 				dgvTimers.Rows.Add(dataGridViewRow);
 			}
-			udTimerOrder.Minimum = decimal.One;
+			udTimerOrder.Minimum = 1;
 			// The maximum is one more than the number of timers, so with 3 timers the range is
 			// 1..4, which allows a position after the last.
 			udTimerOrder.Maximum = TheGame.TimerList.Count + 1;

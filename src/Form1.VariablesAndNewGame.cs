@@ -621,7 +621,7 @@ namespace RagsDesigner
                 dgvRoomList.ClearSelection();
                 // Rows are rebuilt by UpdateRoomList, so the renamed room is found again by its Guid
                 // and scrolled into view.
-                foreach (DataGridViewRow item in (IEnumerable)dgvRoomList.Rows)
+                foreach (DataGridViewRow item in dgvRoomList.Rows)
                 {
                     if ((Guid)item.Tag == roomByID.UniqueID)
                     {
@@ -685,7 +685,7 @@ namespace RagsDesigner
                 // A value above the timer count is clamped, and setting Value fires this handler
                 // again with the clamped number, so returning here stops the move from running
                 // twice.
-                if (udTimerOrder.Value > (decimal)Form1.TheGame.TimerList.Count)
+                if (udTimerOrder.Value > Form1.TheGame.TimerList.Count)
                 {
                     udTimerOrder.Value = Form1.TheGame.TimerList.Count;
                     return;
@@ -701,7 +701,7 @@ namespace RagsDesigner
                     Form1.TheGame.TimerList.Insert(Convert.ToInt32(udTimerOrder.Value) - 1, item);
                     RefreshTimerGrid();
                     dgvTimers.ClearSelection();
-                    foreach (DataGridViewRow item2 in (IEnumerable)dgvTimers.Rows)
+                    foreach (DataGridViewRow item2 in dgvTimers.Rows)
                     {
                         if (item2.Cells[1].Value.ToString() == text)
                         {

@@ -35,7 +35,7 @@ namespace RagsDesigner
               System.Runtime.Serialization.Formatters.Binary.BinaryFormatter b = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
               if (System.IO.File.Exists(strObjectLibraryFile))
               {
-                  System.IO.StreamReader streamReader1 = (System.IO.StreamReader) null;
+                  System.IO.StreamReader streamReader1 = null;
                   try
                   {
                       streamReader1 = new System.IO.StreamReader(strObjectLibraryFile);
@@ -46,7 +46,7 @@ namespace RagsDesigner
                       }
                       catch
                       {
-                          RagsDesigner.Form1.ObjectLibrary = (ArrayList) null;
+                          RagsDesigner.Form1.ObjectLibrary = null;
                       }
                   }
                   finally
