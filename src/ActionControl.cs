@@ -36,7 +36,7 @@ namespace RagsDesigner
             pageType = type;
         }
 
-        public void SetGameObject(ref Game theGame)
+        public void SetGame(ref Game theGame)
         {
             game = theGame;
             FillPickers();
@@ -67,7 +67,7 @@ namespace RagsDesigner
                     Guid id;
                     return Guid.TryParse(objectName, out id) ? game.GetRoomByID(id)?.Actions : null;
                 case PageType.object_:
-                    return game.GetObjectByName(objectName)?.Actions;
+                    return game.GetObjectByID(objectName)?.Actions;
                 case PageType.character:
                     foreach (Character character in game.CharacterList)
                     {
@@ -129,7 +129,7 @@ namespace RagsDesigner
             for (int i = 0; i < kinds.Length; i++)
             {
                 Room room = kinds[i] == PartKind.Room && Guid.TryParse(parts[i], out Guid id) ? game.GetRoomByID(id) : null;
-                GameObject gameObject = kinds[i] == PartKind.Object ? game.GetObjectByName(parts[i]) : null;
+                GameObject gameObject = kinds[i] == PartKind.Object ? game.GetObjectByID(parts[i]) : null;
                 shown[i] = room != null ? room.Name : gameObject != null ? gameObject.name : parts[i];
             }
             return kinds.Length == 0 ? string.Empty : " (" + string.Join(", ", shown) + ")";

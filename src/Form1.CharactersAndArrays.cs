@@ -600,7 +600,7 @@ namespace RagsDesigner
 
 		private void cbOutExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			_ResolvedPortal(Exit.Directions.Out, ((RoomComboItem)cbOutExit.SelectedItem).UniqueID);
+			SetExitDestination(Exit.Directions.Out, ((RoomComboItem)cbOutExit.SelectedItem).UniqueID);
 		}
 
 		private void cbOutPortal_SelectedIndexChanged(object sender, EventArgs e)
@@ -623,7 +623,7 @@ namespace RagsDesigner
 
 		private void cbInExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			_ResolvedPortal(Exit.Directions.In, ((RoomComboItem)cbInExit.SelectedItem).UniqueID);
+			SetExitDestination(Exit.Directions.In, ((RoomComboItem)cbInExit.SelectedItem).UniqueID);
 		}
 
 		private void cbInPortal_SelectedIndexChanged(object sender, EventArgs e)

@@ -193,17 +193,17 @@ public partial class Form1 : Form
             this.lbStatusBarItems.Items.Clear();
             this.OpenedFile = this.openGameFileDialog.FileName;
             this.Text = "Rags Designer - " + this.OpenedFile;
-            ObjectActions.SetGameObject(ref TheGame);
-            CharacterActions.SetGameObject(ref TheGame);
-            RoomActions.SetGameObject(ref TheGame);
-            PlayerActions.SetGameObject(ref TheGame);
-            TimerActions.SetGameObject(ref TheGame);
+            ObjectActions.SetGame(ref TheGame);
+            CharacterActions.SetGame(ref TheGame);
+            RoomActions.SetGame(ref TheGame);
+            PlayerActions.SetGame(ref TheGame);
+            TimerActions.SetGame(ref TheGame);
             this.LoadMediaList();
             this.LoadGameData();
             this.UpdateRoomList();
             this.RefreshMedia();
             this.FillPlayerControls();
-            this.RefreshVariablesList();
+            this.RefreshItemsView();
             this.RefreshCharacterGrid();
             this.RefreshTimerGrid();
             this.RefreshVariableTree();
@@ -275,7 +275,7 @@ public partial class Form1 : Form
         this.tvItems.Sort();
     }
 
-    private void RefreshVariablesList()
+    private void RefreshItemsView()
     {
         this.RefreshItemsList();
         this.tvItems_AfterSelect(null, null);
@@ -565,11 +565,11 @@ public partial class Form1 : Form
         RoomActions.SetPageType(ActionControl.PageType.room);
         PlayerActions.SetPageType(ActionControl.PageType.player);
         TimerActions.SetPageType(ActionControl.PageType.timer);
-        ObjectActions.SetGameObject(ref TheGame);
-        CharacterActions.SetGameObject(ref TheGame);
-        RoomActions.SetGameObject(ref TheGame);
-        PlayerActions.SetGameObject(ref TheGame);
-        TimerActions.SetGameObject(ref TheGame);
+        ObjectActions.SetGame(ref TheGame);
+        CharacterActions.SetGame(ref TheGame);
+        RoomActions.SetGame(ref TheGame);
+        PlayerActions.SetGame(ref TheGame);
+        TimerActions.SetGame(ref TheGame);
         this.UpdateRoomList();
         this.CharacterActions.Enabled = false;
         this.ObjectActions.Enabled = false;

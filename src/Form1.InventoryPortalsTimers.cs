@@ -229,7 +229,7 @@ namespace RagsDesigner
         {
             foreach (Rags.RoomComboItem rci in lbPlayerInventory.SelectedItems)
             {
-                TheGame.GetObjectByName(rci.UniqueID.ToString()).locationtype = Rags.GameObject.LocationType.Nowhere;
+                TheGame.GetObjectByID(rci.UniqueID.ToString()).locationtype = Rags.GameObject.LocationType.Nowhere;
             }
 
             RefreshCharData();
@@ -430,7 +430,7 @@ namespace RagsDesigner
 
         private void cbNorthPortal_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            // Mono deselects a box given a SelectedItem it does not hold (as _ResolvedPortal does) and raises this event.
+            // Mono deselects a box given a SelectedItem it does not hold (as SetExitDestination does) and raises this event.
             if (this.cbNorthPortal.SelectedItem == null) return;
             PortalSelectionChanged(Rags.Exit.Directions.North, ((Rags.RoomComboItem)this.cbNorthPortal.SelectedItem).UniqueID.ToString(), ref cbNorthPortal);
         }
@@ -456,7 +456,7 @@ namespace RagsDesigner
                 return;
             }
 
-            TheGame.GetObjectByName(sPortal).locationtype = Rags.GameObject.LocationType.Portal;
+            TheGame.GetObjectByID(sPortal).locationtype = Rags.GameObject.LocationType.Portal;
             Rags.Room r = TheGame.GetRoomByID((Guid)this.dgvRoomList.SelectedRows[0].Tag);
             r.GetExit(dir).PortalObjectName = sPortal;
             TheGame.GetRoomByID(new Guid(r.GetExit(dir).DestinationRoom)).GetExit(Rags.Exit.GetOppositeDir(dir)).PortalObjectName = sPortal;

@@ -32,7 +32,7 @@ namespace RagsDesigner
 
 		private void cbNorthExit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			_ResolvedPortal(Exit.Directions.North, ((RoomComboItem)cbNorthExit.SelectedItem).UniqueID);
+			SetExitDestination(Exit.Directions.North, ((RoomComboItem)cbNorthExit.SelectedItem).UniqueID);
 		}
 
 		private void addObjectMenuItem_Click(object sender, EventArgs e)
@@ -627,7 +627,7 @@ namespace RagsDesigner
 			{
 				for (int i = 0; i < selectObjectsFrm.lbObjectsToAdd.SelectedItems.Count; i++)
 				{
-					GameObject objectByName = TheGame.GetObjectByName(((RoomComboItem)selectObjectsFrm.lbObjectsToAdd.SelectedItems[i]).UniqueID.ToString());
+					GameObject objectByName = TheGame.GetObjectByID(((RoomComboItem)selectObjectsFrm.lbObjectsToAdd.SelectedItems[i]).UniqueID.ToString());
 					if (objectByName != null)
 					{
 						objectByName.locationtype = GameObject.LocationType.Object;
@@ -646,7 +646,7 @@ namespace RagsDesigner
 			{
 				// Only the location type changes to Inventory; locationname still holds the former
 				// container's id.
-				TheGame.GetObjectByName(((RoomComboItem)lbContainedObjects.SelectedItems[i]).UniqueID.ToString()).locationtype = GameObject.LocationType.Inventory;
+				TheGame.GetObjectByID(((RoomComboItem)lbContainedObjects.SelectedItems[i]).UniqueID.ToString()).locationtype = GameObject.LocationType.Inventory;
 			}
 			tvItems_AfterSelect(null, null);
 		}

@@ -432,47 +432,47 @@ namespace RagsDesigner
         {
             // These handlers cast SelectedItem with no null check. A box with no selection, or one
             // holding another item type, throws here.
-            this._ResolvedPortal(Exit.Directions.South, ((RoomComboItem)this.cbSouthExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.South, ((RoomComboItem)this.cbSouthExit.SelectedItem).UniqueID);
         }
 
         private void cbSouthWestExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.SouthWest, ((RoomComboItem)this.cbSouthWestExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.SouthWest, ((RoomComboItem)this.cbSouthWestExit.SelectedItem).UniqueID);
         }
 
         private void cbDownExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.Down, ((RoomComboItem)this.cbDownExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.Down, ((RoomComboItem)this.cbDownExit.SelectedItem).UniqueID);
         }
 
         private void cbUpExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.Up, ((RoomComboItem)this.cbUpExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.Up, ((RoomComboItem)this.cbUpExit.SelectedItem).UniqueID);
         }
 
         private void cbSouthEastExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.SouthEast, ((RoomComboItem)this.cbSouthEastExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.SouthEast, ((RoomComboItem)this.cbSouthEastExit.SelectedItem).UniqueID);
         }
 
         private void cbEastExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.East, ((RoomComboItem)this.cbEastExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.East, ((RoomComboItem)this.cbEastExit.SelectedItem).UniqueID);
         }
 
         private void cbNorthWestExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.NorthWest, ((RoomComboItem)this.cbNorthWestExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.NorthWest, ((RoomComboItem)this.cbNorthWestExit.SelectedItem).UniqueID);
         }
 
         private void cbNorthEastExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.NorthEast, ((RoomComboItem)this.cbNorthEastExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.NorthEast, ((RoomComboItem)this.cbNorthEastExit.SelectedItem).UniqueID);
         }
 
         private void cbWestExit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this._ResolvedPortal(Exit.Directions.West, ((RoomComboItem)this.cbWestExit.SelectedItem).UniqueID);
+            this.SetExitDestination(Exit.Directions.West, ((RoomComboItem)this.cbWestExit.SelectedItem).UniqueID);
         }
 
         private void ActiveExitNorth_Leave(object sender, EventArgs e)
@@ -606,7 +606,7 @@ namespace RagsDesigner
         /// Guid.Empty destination clears the exit. A different destination first unlinks the old
         /// target's opposite exit, then sets the new one and offers to link back.
         /// </summary>
-        private void _ResolvedPortal(Exit.Directions direction, Guid destinationId)
+        private void SetExitDestination(Exit.Directions direction, Guid destinationId)
         {
             // Guid.Empty means the user picked no destination. The old target's opposite portal is
             // reset, but its DestinationRoom is left pointing back here. Only this room's exit is

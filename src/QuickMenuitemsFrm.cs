@@ -268,7 +268,7 @@ namespace RagsDesigner
 				// so renaming an entry does not detach its actions.
 				qc.QuickCommandActionControl.SetObjectName(menuItem.UniqueID.ToString());
 				qc.QuickCommandActionControl.SetPageType(ActionControl.PageType.QuickCommand);
-				qc.QuickCommandActionControl.SetGameObject(ref Form1.TheGame);
+				qc.QuickCommandActionControl.SetGame(ref Form1.TheGame);
 				qc.QuickCommandActionControl.RefreshActions();
 
 				qc.ShowDialog();

@@ -253,7 +253,7 @@ namespace Rags
         }
 
         /// <summary>Callers pass the object's UniqueIdentifier as a string.</summary>
-        public GameObject GetObjectByName(string id)
+        public GameObject GetObjectByID(string id)
         {
             foreach (GameObject o in ObjectList)
             {
@@ -614,7 +614,7 @@ namespace Rags
                         found = Guid.TryParse(part, out Guid id) && (id == Room.VoidRoomGuid || GetRoomByID(id) != null);
                         break;
                     case PartKind.Object:
-                        found = GetObjectByName(part) != null;
+                        found = GetObjectByID(part) != null;
                         break;
                     case PartKind.Character:
                         found = CharacterList.Cast<Character>().Any(c => c.Charname == part);

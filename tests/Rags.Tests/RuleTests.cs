@@ -99,7 +99,7 @@ namespace Rags.Tests
             g.RemoveRoomObject(Hall(g).UniqueID, "key");
             Assert.Equal(GameObject.LocationType.Nowhere, ((GameObject)g.ObjectList[0]).locationtype);
             Assert.Equal(GameObject.LocationType.Room, inYard.locationtype);
-            Assert.Same(inYard, g.GetObjectByName(inYard.UniqueIdentifier.ToString().ToUpper()));
+            Assert.Same(inYard, g.GetObjectByID(inYard.UniqueIdentifier.ToString().ToUpper()));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace RagsDesigner.Tests
             ActionControl editor = new ActionControl();
             editor.SetPageType(ActionControl.PageType.room);
             editor.SetObjectName(kitchen.UniqueID.ToString());
-            editor.SetGameObject(ref game);
+            editor.SetGame(ref game);
             editor.RefreshActions();
 
             editor.AddAction("Light lamp");
@@ -97,7 +97,7 @@ namespace RagsDesigner.Tests
                 filter.btnOK_Click(null, null);
                 ActionControl editor = new ActionControl();
                 editor.SetPageType(ActionControl.PageType.player);
-                editor.SetGameObject(ref game);
+                editor.SetGame(ref game);
                 editor.RefreshActions();
 
                 Assert.DoesNotContain(Command.CommandType.SetVariable, editor.cbCommandStep1.Items.Cast<object>());
