@@ -163,14 +163,14 @@ namespace RagsDesigner
 						File.WriteAllText(Path.Combine(this.folderBrowserDialog.SelectedPath, safeTitle + ".html"), string.Format(HtmlExportTemplates.HtmlPage, TheGame.Title));
 						int count = 0;
 						string roomsJson = "[";
-						foreach(Room entry2 in TheGame.RoomList)
+						foreach(Room room in TheGame.RoomList)
 						{
 							if(count > 0)
 							{
 								roomsJson += ",";
 							}
 							count++;
-							roomsJson += entry2.GetJSData();
+							roomsJson += room.GetJSData();
 						}
 						roomsJson += "]";
 						// The player is a single object, so it is inserted as one value rather
@@ -178,67 +178,67 @@ namespace RagsDesigner
 						string playerJson = TheGame.ThePlayer.GetJSData();
 						count = 0;
 						string charactersJson = "[";
-						foreach(Character entry3 in TheGame.CharacterList)
+						foreach(Character character in TheGame.CharacterList)
 						{
 							if(count > 0)
 							{
 								charactersJson += ",";
 							}
 							count++;
-							charactersJson += entry3.GetJSData();
+							charactersJson += character.GetJSData();
 						}
 						charactersJson += "]";
 						count = 0;
 						string objectsJson = "[";
-						foreach(GameObject entry4 in TheGame.ObjectList)
+						foreach(GameObject gameObject in TheGame.ObjectList)
 						{
 							if(count > 0)
 							{
 								objectsJson += ",";
 							}
 							count++;
-							objectsJson += entry4.GetJSData();
+							objectsJson += gameObject.GetJSData();
 						}
 						objectsJson += "]";
 						count = 0;
 						string variablesJson = "[";
-						foreach(GameVariable entry5 in TheGame.VariableList)
+						foreach(GameVariable variable in TheGame.VariableList)
 						{
 							if(count > 0)
 							{
 								variablesJson += ",";
 							}
 							count++;
-							variablesJson += entry5.GetJSData();
+							variablesJson += variable.GetJSData();
 						}
 						variablesJson += "]";
 						count = 0;
 						string timersJson = "[";
-						foreach(Rags.Timer entry6 in TheGame.TimerList)
+						foreach(Rags.Timer timer in TheGame.TimerList)
 						{
 							if(count > 0)
 							{
 								timersJson += ",";
 							}
 							count++;
-							timersJson += entry6.GetJSData();
+							timersJson += timer.GetJSData();
 						}
 						timersJson += "]";
 						count = 0;
 						string statusBarJson = "[";
-						foreach(StatusBarItem entry7 in TheGame.StatusBarItems)
+						foreach(StatusBarItem statusBarItem in TheGame.StatusBarItems)
 						{
 							if(count > 0)
 							{
 								statusBarJson += ",";
 							}
 							count++;
-							statusBarJson += entry7.GetJSData();
+							statusBarJson += statusBarItem.GetJSData();
 						}
 						statusBarJson += "]";
 						count = 0;
 						string clothingZonesJson = "[";
-						foreach(string arg in TheGame.LayeredClothingZones)
+						foreach(string zone in TheGame.LayeredClothingZones)
 						{
 							if(count > 0)
 							{
@@ -247,7 +247,7 @@ namespace RagsDesigner
 							count++;
 							// Clothing zone names are wrapped in double quotes, with backslashes
 							// and quotes in the name escaped.
-							clothingZonesJson = clothingZonesJson + "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+							clothingZonesJson = clothingZonesJson + "\"" + zone.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 						}
 						clothingZonesJson += "]";
 						// Game.js is GameScriptHeader, then GameDataFormat with the 19 arguments below

@@ -743,7 +743,7 @@ namespace RagsDesigner
                         cbLiveTimer.Checked = timer.LiveTimer;
                         // A TType of 0 means the timer runs always. Any other value means it runs
                         // for a set length, and only then are its length details enabled.
-                        if (timer.TType != 0)
+                        if (timer.TType != Rags.Timer.TimerType.RunAlways)
                         {
                             rbRunLength.Checked = true;
                         }
