@@ -464,10 +464,10 @@ namespace RagsDesigner
                     NodeDraggedOnTo = NodeDraggedOnTo.Parent;
                 }
 
-                Rags.GameVariable draggedObject = tvVariables.SelectedNode.Tag as Rags.GameVariable;
+                Rags.GameVariable draggedVariable = tvVariables.SelectedNode.Tag as Rags.GameVariable;
 
 
-                if (draggedObject == null)  // we're dragging a group
+                if (draggedVariable == null)  // we're dragging a group
                 {
                     if (NodeDraggedOnTo == null)  // we're dragging on to the root
                     {
@@ -557,11 +557,11 @@ namespace RagsDesigner
                         cmdReparent.Parameters.AddWithValue("@Groupname", string.Empty);
                         // Variables are matched by name, so a variable's name acts as its key in
                         // the Variables table.
-                        cmdReparent.Parameters.AddWithValue("@name", draggedObject.varname.ToString());
+                        cmdReparent.Parameters.AddWithValue("@name", draggedVariable.varname.ToString());
                         cmdReparent.ExecuteNonQuery();
                         // The in-memory variable is kept the same as the database row, so the
                         // rebuilt tree and later edits see the new group.
-                        draggedObject.GroupName = string.Empty;
+                        draggedVariable.GroupName = string.Empty;
                         RefreshVariableTree();
                     }
                     else
@@ -570,9 +570,9 @@ namespace RagsDesigner
                         SqlCeCommand cmdReparent = new SqlCeCommand("update Variables set GroupName=@Groupname\r\n" +
                             "                            where VarName=@name", conn);
                         cmdReparent.Parameters.AddWithValue("@Groupname", NodeDraggedOnTo.Text);
-                        cmdReparent.Parameters.AddWithValue("@name", draggedObject.varname.ToString());
+                        cmdReparent.Parameters.AddWithValue("@name", draggedVariable.varname.ToString());
                         cmdReparent.ExecuteNonQuery();
-                        draggedObject.GroupName = NodeDraggedOnTo.Text;
+                        draggedVariable.GroupName = NodeDraggedOnTo.Text;
                         RefreshVariableTree();
                     }
                 }
