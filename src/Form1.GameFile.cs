@@ -345,23 +345,16 @@ public partial class Form1 : Form
             {
                 this.CreateBackupFile();
                 Cursor.Current = Cursors.WaitCursor;
-                try
+                // A failed update is shown below, and the title is not marked saved.
+                TheGame.UpdateDatabase();
+                DateTime now = DateTime.Now;
+                while (!Game.bDoneWithWaitDlg)
                 {
-                    TheGame.UpdateDatabase();
-                    DateTime now = DateTime.Now;
-                    while (!Game.bDoneWithWaitDlg)
+                    Application.DoEvents();
+                    if ((DateTime.Now - now).Seconds > 30)
                     {
-                        Application.DoEvents();
-                        if ((DateTime.Now - now).Seconds > 30)
-                        {
-                            Game.bDoneWithWaitDlg = true;
-                        }
+                        Game.bDoneWithWaitDlg = true;
                     }
-                }
-                catch
-                {
-                    // A failed update is shown below, and the title is not marked saved.
-                    throw;
                 }
                 this.Text = "Rags Designer - " + this.OpenedFile;
             }

@@ -66,11 +66,7 @@ namespace RagsDesigner
                 System.ComponentModel.ListSortDirection direction = System.ComponentModel.ListSortDirection.Ascending;
                 // The direction is Ascending for both None and Ascending glyphs, and Descending
                 // only when the column shows a Descending glyph.
-                if (dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.None)
-                {
-                    direction = System.ComponentModel.ListSortDirection.Ascending;
-                }
-                else if(dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.Descending)
+                if(dgvRoomList.Columns[0].HeaderCell.SortGlyphDirection == System.Windows.Forms.SortOrder.Descending)
                 {
                     direction = System.ComponentModel.ListSortDirection.Descending;
                 }
