@@ -254,10 +254,10 @@ namespace RagsDesigner
 						// in this exact order, then GameScriptFooter. Reordering the arguments changes
 						// which template slot each value lands in. Quotes in the opening message and the
 						// game information are backslash-escaped and line breaks become <br>; the
-						// opening message also converts a bare "\n".
+						// opening message and the game information also convert a bare "\n".
 						File.WriteAllText(Path.Combine(jsFolder, "Game.js"), HtmlExportTemplates.GameScriptHeader + string.Format(HtmlExportTemplates.GameDataFormat, new object[]
 						{
-							TheGame.Title, TheGame.OpeningMessage.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>").Replace("\n", "<br>"), TheGame.bHideMainPicDisplay.ToString().ToLower(), TheGame.bUseInlineImages.ToString().ToLower(), TheGame.bHidePortrait.ToString().ToLower(), TheGame.AuthorName, TheGame.GameVersion, TheGame.GameInformation.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>"), TheGame.bgMusic, TheGame.bRepeatbgMusic.ToString().ToLower(), picturesJson, roomsJson, playerJson, charactersJson, objectsJson, variablesJson, timersJson, statusBarJson, clothingZonesJson
+							TheGame.Title, TheGame.OpeningMessage.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>").Replace("\n", "<br>"), TheGame.bHideMainPicDisplay.ToString().ToLower(), TheGame.bUseInlineImages.ToString().ToLower(), TheGame.bHidePortrait.ToString().ToLower(), TheGame.AuthorName, TheGame.GameVersion, TheGame.GameInformation.Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r\n", "<br>").Replace("\n", "<br>"), TheGame.bgMusic, TheGame.bRepeatbgMusic.ToString().ToLower(), picturesJson, roomsJson, playerJson, charactersJson, objectsJson, variablesJson, timersJson, statusBarJson, clothingZonesJson
 						}) + HtmlExportTemplates.GameScriptFooter);
 					}
 					finally

@@ -135,6 +135,7 @@ namespace RagsDesigner.Tests
                     Game game = Form1.TheGame;
                     game.Title = "Two Rooms";
                     game.OpeningMessage = "Say \"hi\".\r\nIt's dark.";
+                    game.GameInformation = "Info line one\nLine 'two'";
                     var hall = new Room { Name = "Hall", SDesc = "a \"grand\" hall", Description = "Dust\\ and\r\nechoes." };
                     game.RoomList.Add(hall);
                     game.RoomList.Add(new Room { Name = "Cellar's end" });
@@ -159,8 +160,8 @@ namespace RagsDesigner.Tests
                 string run = Path.Combine(folder, "run.js");
                 File.WriteAllText(run, "for (const n of ['Game', 'Room', 'Player', 'RagsImage', 'Characters', 'objects', 'Variable', 'Timer', 'StatusBarItem'])" +
                     " require('vm').runInThisContext(require('fs').readFileSync(__dirname + '/js/' + n + '.js', 'utf8'));" +
-                    " const g = SetupGameData(); console.log(JSON.stringify([g.Title, g.OpeningMessage, g.Rooms.map(r => r.Name), g.Player.Name, g.Rooms[0].SDesc, g.Rooms[0].Description]));");
-                Assert.Equal(@"[""Two Rooms"",""Say \""hi\"".<br>It's dark."",[""Hall"",""Cellar's end""],""Hero"",""a \""grand\"" hall"",""Dust\\ and\r\nechoes.""]",
+                    " const g = SetupGameData(); console.log(JSON.stringify([g.Title, g.OpeningMessage, g.Rooms.map(r => r.Name), g.Player.Name, g.Rooms[0].SDesc, g.Rooms[0].Description, g.GameInformation]));");
+                Assert.Equal(@"[""Two Rooms"",""Say \""hi\"".<br>It's dark."",[""Hall"",""Cellar's end""],""Hero"",""a \""grand\"" hall"",""Dust\\ and\r\nechoes."",""Info line one<br>Line 'two'""]",
                     Node("\"" + run + "\""));
             }
             finally
